@@ -1,0 +1,21 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class FunctionWeights
+{
+    public LayerWeight[] m_layerWeights;
+    [Range(0f, 1f)]
+    public float m_userWeight;
+
+    public void Update(Animator m_anim)
+    {
+        foreach (LayerWeight weight in this.m_layerWeights)
+        {
+            foreach (int num in weight.m_targetLayers)
+            {
+                m_anim.SetLayerWeight(num, weight.m_weightCurve.Evaluate(this.m_userWeight));
+            }
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Collections;
+using UnityEngine;
+
+public abstract class Toy_POI_WithWaiter : Toy_POI
+{
+	private const float c_disableDelay = 3f;
+
+	public NPC_PointOfInterest m_waitPOI;
+
+	public NPC_Controller m_npc;
+
+	protected IEnumerator m_disableCoroutine;
+
+	protected void DisableWaitPOI()
+	{
+		if (m_disableCoroutine != null)
+		{
+			StopCoroutine(m_disableCoroutine);
+		}
+		m_disableCoroutine = DisableWaitPOICoroutine();
+		StartCoroutine(m_disableCoroutine);
+	}
+
+	protected IEnumerator DisableWaitPOICoroutine()
+	{
+		if (m_waitPOI.IsActive())
+		{
+			yield return Yielders.Get(3f);
+		}
+		m_waitPOI.mb_enabled = false;
+		m_disableCoroutine = null;
+	}
+}

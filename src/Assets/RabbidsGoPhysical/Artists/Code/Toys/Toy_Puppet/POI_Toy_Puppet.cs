@@ -1,0 +1,121 @@
+using System.Collections;
+using UnityEngine;
+
+public class POI_Toy_Puppet : Toy_POI_WithWaiter
+{
+	public const int c_frameToWatch = 20;
+
+	public float m_threshold = 0.7f;
+
+	public AnimationClip m_animIdle;
+
+	public AnimationClip m_animShake;
+
+	public Animation m_animation;
+
+	private float[] m_deltas = new float[20];
+
+	[WwiseID]
+	public string m_shakeSfx;
+
+	public string m_anim;
+
+	[Range(0.5f, 2f)]
+	public float m_stoppingDelay;
+
+	private Coroutine m_stopRabbidCoroutine;
+
+	public override void UpdateToy(bool _taken, bool _grabbedByPlayer)
+	{
+		base.UpdateToy(_taken, _grabbedByPlayer);
+		if (!_grabbedByPlayer)
+		{
+			if (_taken)
+			{
+				m_waitPOI.mb_enabled = false;
+			}
+			return;
+		}
+		if (_taken)
+		{
+			m_waitPOI.mb_enabled = true;
+			Transform transform = GVRHalfHand.Instance.transform.parent;
+			m_waitPOI.transform.position = transform.position + transform.forward;
+			m_waitPOI.transform.LookAt(transform.position);
+			StartCoroutine(CheckShake());
+			return;
+		}
+		DisableWaitPOI();
+		if (m_stopRabbidCoroutine != null)
+		{
+			m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_all: true) | NPC_Controller.ComponentActivityMask.NavMeshAgent, _forced: false, _save: true);
+		}
+		StopAllCoroutines();
+	}
+
+	protected override void OnTimeOut()
+	{
+		m_waitPOI.mb_enabled = false;
+	}
+
+	private void Shake()
+	{
+		m_animation.clip = m_animShake;
+		AkSoundEngine.PostEvent(m_shakeSfx, base.gameObject);
+		m_animation.Play();
+		m_animation.PlayQueued(m_animIdle.name);
+		if (m_stopRabbidCoroutine != null)
+		{
+			StopCoroutine(m_stopRabbidCoroutine);
+		}
+		m_stopRabbidCoroutine = StartCoroutine(DisableRabbidMovement());
+		m_npc.m_animator.Play(m_anim);
+	}
+
+	private IEnumerator DisableRabbidMovement()
+	{
+		m_npc.StopMoving();
+		m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_all: true) ^ NPC_Controller.ComponentActivityMask.NavMeshAgent, _forced: false, _save: true);
+		yield return Yielders.Get(m_stoppingDelay);
+		m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_all: true) | NPC_Controller.ComponentActivityMask.NavMeshAgent, _forced: false, _save: true);
+		m_stopRabbidCoroutine = null;
+	}
+
+	private IEnumerator CheckShake()
+	{
+		Vector3 pos = base.transform.position;
+		bool firstFrame = true;
+		int index = 0;
+		while (true)
+		{
+			yield return null;
+			if (firstFrame)
+			{
+				pos = base.transform.position;
+				firstFrame = false;
+			}
+			Vector3 newPos = base.transform.position;
+			float[] deltas = m_deltas;
+			int num = index++;
+			deltas[num] = Mathf.Abs(newPos.y - pos.y);
+			pos = newPos;
+			if (index >= 20)
+			{
+				index = 0;
+			}
+			float sum = 0f;
+			for (int i = 0; i < 20; i++)
+			{
+				sum += m_deltas[i];
+			}
+			if (sum > m_threshold)
+			{
+				Shake();
+				for (int i = 0; i < 20; i++)
+				{
+					m_deltas[i] = 0f;
+				}
+			}
+		}
+	}
+}

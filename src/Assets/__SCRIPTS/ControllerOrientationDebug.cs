@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ControllerOrientationDebug : MonoBehaviour
+{
+	public ControllerOrientationDebug () {}
+}

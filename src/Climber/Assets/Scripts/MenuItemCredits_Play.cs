@@ -1,0 +1,13 @@
+using UnityEngine;
+using VRStandardAssets.Utils;
+
+public class MenuItemCredits_Play : MenuItemBase
+{
+    public Credits m_credits;
+
+	protected override void OnClickCallback()
+	{
+		base.OnClickCallback();
+		m_credits.buttonPlay();
+	}
+}

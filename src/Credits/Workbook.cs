@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+[XmlRoot(ElementName = "Font", Namespace = "http://www.w3.org/TR/REC-html40")]
+public class Font2
+{
+    [XmlAttribute(AttributeName = "Color", Namespace = "http://www.w3.org/TR/REC-html40")]
+    public string Color { get; set; }
+    [XmlText]
+    public string Text { get; set; }
+}
+
+[XmlRoot(ElementName = "B", Namespace = "http://www.w3.org/TR/REC-html40")]
+public class B
+{
+    [XmlElement(ElementName = "Font", Namespace = "http://www.w3.org/TR/REC-html40")]
+    public Font2 Font2 { get; set; }
+}
+
+[XmlRoot(ElementName = "Data", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+public class Data
+{
+    [XmlAttribute(AttributeName = "Type", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+    public string Type { get; set; }
+    [XmlText]
+    public string Text { get; set; }
+    [XmlElement(ElementName = "B", Namespace = "http://www.w3.org/TR/REC-html40")]
+    public B B { get; set; }
+    [XmlElement(ElementName = "Font", Namespace = "http://www.w3.org/TR/REC-html40")]
+    public List<Font2> Font2 { get; set; }
+    [XmlAttribute(AttributeName = "xmlns")]
+    public string Xmlns { get; set; }
+}
+
+[XmlRoot(ElementName = "Row", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+public class Row
+{
+    [XmlElement(ElementName = "Cell", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+    public List<Cell> Cell { get; set; }
+    [XmlAttribute(AttributeName = "Height", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+    public string Height { get; set; }
+}
+
+[XmlRoot(ElementName = "Alignment", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+public class Alignment
+{
+    [XmlAttribute(AttributeName = "Vertical", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+    public string Vertical { get; set; }
+    [XmlAttribute(AttributeName = "WrapText", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+    public string WrapText { get; set; }
+}
+
+[XmlRoot(ElementName = "Borders", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+public class Borders
+{
+    [XmlElement(ElementName = "Border", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+    public List<Border> Border { get; set; }
+}
+
+[XmlRoot(ElementName = "Styles", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+public class Styles
+{
+    [XmlElement(ElementName = "Style", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+    public List<Style> Style { get; set; }
+}
+
+[XmlRoot(ElementName = "Column", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+public class Column
+{
+    [XmlAttribute(AttributeName = "AutoFitWidth", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+    public string AutoFitWidth { get; set; }
+    [XmlAttribute(AttributeName = "Width", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+    public string Width { get; set; }
+    [XmlAttribute(AttributeName = "Span", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+    public string Span { get; set; }
+}

@@ -1,0 +1,10 @@
+namespace MallMiniGame
+{
+    public static class StringExetensions
+    {
+        public static bool isNullOrEmpty(this string _str)
+        {
+            return string.IsNullOrEmpty(_str);
+        }
+    }
+}

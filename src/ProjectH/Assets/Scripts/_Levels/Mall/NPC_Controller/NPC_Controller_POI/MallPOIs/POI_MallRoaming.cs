@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace MallMiniGame
+{
+    public class POI_MallRoaming : POI_Mall
+    {
+    }
+}

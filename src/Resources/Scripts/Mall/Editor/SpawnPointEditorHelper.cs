@@ -1,0 +1,11 @@
+#pragma warning disable 0109
+
+namespace MallMiniGame
+{
+	using UnityEngine;
+
+	public class SpawnPointEditorHelper : MonoBehaviour
+	{
+		
+	}
+}
