@@ -234,7 +234,7 @@ public static class AIUtils
         }
 
         usableItem item = _obj.GetComponent<usableItem>();
-        if (item && item.m_toolType == InventoryTools.ToolIndex.remote)
+        if (item && item.m_toolType == InventoryTools.ToolRemote)
         {
             return true;
         }

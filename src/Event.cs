@@ -256,7 +256,8 @@ public class GiantEvent : GameplayEvent
     {
         normal,
         giant,
-        small
+        small,
+        none
     }
 
     public GiantEvent(shrinkSize _giant)

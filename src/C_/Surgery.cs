@@ -1015,6 +1015,7 @@ public class Surgery : MonoBehaviour
         SurgicalSheetCenter,
         SurgicalSheetRight,
         SurgicalSheetLeft,
+        None,
     }
 
     public void SetSurgicalSheetShaking(eSurgicalSheetLayers _layer, bool _bShaking)

@@ -312,7 +312,7 @@ public class Stanag : MonoBehaviour
 		return m_displayNextItem;
 	}
 
-	public bool enterZone( GameObject _item )
+	public bool enterZone( GameObject _item = null )
 	{
 		if( !m_enabled )
 		{

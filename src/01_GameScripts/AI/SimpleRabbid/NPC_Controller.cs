@@ -950,7 +950,7 @@ public class NPC_Controller : GameplayEventSystem
 
         return true;
     }
-    public void RemoveCarriedObject(bool _resetKinematic)
+    public void RemoveCarriedObject(bool _resetKinematic = false)
     {
         GameObject carriedObject = m_blackboard.GetValue<GameObject>("CarriedObject");
         if (carriedObject)

@@ -114,7 +114,7 @@ namespace MallMiniGame
             onUpdate.Fire(to, true, 1);
         }
 
-        public static bool HasComponent<T>(GameObject _gameObject, out T _component) where T : MonoBehaviour
+        public static bool HasComponent<T>(this GameObject _gameObject, out T _component) where T : MonoBehaviour
         {
             _component = _gameObject.GetComponent<T>();
             return _component != null;

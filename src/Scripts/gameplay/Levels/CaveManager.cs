@@ -171,14 +171,14 @@ public class CaveManager : MonoBehaviour
             m_waitPOI.mb_enabled = false;
             //enable lock waypoint
             m_lockedWaypoint.SetActive(true);
-            m_lockedWaypoint.GetComponent<TeleportWaypoint>().Reset(isTeleporting: true);
+            m_lockedWaypoint.GetComponent<TeleportWaypoint>().Reset(_displayHalo: true);
 
             //enable shader waypoint
             TeleportWaypoint teleportWaypoint = m_giftWaypoint.GetComponent<TeleportWaypoint>();
             for (int i = 0; i != teleportWaypoint.m_linkedWaypoints.Length; ++i)
             {
                 teleportWaypoint.m_linkedWaypoints[i].SetActive(true);
-                teleportWaypoint.m_linkedWaypoints[i].GetComponent<TeleportWaypoint>().Reset(isTeleporting: true);
+                teleportWaypoint.m_linkedWaypoints[i].GetComponent<TeleportWaypoint>().Reset(_displayHalo: true);
             }
 
             //Deactivate coucou on rabbid

@@ -48,7 +48,7 @@ public class POI_Toy_Puppet : Toy_POI_WithWaiter
 		DisableWaitPOI();
 		if (m_stopRabbidCoroutine != null)
 		{
-			m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_all: true) | NPC_Controller.ComponentActivityMask.NavMeshAgent, _forced: false, _save: true);
+			m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_getVisibleMask: true) | NPC_Controller.ComponentActivityMask.NavMeshAgent, _forceUpdate: false, _updateDefault: true);
 		}
 		StopAllCoroutines();
 	}
@@ -75,9 +75,9 @@ public class POI_Toy_Puppet : Toy_POI_WithWaiter
 	private IEnumerator DisableRabbidMovement()
 	{
 		m_npc.StopMoving();
-		m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_all: true) ^ NPC_Controller.ComponentActivityMask.NavMeshAgent, _forced: false, _save: true);
+		m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_getVisibleMask: true) ^ NPC_Controller.ComponentActivityMask.NavMeshAgent, _forceUpdate: false, _updateDefault: true);
 		yield return Yielders.Get(m_stoppingDelay);
-		m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_all: true) | NPC_Controller.ComponentActivityMask.NavMeshAgent, _forced: false, _save: true);
+		m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_getVisibleMask: true) | NPC_Controller.ComponentActivityMask.NavMeshAgent, _forceUpdate: false, _updateDefault: true);
 		m_stopRabbidCoroutine = null;
 	}
 

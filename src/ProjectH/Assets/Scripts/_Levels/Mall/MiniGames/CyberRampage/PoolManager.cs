@@ -47,7 +47,7 @@ namespace MallMiniGame
 		 * @param _type : the type of the object we want to use
 		 * @param _id : The id corresponding to the type
 		 */
-		public System.Object GetObjectOfType(Type _type, string _id)
+		public System.Object GetObjectOfType(Type _type, string _id = "")
 		{
 			string key = string.Format("{0}{1}{2}", _type.ToString(), separator, _id); 
 

@@ -1,0 +1,8 @@
+namespace Vallara.XR.ShelfGame
+{
+    // Ingredient and IngredientsManager name this namespace in a using directive but take nothing from it;
+    // this type only makes the namespace exist.
+    internal static class ShelfGamePlaceholder
+    {
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for BestHTTP's BestHTTP.SocketIO.SocketOptions (BestHTTP's defaults). Timeout bounds each connection attempt
+// (until the server accepts the "/" namespace); after a failed attempt or a lost connection, with Reconnection on, the
+// manager tries again up to ReconnectionAttempts times, waiting attempt seconds but at most ReconnectionDelayMax.
+using System;
+using BestHTTP.SocketIO.Transports;
+
+namespace BestHTTP.SocketIO
+{
+	public sealed class SocketOptions
+	{
+		public TransportTypes ConnectWith { get; set; }
+		public bool Reconnection { get; set; }
+		public int ReconnectionAttempts { get; set; }
+		public TimeSpan ReconnectionDelayMax { get; set; }
+		public TimeSpan Timeout { get; set; }
+		public bool AutoConnect { get; set; }
+
+		public SocketOptions()
+		{
+			ConnectWith = TransportTypes.Polling;
+			Reconnection = true;
+			ReconnectionAttempts = int.MaxValue;
+			ReconnectionDelayMax = TimeSpan.FromMilliseconds(5000);
+			Timeout = TimeSpan.FromMilliseconds(20000);
+			AutoConnect = true;
+		}
+	}
+}
