@@ -217,6 +217,20 @@ namespace UnityEngine
 
 		private static void Dispatch(List<GameObject> _changed)
 		{
+			// as Unity: the engine's own components of what comes alive are ready before any script's Awake
+			foreach (GameObject go in _changed)
+			{
+				if (go.mb_live && !go.mb_destroyed)
+				{
+					foreach (Component component in go.m_components.ToArray())
+					{
+						if (!(component is MonoBehaviour))
+						{
+							ActivateComponent(component);
+						}
+					}
+				}
+			}
 			foreach (GameObject go in _changed)
 			{
 				if (go.mb_destroyed)

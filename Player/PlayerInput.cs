@@ -1,0 +1,67 @@
+using UnityEngine;
+
+// The player's hands on the headset's controller: aims it at an object and presses its buttons, through the Google VR
+// stand-in, as a user would. The game's own arm model and raycaster do the rest.
+public static class PlayerInput
+{
+	// Turns the controller so that the hand's ray goes through the object's centre (a few frames settle the arm model).
+	public static void Aim(GameObject _target)
+	{
+		RaycastManager raycaster = RaycastManager.Instance;
+		Transform ray = raycaster.m_remoteTransformOverride != null ? raycaster.m_remoteTransformOverride : raycaster.m_remoteTransform;
+		Transform body = Camera.main.transform.parent;
+		Collider collider = _target.GetComponentInChildren<Collider>();
+		Vector3 point = collider != null ? collider.bounds.center : _target.transform.position;
+		Quaternion toTarget = Quaternion.LookRotation(point - ray.position);
+		// the ray's rotation in the hand, which the controller's orientation turns with the body
+		Quaternion inHand = Quaternion.Inverse(body.rotation * GvrController.Orientation) * ray.rotation;
+		GvrController.SetOrientation(Quaternion.Inverse(body.rotation) * toTarget * Quaternion.Inverse(inHand));
+	}
+
+	// Aims until the game's raycaster points at the object; false if it never does within the frames given.
+	public static bool PointAt(GameObject _target, int _maxFrames = 30)
+	{
+		for (int i = 0; i < _maxFrames; i++)
+		{
+			Aim(_target);
+			Engine.Step();
+			if (IsPointing(_target))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public static bool IsPointing(GameObject _target)
+	{
+		VRStandardAssets.Utils.VRInteractiveItem item = RaycastManager.Instance.GetRemoteCurrentInteractiveItem();
+		return item != null && item.transform.IsChildOf(_target.transform);
+	}
+
+	static float s_lastClickTime = float.NegativeInfinity;
+
+	// Presses the click button for one frame. A user's clicks are apart: a second click within VRInput's double-click
+	// time would be read as a double click, so this waits until that time has passed (or half a second of frames).
+	public static void Click()
+	{
+		for (int i = 0; i < 30 && Time.time - s_lastClickTime < 0.4f && Time.time >= s_lastClickTime; i++)
+		{
+			Engine.Step();
+		}
+		GvrController.Press(GvrController.Button.Click);
+		Engine.Step();
+		GvrController.Release(GvrController.Button.Click);
+		Engine.Step();
+		s_lastClickTime = Time.time;
+	}
+
+	// The app button ("back"), which the game reads as cancel.
+	public static void Back()
+	{
+		GvrController.Press(GvrController.Button.App);
+		Engine.Step();
+		GvrController.Release(GvrController.Button.App);
+		Engine.Step();
+	}
+}
