@@ -15,7 +15,8 @@ public static class PlayerInput
 		Quaternion toTarget = Quaternion.LookRotation(point - ray.position);
 		// the ray's rotation in the hand, which the controller's orientation turns with the body
 		Quaternion inHand = Quaternion.Inverse(body.rotation * GvrController.Orientation) * ray.rotation;
-		GvrController.SetOrientation(Quaternion.Inverse(body.rotation) * toTarget * Quaternion.Inverse(inHand));
+		Quaternion orientation = Quaternion.Inverse(body.rotation) * toTarget * Quaternion.Inverse(inHand);
+		GvrController.SetOrientation(Quaternion.Euler(orientation.eulerAngles)); // a unit quaternion, as the device gives
 	}
 
 	// Aims until the game's raycaster points at the object; false if it never does within the frames given.
@@ -39,13 +40,13 @@ public static class PlayerInput
 		return item != null && item.transform.IsChildOf(_target.transform);
 	}
 
-	static float s_lastClickTime = float.NegativeInfinity;
+	internal static float s_lastClickTime = float.NegativeInfinity;
 
 	// Presses the click button for one frame. A user's clicks are apart: a second click within VRInput's double-click
-	// time would be read as a double click, so this waits until that time has passed (or half a second of frames).
+	// time would be read as a double click, so this waits until that time has passed.
 	public static void Click()
 	{
-		for (int i = 0; i < 30 && Time.time - s_lastClickTime < 0.4f && Time.time >= s_lastClickTime; i++)
+		while (Time.unscaledTime - s_lastClickTime < 0.4f && Time.unscaledTime >= s_lastClickTime)
 		{
 			Engine.Step();
 		}
@@ -53,7 +54,7 @@ public static class PlayerInput
 		Engine.Step();
 		GvrController.Release(GvrController.Button.Click);
 		Engine.Step();
-		s_lastClickTime = Time.time;
+		s_lastClickTime = Time.unscaledTime;
 	}
 
 	// The app button ("back"), which the game reads as cancel.

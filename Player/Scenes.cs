@@ -20,6 +20,7 @@ public static class Scenes
 	public static void ResetEngine()
 	{
 		Engine.Reset();
+		PlayerInput.s_lastClickTime = float.NegativeInfinity;
 		foreach (Constant.Layer layer in Enum.GetValues(typeof(Constant.Layer)))
 		{
 			Engine.SetLayerName((int)layer, layer.ToString());
@@ -40,6 +41,7 @@ public static class Scenes
 	public static GameObject BuildRig()
 	{
 		GameObject rig = new GameObject("PlayerRig");
+		rig.SetActive(false); // comes alive whole, as a prefab instance does
 		rig.AddComponent<StaticPrefabSingleton>();
 		rig.AddComponent<VRInput>();
 		rig.AddComponent<loadingManager>();
@@ -55,6 +57,8 @@ public static class Scenes
 		GameObject head = Child("Main Camera", player, new Vector3(0f, 1.6f, 0f));
 		head.tag = "MainCamera";
 		head.AddComponent<Camera>();
+		// the fade the teleport and the shrinker blink with
+		Child("Fade", head).AddComponent<UnityEngine.UI.Image>().color = Color.clear;
 
 		GameObject pivot = Child("HalfHandPivot", player, new Vector3(0f, 1.2f, 0f));
 		GameObject hand = Child("Hand", player);
@@ -92,11 +96,15 @@ public static class Scenes
 		pliersAnimation.AddClip(pliersItem.m_closing, pliersItem.m_closing.name);
 		halfHand.m_pliersExtension = pliers;
 		Set(halfHand, "m_lineRenderer", hand.AddComponent<LineRenderer>());
+		halfHand.m_inventoryEnable = true;
+		halfHand.shaderSelected = Shader.Find("Outline");
+		Set(halfHand, "m_LayerInventory", Mask(Constant.Layer.UI3D));
 
 		InventoryManager inventory = Child("Inventory", rig).AddComponent<InventoryManager>();
 		inventory.m_remote = halfHand;
 		inventory.m_Slots = new InventoryItem[0];
 
+		rig.SetActive(true);
 		return rig;
 	}
 
@@ -131,7 +139,11 @@ public static class Scenes
 		Set(mainMenu, "m_sceneToLoadStr", c_mainMenu);
 		MenuItemElbowConfig elbow = Button<MenuItemElbowConfig>("Handedness", root, new Vector3(0.6f, 1.5f, 2f), "Right Handed");
 		elbow.m_pauseMenu = pause;
-		MenuItemBase[] items = { resume, reload, mainMenu, elbow };
+		MenuItemEmulatorSwap emulator = Button<MenuItemEmulatorSwap>("Emulator", root, new Vector3(0.6f, 1.2f, 2f), "Emulator OFF");
+		emulator.m_pauseMenu = pause;
+		MenuItemGoogle google = Button<MenuItemGoogle>("Google", root, new Vector3(-0.6f, 1.5f, 2f), "Daydream");
+		google.m_pauseMenu = pause;
+		MenuItemBase[] items = { resume, reload, mainMenu, elbow, emulator, google };
 		foreach (MenuItemBase item in items)
 		{
 			item.gameObject.SetActive(false);
@@ -231,7 +243,7 @@ public static class Scenes
 		MenuItemSeeLegalNo no = Button<MenuItemSeeLegalNo>("No", root, new Vector3(0.4f, 1.4f, 2f), "No");
 		no.legalManager = legal;
 
-		legal.m_acceptLegalGroup = new[] { accept.gameObject, seeLegal.gameObject };
+		legal.m_acceptLegalGroup = new[] { accept.gameObject, Text("Terms", root, "Terms of use") };
 		legal.m_supportButtonsGroup = new[] { seeLegal.gameObject, seeFAQ.gameObject, support.gameObject, proceed.gameObject };
 		legal.m_exitVRConfirmationGroup = new[] { yes.gameObject, no.gameObject, Text("ExitVRQuestion", root, "Leave VR to open the page?") };
 		legal.m_reallyexitVRGroup = new[] { Text("ExitVRNow", root, "Remove your headset") };
@@ -255,6 +267,11 @@ public static class Scenes
 		toCave.m_forceReloadSave = true;
 		Set(toCave, "m_sceneToLoadStr", c_cave);
 		toCave.gameObject.SetActive(false);
+
+		MenuItemLevelLoad legal = Button<MenuItemLevelLoad>("Legal", buttons, new Vector3(-0.6f, 1.1f, 2f), "Legal and support");
+		Set(legal, "m_sceneToLoadStr", c_legal);
+		MenuItemDontQuit quit = Button<MenuItemDontQuit>("Quit", buttons, new Vector3(0f, 1.1f, 2f), "Quit");
+		quit.m_quitMenu = QuitMenu.Instance;
 
 		GameObject credits = Child("CreditsGroup", root);
 		HubMenuItemShowHideGroup showCredits = Button<HubMenuItemShowHideGroup>("Credits", buttons, new Vector3(0.6f, 1.5f, 2f), "Credits");

@@ -186,6 +186,15 @@ namespace UnityEngine
 			return _condition();
 		}
 
+		/// <summary>The application goes to the background (true) or comes back (false): OnApplicationPause as on a phone.</summary>
+		public static void SetApplicationPaused(bool _paused)
+		{
+			foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
+			{
+				go.SendMessage("OnApplicationPause", _paused, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+
 		/// <summary>Registers the code that creates a scene's objects: it runs when the scene loads, and what it creates
 		/// belongs to that scene; their Awake/OnEnable run once it returns, as after Unity's deserialization.</summary>
 		public static void RegisterScene(string _name, Action _build)

@@ -3,7 +3,7 @@
 //   touchpad touched         -> OnTouch          touchpad released -> OnRelease (and a swipe, see below)
 //   touchpad click down      -> OnDown           click up          -> OnUp, then OnClick, or OnDoubleClick instead
 //                                                                     when the previous click up was less than
-//                                                                     m_DoubleClickTime (0.3 s of Time.time) ago
+//                                                                     m_DoubleClickTime (0.3 s of Time.unscaledTime: the pause menus run at time scale 0) ago
 //   app button down          -> OnCancel         app button up     -> OnCancelUp
 //   every frame              -> OnSwipe(direction, GvrController.TouchPos), direction NONE but on the frame the
 //                               touchpad is released after the finger moved at least m_SwipeMinLength (0.2 of the
@@ -92,7 +92,7 @@ namespace VRStandardAssets.Utils
 				if (OnUp != null)
 					OnUp();
 
-				if (Time.time - m_lastClickUpTime < m_DoubleClickTime)
+				if (Time.unscaledTime - m_lastClickUpTime < m_DoubleClickTime)
 				{
 					if (OnDoubleClick != null)
 						OnDoubleClick();
@@ -102,7 +102,7 @@ namespace VRStandardAssets.Utils
 					if (OnClick != null)
 						OnClick();
 				}
-				m_lastClickUpTime = Time.time;
+				m_lastClickUpTime = Time.unscaledTime;
 			}
 
 			if (GvrController.AppButtonDown)
