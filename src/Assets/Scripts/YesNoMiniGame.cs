@@ -293,6 +293,7 @@ public class YesNoMiniGame : MiniGameBehavior
             while (!m_foundNo && time < 1.5f)
             {
                 yield return Yielders.Get(incrementTime);
+                time += incrementTime;
             }
 
             tutoAnswerMeshText.text = "Non !";

@@ -182,6 +182,8 @@ public class YesNoRecognizer : MonoBehaviour
 
     public void ClearValues()
     {
+        VerticalRecog.Clear();
+        HorizontalRecog.Clear();
         StartCoroutine(LockValues());
     }
 
