@@ -32,6 +32,9 @@ public class BTAction_ActivatePOI : ActionTask
         {
             m_pointOfInterest = poiTransform.GetComponent<NPC_PointOfInterest>();
             mb_moveToPOI = m_pointOfInterest.NeedMoveToPOI( m_controller );
+            // Cache values of controller to be restored at the end of behaviour
+            m_stoppingDistance = m_controller.m_navMeshAgent.stoppingDistance;
+            m_previousSpeed = m_controller.m_navMeshAgent.speed;
 
             if( m_pointOfInterest.mb_dropCarriedObject && m_controller.m_blackboard.GetValue<GameObject>( "CarriedObject" ) != null )
             {
@@ -55,10 +58,6 @@ public class BTAction_ActivatePOI : ActionTask
             // Movement required
             else
             {
-                // Cache values of controller to be restored at the end of behaviour
-                m_stoppingDistance = m_controller.m_navMeshAgent.stoppingDistance;
-                m_previousSpeed = m_controller.m_navMeshAgent.speed;
-
                 // Override values with data from PoI
                 m_controller.m_navMeshAgent.stoppingDistance = m_pointOfInterest.m_keepDistance;
                 m_controller.SetSpeed( m_pointOfInterest.m_moveSpeed );
@@ -121,6 +120,7 @@ public class BTAction_ActivatePOI : ActionTask
         {
             // Restore values on navMeshAgent
             m_controller.m_navMeshAgent.stoppingDistance = m_stoppingDistance;
+            m_controller.m_navMeshAgent.speed = m_previousSpeed;
 
             // Check in case we stopped prematurely the BehaviourActivatePOI (e.g : because the rabbid got pissed off)
             if( !m_controller.DestinationReached() )

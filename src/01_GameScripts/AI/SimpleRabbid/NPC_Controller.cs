@@ -612,7 +612,7 @@ public class NPC_Controller : GameplayEventSystem
 
                 if (shouldMakeException)
                 {
-                    Vector3 direction = m_desiredLookAtPos != Constant.Vector3.invalid ? m_desiredLookAtPos - transform.position : m_navMeshAgent.destination - transform.position;
+                    Vector3 direction = !float.IsInfinity(m_desiredLookAtPos.x) ? m_desiredLookAtPos - transform.position : m_navMeshAgent.destination - transform.position;
                     AIUtils.RotateAgentTowards(m_navMeshAgent, direction, m_navMeshAgent.angularSpeed * Mathf.Deg2Rad);
                 }
                 else

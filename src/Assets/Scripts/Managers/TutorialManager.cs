@@ -190,7 +190,7 @@ public class TutorialManager : MonoBehaviour
         }
         else
         {
-            AkSoundEngine.PostEvent(m_tutorialsDict[_id].m_wwiseGUID, m_syntheticSource, (uint)(AkCallbackType.AK_EndOfEvent), WWiseEventCallback, _id);
+            AkSoundEngine.PostEvent(toPlayId, m_syntheticSource, (uint)(AkCallbackType.AK_EndOfEvent), WWiseEventCallback, _id);
         }
 
         if (m_tutorialsDict[_id].m_IconOnScreen)

@@ -52,6 +52,7 @@ public class BTAction_AskGive : ActionTask
         }
 
         m_controller = blackboard.GetValue<NPC_Controller>("Controller");
+        m_rabbidStoppingDistance = m_controller.m_navMeshAgent.stoppingDistance;
         m_controller.m_animator.ResetTrigger(m_controller.m_animConfig.PARAM_GiveTimeout);
 
         m_targetIsPlayer = m_giveTarget.value == SceneController.Instance.m_blackBoard.GetValue<Transform>("PlayerPos");
@@ -120,8 +121,6 @@ public class BTAction_AskGive : ActionTask
         }
 
         itemTeleportGun.OnTeleportToWaypointEvent += OnTeleport;
-
-        m_rabbidStoppingDistance = m_controller.m_navMeshAgent.stoppingDistance;
 
         m_targetPos = m_giveTarget.value.position;
 

@@ -49,6 +49,7 @@ public class BTAction_Flee : ActionTask
         if(m_stopCoroutine != null) StopCoroutine(m_stopCoroutine);
         m_stopCoroutine = null;
         m_controller.StopMoving();
+        m_controller.m_navMeshAgent.speed = m_previousSpeed;
 
         blackboard.SetValue("Flee", false);
 

@@ -72,9 +72,17 @@ namespace UnityEngine
 			}
 		}
 
+		// As Unity: the agent's own position when it has no path, a point at infinity when it is not on the navmesh.
 		public Vector3 destination
 		{
-			get { return m_destination; }
+			get
+			{
+				if (!isOnNavMesh)
+				{
+					return new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
+				}
+				return mb_hasPath ? m_destination : GroundPosition();
+			}
 			set { SetDestination(value); }
 		}
 

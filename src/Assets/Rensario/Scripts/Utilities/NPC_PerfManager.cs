@@ -149,7 +149,7 @@ public class NPC_PerfManager : MonoBehaviour
             NPC_Controller npc = m_visibleNPC[i];
             if(!IsOnScreen(npc))
             {
-                npc.SetComponentActivityMask(this.GetMask(npc) & Instance.m_NPCDefaultMask[npc], true);
+                npc.SetComponentActivityMask(this.GetMask(npc) & Instance.m_NPCDefaultMask[npc], true, false);
                 m_culledNPC.Add(npc);
                 m_visibleNPC.Remove(npc);
             }
@@ -172,7 +172,7 @@ public class NPC_PerfManager : MonoBehaviour
             NPC_Controller npc = m_culledNPC[i];
             if (!IsOnScreen(npc))
             {
-                npc.SetComponentActivityMask(this.GetMask(npc) & Instance.m_NPCDefaultMask[npc], true);
+                npc.SetComponentActivityMask(this.GetMask(npc) & Instance.m_NPCDefaultMask[npc], true, false);
             }
         }
     }

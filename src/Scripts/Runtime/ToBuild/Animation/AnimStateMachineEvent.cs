@@ -133,14 +133,14 @@ public class AnimEventSender : StateMachineBehaviour
 
                 if (Time.deltaTime >= timeTillStateTransitionEnd)
                 {
-                    for (int i = m_previousFrame + 1; i <= m_endFrame; i++)
+                    for (int i = m_previousFrame; i <= m_endFrame; i++)
                     {
                         TrySendUpdateEvent(i, stateInfo.fullPathHash);
                     }
                 }
                 else
                 {
-                    for (int i = m_previousFrame + 1; i <= m_endFrame; i++)
+                    for (int i = m_previousFrame; i <= m_endFrame; i++)
                     {
                         int pairID = AnimEventSender.IndexOf(i, ref m_onFrameEvents);
                         if (pairID != -1 && m_onFrameEvents[pairID].m_eventValue.m_CallOnExit)

@@ -86,7 +86,7 @@ public class BlobShadow : MonoBehaviour
         Vector3 shadowScale = new Vector3(newSize, newSize, newSize);
 
         //ajuster la taille du blob selon la distance
-        transform.localScale = shadowScale;
+        m_blob.transform.localScale = shadowScale;
 
         //re-activer le component, la position d'Y est valide
         if (!(m_blobRenderer.enabled))
