@@ -64,6 +64,10 @@ public static class Scenes
 		GameObject hand = Child("Hand", player);
 		hand.layer = (int)Constant.Layer.Interactive;
 		hand.tag = Constant.toolTag;
+		// what the hand reaches into (the armchair's PEZ vaults)
+		SphereCollider reach = hand.AddComponent<SphereCollider>();
+		reach.radius = 0.05f;
+		reach.isTrigger = true;
 		GameObject remote = Child("Remote", hand);
 		GameObject reticle = Child("Reticle", rig);
 		reticle.layer = (int)Constant.Layer.IgnoreRaycast;

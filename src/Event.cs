@@ -257,7 +257,7 @@ public class GiantEvent : GameplayEvent
         normal,
         giant,
         small,
-        none
+        none = normal       // the name GVRHalfHand gives the normal size
     }
 
     public GiantEvent(shrinkSize _giant)

@@ -43,7 +43,7 @@ public class YesNoRecognizer : MonoBehaviour
         {
             Instance = this;
         }
-        else
+        else if (Instance != this)
         {
             return;
         }

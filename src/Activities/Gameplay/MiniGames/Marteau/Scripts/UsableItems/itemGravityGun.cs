@@ -145,6 +145,16 @@ public class itemGravityGun : usableItem {
 		}
 	}
 	
+	public override void OnGrabEvent(GameObject _who, bool _takeOrDrop) {
+		m_grabbed = _takeOrDrop;
+		if (_takeOrDrop) {
+			OnGrab();
+		}
+		else {
+			OnDrop();
+		}
+	}
+	
 	public void OnGrab() {
 		m_lineRenderer.enabled = true;
 		RaycastManager.Instance.m_remoteTransformOverride = m_canonTransform;
