@@ -79,6 +79,22 @@ public static class GvrController
 		get { GvrDevice d = GvrDevice.Existing; return d != null ? d.m_touchPos : Vector2.zero; }
 	}
 
+	// This controller has no accelerometer and is never recentred.
+	public static Vector3 Accel
+	{
+		get { return Vector3.zero; }
+	}
+
+	public static bool Recentering
+	{
+		get { return false; }
+	}
+
+	public static bool Recentered
+	{
+		get { return false; }
+	}
+
 	#endregion
 
 	#region set by the host or a test

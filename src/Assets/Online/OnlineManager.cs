@@ -227,6 +227,10 @@ public class OnlineManager : MonoBehaviour
 
 			m_status = ConnectionState.SubscriptionFailed;
 		}
+		else if (!isMaster)
+		{
+			m_status = ConnectionState.SubscribedAsSlave;
+		}
 		if (isMaster)
 		{
 			Dictionary<string, object> responseData = args[2] as Dictionary<string, object>;
@@ -286,6 +290,9 @@ public class OnlineManager : MonoBehaviour
 	}
 	private RunningMode m_runningMode;
 	private ConnectionState m_status = ConnectionState.Disconnected;
+	// the running mode the scene starts the link in (Uninitialized: no link)
+	[SerializeField]
+	private RunningMode m_startRunningMode = RunningMode.Uninitialized;
 
 	public bool isMasterReady()
 	{
@@ -851,6 +858,10 @@ public class OnlineManager : MonoBehaviour
 		// starting to frame count
 		m_frameData = new OnlineFrameData();
 		UnityEngine.Random.InitState(43);
+		if (m_startRunningMode != RunningMode.Uninitialized)
+		{
+			setupNetworkConnection(m_startRunningMode);
+		}
 	}
 
 	private void OnLogin(Socket socket, Packet packet, params object[] args)
@@ -1005,6 +1016,18 @@ public class OnlineManager : MonoBehaviour
 
 		if (m_status == ConnectionState.SessionOpened)
 		{
+		}
+
+		if (m_runningMode == RunningMode.Master)
+		{
+			recordRemoteInputs(GvrController.Orientation, GvrController.Gyro, GvrController.Accel, GvrController.TouchPos);
+			recordRemoteStates(GvrController.IsTouching, GvrController.TouchDown, GvrController.TouchUp, GvrController.Recentering, GvrController.Recentered,
+				GvrController.ClickButton, GvrController.ClickButtonDown, GvrController.ClickButtonUp, GvrController.AppButton, GvrController.AppButtonDown, GvrController.AppButtonUp);
+		}
+		else if (m_receivedFrames.Count > 0)
+		{
+			setVRInputFromStream(m_receivedFrames.Dequeue());
+			m_frameReceived = true;
 		}
 
 		LogVRInputs();
