@@ -158,7 +158,7 @@ public class POI_Labo_EatBomb : POI_AnimSequence
 
     private IEnumerator ScaleBomb(float _duration)
     {
-        for (float timer = 0f; timer < _duration; ++timer)
+        for (float timer = 0f; timer < _duration; timer += Time.deltaTime)
         {
             m_bombTransform.localScale = Constant.Vector3.one * m_bombScale.Evaluate(timer);
             yield return null;
