@@ -223,6 +223,7 @@ public class ItemMoveTurn : ItemMusic
 		if (!m_firstNotePlayed)
 		{
 			Play();
+			m_firstNotePlayed = true;
 			if (m_userIsPlayer)
 			{
 				OrganicSoundEvent evt = new OrganicSoundEvent(m_instrumentId);

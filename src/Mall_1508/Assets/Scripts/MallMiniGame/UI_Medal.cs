@@ -1,7 +1,8 @@
 using UnityEngine;
 
 // The medal won at the end of a mini game: one object per medal, indexed by UI_ScorePoints.eScoreMedals
-// (bronze, silver, gold); showing one hides the others.
+// (bronze, silver, gold); showing one hides the others, and the synthetic voice congratulates the player on it
+// (Tuto_Common_SYN_155, 156, 157: the Stadium waits for the end of that line to start the final dance).
 public class UI_Medal : MonoBehaviour
 {
 	public GameObject[] m_medals;
@@ -11,6 +12,10 @@ public class UI_Medal : MonoBehaviour
 		for (int i = 0; i < m_medals.Length; i++)
 		{
 			m_medals[i].SetActive(_show && i == (int)_medal);
+		}
+		if (_show)
+		{
+			TutorialManager.Instance.PlayTutorial(tutorialID.Tuto_Common_SYN_155 + (int)_medal);
 		}
 	}
 }

@@ -217,6 +217,7 @@ public class ItemBell : ItemMusic
         if (!m_firstNotePlayed)
         {
             Play();
+            m_firstNotePlayed = true;
             if (m_userIsPlayer)
             {
                 OrganicSoundEvent organicSoundEvent = new OrganicSoundEvent(m_instrumentId);

@@ -31,6 +31,10 @@ public class ItemMoveHit : GameplayEventSystem
         {
             OnGrab();
         }
+        else
+        {
+            OnDrop();
+        }
     }
     #endregion
 
