@@ -188,7 +188,6 @@ public class Surgery : MonoBehaviour
             m_SurgicalSheetAnimator = m_SurgicalSheet.GetComponent<Animator>();
         }
 
-        UnlockNextMiniGame();
         GVRHalfHand.Instance.RegisterListener<GiveEvent>(OnGiveEvent);
         EventManager.Instance.RegisterListener<GrabEvent>(OnGrabEvent);
         m_win = false;
@@ -1021,7 +1020,8 @@ public class Surgery : MonoBehaviour
     public void SetSurgicalSheetShaking(eSurgicalSheetLayers _layer, bool _bShaking)
     {
         int layerIndex = (int)_layer;
-        m_surgicalSheetShaking[layerIndex] = _bShaking;
+        if (layerIndex < m_surgicalSheetShaking.Length)
+            m_surgicalSheetShaking[layerIndex] = _bShaking;
     }
 
     void UpdateSurgicalSheetShaking()

@@ -212,12 +212,12 @@ public class POI_SurgeryMiniGame : NPC_PointOfInterest
 
         if (m_surgicalSheetLayer != Surgery.eSurgicalSheetLayers.None && m_itemCpt == 1 && m_npcController != null)
         {
-            while (m_npcController.m_blackboard.GetValue<float>("IsNotLookedTimer") < 1)
+            while (m_npcController != null && m_npcController.m_blackboard.GetValue<float>("IsNotLookedTimer") < 1)
             {
                 yield return null;
             }
 
-            if (m_cancelTutoLookLeftRight)
+            if (m_cancelTutoLookLeftRight || m_npcController == null)
             {
                 yield break;
             }
