@@ -41,7 +41,7 @@ public class GPE_Gift : GameplayEventSystem
 
 	private Quaternion m_initRotation;
 
-	static public Levels	s_levelGiftPicked = 0;
+	static public Levels	s_levelGiftPicked = Levels.Count;
 
 	static public bool CanActivateGift(Levels _giftLevel)
 	{
@@ -65,6 +65,7 @@ public class GPE_Gift : GameplayEventSystem
 	protected override void Awake()
 	{
 		base.Awake();
+		m_initRotation = transform.rotation;
 
 		if (s_giftReminderPlayed == null)
 		{

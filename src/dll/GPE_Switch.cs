@@ -237,7 +237,7 @@ public class GPE_Switch : GameplayEventSystem
 
 	void OnOut()
 	{
-		if (m_renderer)
+		if (m_renderer && m_shader)
 		{
 			m_renderer.material.shader = m_shader;
 		}

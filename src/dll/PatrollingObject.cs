@@ -62,6 +62,7 @@ public class PatrollingObject : MonoBehaviour
 			Quaternion newRotation = Quaternion.LookRotation(direction);
 			Quaternion focusingRotation = newRotation * Quaternion.Inverse(defaultRotation);
 			Vector3 focusingAngles = focusingRotation.eulerAngles;
+			focusingAngles = new Vector3(Mathf.DeltaAngle(0f, focusingAngles.x), Mathf.DeltaAngle(0f, focusingAngles.y), Mathf.DeltaAngle(0f, focusingAngles.z));
 			
 			newForward = Quaternion.AngleAxis(focusingAngles.x * m_facingWeightAngles.x, m_defaultRight) * newForward;
 			newForward = Quaternion.AngleAxis(focusingAngles.y * m_facingWeightAngles.y, m_defaultUp) * newForward;

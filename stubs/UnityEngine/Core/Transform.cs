@@ -37,7 +37,8 @@ namespace UnityEngine
 		public Quaternion localRotation
 		{
 			get { return m_localRotation; }
-			set { m_localRotation = value; hasChanged = true; }
+			// Unity keeps a transform's rotation normalized (a zero quaternion stays invalid)
+			set { m_localRotation = Quaternion.Dot(value, value) > 0f ? Quaternion.NormalizeSafe(value) : value; hasChanged = true; }
 		}
 
 		public Vector3 localScale

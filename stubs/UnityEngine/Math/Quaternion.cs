@@ -350,7 +350,7 @@ namespace UnityEngine
 			return _euler;
 		}
 
-		private static Quaternion NormalizeSafe(Quaternion _q)
+		internal static Quaternion NormalizeSafe(Quaternion _q)
 		{
 			float mag = MathF.Sqrt(Dot(_q, _q));
 			if (mag < kEpsilon)

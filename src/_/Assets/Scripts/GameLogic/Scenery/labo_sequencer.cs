@@ -209,6 +209,11 @@ public class LaboSequencer : MonoBehaviour
         GVRHalfHand.Instance.OnInventoryOpen += new System.Action(OnInventoryOpen);
 	}
 
+    void OnDestroy()
+    {
+        GVRHalfHand.Instance.OnInventoryOpen -= new System.Action(OnInventoryOpen);
+    }
+
     // Update is called once per frame
     void Update()
     {

@@ -75,7 +75,7 @@ public class POI_Toy_Puppet : Toy_POI_WithWaiter
 	private IEnumerator DisableRabbidMovement()
 	{
 		m_npc.StopMoving();
-		m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_getVisibleMask: true) ^ NPC_Controller.ComponentActivityMask.NavMeshAgent, _forceUpdate: false, _updateDefault: true);
+		m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_getVisibleMask: true) & ~NPC_Controller.ComponentActivityMask.NavMeshAgent, _forceUpdate: false, _updateDefault: true);
 		yield return Yielders.Get(m_stoppingDelay);
 		m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_getVisibleMask: true) | NPC_Controller.ComponentActivityMask.NavMeshAgent, _forceUpdate: false, _updateDefault: true);
 		m_stopRabbidCoroutine = null;
