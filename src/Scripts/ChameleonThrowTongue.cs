@@ -141,7 +141,7 @@ namespace MallMiniGame
             chameleonGun.PlayThrowTongue();
             
             remoteHit = chameleonGun.m_userIsPlayer ? RaycastManager.Instance.GetRemoteRaycastHit() : RaycastManager.Instance.GetForwardRaycast(transform);
-            remoteTransform = RaycastManager.Instance.m_remoteTransform;
+            remoteTransform = chameleonGun.m_userIsPlayer ? RaycastManager.Instance.m_remoteTransform : transform;
             
             if (remoteHit.transform != null)
             {

@@ -43,7 +43,7 @@ namespace MallMiniGame{
 
         
         void Start () {
-            checkHeightLayerMask = LayerMask.NameToLayer("ChameleonPhysics");
+            checkHeightLayerMask = LayerMask.GetMask("ChameleonPhysics");
             availableSpawnPoints = new List<IngredientSpawnPoint>();
             
             // on doit s'assurer de game le premier teleport est le point de départ du rabbid
@@ -186,12 +186,12 @@ namespace MallMiniGame{
             }
             availableSpawnPoints[availableSpawnPointRandomIndex].willBeUsedForReposition = true;
 
-            _ingredient.ShowSmoke(null, transform.position - transform.up * 0.15f, false);
+            _ingredient.ShowSmoke(null, _ingredient.transform.position - _ingredient.transform.up * 0.15f, false);
             _ingredient.showRepositionSmoke();
             _ingredient.MoveOffscreen();
 
             StartCoroutine(StaticMethods.waitToPopulateSpawnPoint(1, _ingredient, availableSpawnPoints[availableSpawnPointRandomIndex], (ing, spP)=>{
-                ing.RepositionIngredient(spP, ing.details, false);
+                ing.RepositionIngredient(spP, ing.details, true);
                 spP.willBeUsedForReposition = false;
             })); // permet d'attendre un temps avant de spawn le nouvel objet
         }

@@ -63,9 +63,9 @@ namespace MallMiniGame
             {
                 for (int i = startWith; i < frames[frameKey].Length + startWith; i++)
                 {
+                    yield return yieldInstruction;
                     if (rend.material.HasProperty(propertyName))
                     {
-                        yield return yieldInstruction;
                         rend.material.SetTextureOffset(propertyName, frames[frameKey][i % frames[frameKey].Length].offset);
                     }
                 }

@@ -14,6 +14,7 @@ namespace MallMiniGame
 
             splatterParticleSystem.Play();
             piecesParticleSystem.Play();
+            StartCoroutine(checkStatus());
         }
 
         public void RepoolObject()

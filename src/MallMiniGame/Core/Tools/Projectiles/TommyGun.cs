@@ -35,6 +35,7 @@ namespace MallMiniGame
         public override void RepoolObject()
         {
             isShooting = false;
+            itemChameleonGun.poolManager.AddObjectInPool(typeof(TommyGun), projectileDetails.projectileId.ToString(), this);
 
             base.RepoolObject();
         }
