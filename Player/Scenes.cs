@@ -90,15 +90,7 @@ public static class Scenes
 		halfHand.m_ourRemoteObject = remote;
 		halfHand.m_controlerConfig = ArmModel();
 		halfHand.m_chest = player.transform;
-		GameObject pliers = Child("Pliers", remote);
-		usableItem pliersItem = pliers.AddComponent<usableItem>();
-		pliersItem.m_toolType = InventoryTools.ToolRemote;
-		pliersItem.m_opening = new AnimationClip { name = "PliersOpening", length = 0.25f };
-		pliersItem.m_closing = new AnimationClip { name = "PliersClosing", length = 0.2f };
-		Animation pliersAnimation = pliers.AddComponent<Animation>();
-		pliersAnimation.AddClip(pliersItem.m_opening, pliersItem.m_opening.name);
-		pliersAnimation.AddClip(pliersItem.m_closing, pliersItem.m_closing.name);
-		halfHand.m_pliersExtension = pliers;
+		halfHand.m_pliersExtension = Pliers(Child("Pliers", remote)).gameObject;
 		Set(halfHand, "m_lineRenderer", hand.AddComponent<LineRenderer>());
 		halfHand.m_inventoryEnable = true;
 		halfHand.shaderSelected = Shader.Find("Outline");
@@ -110,6 +102,19 @@ public static class Scenes
 
 		rig.SetActive(true);
 		return rig;
+	}
+
+	// The pliers as their prefab holds them: the remote's usable item, with its opening and closing clips.
+	public static usableItem Pliers(GameObject _go)
+	{
+		usableItem pliers = _go.AddComponent<usableItem>();
+		pliers.m_toolType = InventoryTools.ToolRemote;
+		pliers.m_opening = new AnimationClip { name = "PliersOpening", length = 0.25f };
+		pliers.m_closing = new AnimationClip { name = "PliersClosing", length = 0.2f };
+		Animation animation = _go.AddComponent<Animation>();
+		animation.AddClip(pliers.m_opening, pliers.m_opening.name);
+		animation.AddClip(pliers.m_closing, pliers.m_closing.name);
+		return pliers;
 	}
 
 	static ControlConfig ArmModel()

@@ -121,16 +121,6 @@ public class HandToolsTests
 		Assert.Empty(Engine.exceptions);
 	}
 
-	static void SwipeDown()
-	{
-		GvrController.SetTouch(new Vector2(0.5f, 0.2f));
-		Engine.Step();
-		GvrController.SetTouch(new Vector2(0.5f, 0.8f));
-		Engine.Step();
-		GvrController.ReleaseTouch();
-		Engine.RunSeconds(0.5f);
-	}
-
 	[Fact]
 	public void TheArmchairKeepsWhatTheHandLeavesInAVaultAndASwipeOpensItToChooseAToolOrAMap()
 	{
@@ -171,7 +161,7 @@ public class HandToolsTests
 		Func<string, GameObject> slot = _tool => chair.transform.Find("InventoryRing/Slot_" + _tool).gameObject;
 		Func<string, string> look = _tool => slot(_tool).GetComponent<MeshFilter>().sharedMesh.name;
 		Func<string, bool> chairIn = _state => chair.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(_state);
-		SwipeDown();
+		Tools.SwipeDown();
 		Assert.True(InventoryManager.Instance.isActive() && slot("ToolSuckerGun").activeInHierarchy);
 		Assert.True(chairIn("Open") && Posted(chair.m_wwiseChairOpenID));
 
@@ -189,7 +179,7 @@ public class HandToolsTests
 		Assert.True(chairIn("Close"));
 
 		// maps: from the hub, all but the hub's; an unlocked one loads its scene
-		SwipeDown();
+		Tools.SwipeDown();
 		Assert.True(Tools.PointAt(chair.transform.Find("Swap").gameObject));
 		PlayerInput.Click();
 		Assert.False(hand.m_modeIsItemSelection || slot("ToolSuckerGun").GetComponent<Collider>().enabled);
@@ -361,7 +351,7 @@ public class HandToolsTests
 		Assert.True(!tongue.tongueIsThrowing && animation.IsPlaying("idleAnimation"));
 
 		// put back for another tool of the armchair
-		SwipeDown();
+		Tools.SwipeDown();
 		Assert.True(Tools.PointAt(hand.getArmchair().transform.Find("InventoryRing/Slot_ToolSuckerGun").gameObject));
 		PlayerInput.Click();
 		Assert.Equal("itemSuckerGun(Clone)", hand.m_grabbedObject.name);

@@ -72,7 +72,7 @@ public class LabTests
 		Lab.Go("MainMenu");
 		Assert.Equal(laboSequence.goToStadium, Saved());
 		Lab.Go("Labo");
-		SwipeDown();
+		Tools.SwipeDown();
 		Assert.True(SaveData.IsLevelUnlocked(Levels.Stadium));
 		Until(() => Played(tutorialID.Tuto_Lab02_SYN_88), 3f);
 		foreach (string button in new[] { "Swap", "InventoryRing/Slot_ToolShrinker" })
@@ -499,16 +499,6 @@ public class LabTests
 	{
 		Assert.True(Tools.PointAt(_target));
 		PlayerInput.Click();
-	}
-
-	static void SwipeDown()
-	{
-		GvrController.SetTouch(new Vector2(0.5f, 0.2f));
-		Engine.Step();
-		GvrController.SetTouch(new Vector2(0.5f, 0.8f));
-		Engine.Step();
-		GvrController.ReleaseTouch();
-		Engine.RunSeconds(0.5f);
 	}
 
 	// Once the column has risen, its button is shot: the code is decrypted, the story goes on.

@@ -282,11 +282,7 @@ public sealed class SessionServer : IDisposable
 
 	void OnEvent(Client _client, string _json, List<byte[]> _attachments)
 	{
-		List<object> args;
-		using (JsonDocument document = JsonDocument.Parse(_json))
-		{
-			args = Decode(document.RootElement, _attachments) as List<object>;
-		}
+		List<object> args = BestHTTP.JSON.Json.DecodeArray(_json, _attachments);
 		if (args == null || args.Count == 0)
 		{
 			return;
@@ -457,43 +453,5 @@ public sealed class SessionServer : IDisposable
 	string NewId(string _prefix)
 	{
 		return _prefix + "-" + Interlocked.Increment(ref m_lastId);
-	}
-
-	// JSON into string / double / bool / null / List<object> / Dictionary<string, object>; binary placeholders into
-	// their attachments.
-	static object Decode(JsonElement _element, List<byte[]> _attachments)
-	{
-		switch (_element.ValueKind)
-		{
-			case JsonValueKind.Object:
-				JsonElement num;
-				if (_attachments != null && _element.TryGetProperty("_placeholder", out _) && _element.TryGetProperty("num", out num))
-				{
-					return _attachments[num.GetInt32()];
-				}
-				Dictionary<string, object> dictionary = new Dictionary<string, object>();
-				foreach (JsonProperty property in _element.EnumerateObject())
-				{
-					dictionary[property.Name] = Decode(property.Value, _attachments);
-				}
-				return dictionary;
-			case JsonValueKind.Array:
-				List<object> list = new List<object>();
-				foreach (JsonElement item in _element.EnumerateArray())
-				{
-					list.Add(Decode(item, _attachments));
-				}
-				return list;
-			case JsonValueKind.String:
-				return _element.GetString();
-			case JsonValueKind.Number:
-				return _element.GetDouble();
-			case JsonValueKind.True:
-				return true;
-			case JsonValueKind.False:
-				return false;
-			default:
-				return null;
-		}
 	}
 }

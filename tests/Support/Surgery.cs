@@ -163,13 +163,7 @@ public class SurgeryScene
 		m_code.tag = Constant.codeTag;
 		m_plier = Tools.Prop("Plier", new Vector3(1.5f, 0.1f, 2.5f), (int)Constant.Layer.IgnoreRaycast);
 		m_plier.tag = Constant.toolTag;
-		usableItem pliers = m_plier.AddComponent<usableItem>();
-		pliers.m_toolType = InventoryTools.ToolRemote;
-		pliers.m_opening = new AnimationClip { name = "PliersOpening", length = 0.25f };
-		pliers.m_closing = new AnimationClip { name = "PliersClosing", length = 0.2f };
-		Animation pliersAnimation = m_plier.AddComponent<Animation>();
-		pliersAnimation.AddClip(pliers.m_opening, pliers.m_opening.name);
-		pliersAnimation.AddClip(pliers.m_closing, pliers.m_closing.name);
+		Scenes.Pliers(m_plier);
 		GameObject tip = Scenes.Child("Tip", m_plier, new Vector3(0f, 0f, 0.2f));
 		m_surgery.m_plier = m_plier;
 		Scenes.Set(m_surgery, "m_code", m_code);

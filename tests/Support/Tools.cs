@@ -32,6 +32,17 @@ public static class Tools
 		return GVRHalfHand.Instance;
 	}
 
+	// A finger swept down the touchpad (the swipe that opens the armchair's inventory).
+	public static void SwipeDown()
+	{
+		GvrController.SetTouch(new Vector2(0.5f, 0.2f));
+		Engine.Step();
+		GvrController.SetTouch(new Vector2(0.5f, 0.8f));
+		Engine.Step();
+		GvrController.ReleaseTouch();
+		Engine.RunSeconds(0.5f);
+	}
+
 	// Turns the controller until the remote's ray hits _target or a child of it.
 	public static bool PointAt(GameObject _target, int _maxFrames = 30)
 	{
