@@ -4,7 +4,7 @@ using UnityEngine;
 // stand-in, as a user would. The game's own arm model and raycaster do the rest.
 public static class PlayerInput
 {
-	// Turns the controller so that the hand's ray goes through the object's centre (a few frames settle the arm model).
+	// Turns the controller towards the object's centre, so that the hand's ray goes through it after a few frames.
 	public static void Aim(GameObject _target)
 	{
 		RaycastManager raycaster = RaycastManager.Instance;
@@ -16,7 +16,9 @@ public static class PlayerInput
 		// the ray's rotation in the hand, which the controller's orientation turns with the body
 		Quaternion inHand = Quaternion.Inverse(body.rotation * GvrController.Orientation) * ray.rotation;
 		Quaternion orientation = Quaternion.Inverse(body.rotation) * toTarget * Quaternion.Inverse(inHand);
-		GvrController.SetOrientation(Quaternion.Euler(orientation.eulerAngles)); // a unit quaternion, as the device gives
+		// half-way steps, as the arm model moves the hand as it turns; a unit quaternion, as the device gives
+		orientation = Quaternion.Slerp(GvrController.Orientation, orientation, 0.5f);
+		GvrController.SetOrientation(Quaternion.Euler(orientation.eulerAngles));
 	}
 
 	// Aims until the game's raycaster points at the object; false if it never does within the frames given.

@@ -48,10 +48,7 @@ public static class Tools
 	{
 		for (int i = 0; i < _maxFrames; i++)
 		{
-			// half-way steps: the arm model moves the hand as it turns
-			Quaternion before = GvrController.Orientation;
 			PlayerInput.Aim(_target);
-			GvrController.SetOrientation(Quaternion.Slerp(before, GvrController.Orientation, 0.5f));
 			Engine.Step();
 			Collider hit = RaycastManager.Instance.GetRemoteRaycastHit().collider;
 			if (hit != null && hit.transform.IsChildOf(_target.transform))
