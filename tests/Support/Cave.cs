@@ -161,7 +161,7 @@ public static class Cave
 		zone.isTrigger = true;
 		Platform = platform.AddComponent<CavePlatformCheck>();
 		Platform.m_npc = Rabbid;
-		Platform.m_collider = Rabbid.gameObject;
+		Platform.m_collider = Rabbid.transform.Find("BodyCollider").gameObject;
 		Platform.m_bombPOI = BombPOI;
 		Scenes.Set(Platform, "m_MRK_Recept_Stop_Hash", Rabbids.AnimConfig.MRK_Reception_Stop);
 

@@ -150,7 +150,10 @@ public static class Rabbids
 
 		Rigidbody body = go.AddComponent<Rigidbody>();
 		body.isKinematic = true;
-		CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
+		// the body's collider on a child tagged as a rabbid, as the prefab holds it (the hand's ray takes its parent)
+		GameObject bodyCollider = Scenes.Child("BodyCollider", go);
+		bodyCollider.tag = Constant.rabbidTag;
+		CapsuleCollider capsule = bodyCollider.AddComponent<CapsuleCollider>();
 		capsule.center = new Vector3(0f, 0.5f, 0f);
 		capsule.radius = 0.3f;
 		capsule.height = 1f;
