@@ -305,7 +305,6 @@ public class StadiumTests
 		{
 			chameleon = Tools.ChameleonGun(new Vector3(2f, 0.5f, 2f));
 			chameleon.m_userIsPlayer = false;
-			StadiumLevel.Tongue(chameleon);
 			demo = StadiumLevel.Demo(chameleon, new Vector3(2f, 0f, 4f), new Vector3(2f, 0.6f, 6f));
 			rabbid = Rabbids.Spawn(new Vector3(2f, 0f, 3f), new BTAction_FindPOI(), new BTAction_ActivatePOI());
 			rabbid.m_category = NPC_Category.RabbidCode;

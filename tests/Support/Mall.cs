@@ -87,9 +87,9 @@ public static class MallLevel
 		Set(Gun, ("maxTongueDistance", 6f));
 		ChameleonMaterialController skin = Gun.GetComponent<ChameleonMaterialController>();
 		Set(skin, ("sodaCanTexture", new Texture2D(4, 4) { name = "SodaCan" }), ("pickPowerupDuration", 0.2f), ("revertToNormalDuration", 0.2f));
-		Set(Gun.GetComponent<ChameleonShoot>(), ("materialController", skin), ("shootIngredientForce", 800f));
+		Set(Gun.GetComponent<ChameleonShoot>(), ("shootIngredientForce", 800f));
 		ChameleonThrowTongue tongue = Gun.GetComponent<ChameleonThrowTongue>();
-		Set(tongue, ("defaultStopTime", 0.2f), ("catchedObjects", Array.CreateInstance(tongue.GetType().GetNestedType("CatchedObjectOffset", BindingFlags.NonPublic), 0)));
+		Set(tongue, ("defaultStopTime", 0.2f));
 		ChameleonSFX sfx = Gun.GetComponent<ChameleonSFX>();
 		sfx.wwiseGrabObjectID = 202;
 		sfx.wwiseSwallowObjectID = 204;

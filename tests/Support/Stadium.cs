@@ -147,7 +147,6 @@ public static class StadiumLevel
 		// the code rabbid and the chameleon it will carry; the code lies out of the hand's reach
 		stadium.m_chameleon = Tools.ChameleonGun(new Vector3(2f, 0.5f, 8f));
 		stadium.m_chameleon.m_userIsPlayer = false;
-		Tongue(stadium.m_chameleon);
 		stadium.m_codeRabbid = Rabbid(new Vector3(2f, 0f, 3f), NPC_Category.RabbidCode);
 		stadium.m_codeRabbid.gameObject.SetActive(false);
 		stadium.m_despawn = Poi<POI_Despawn>("POI_Despawn", new Vector3(4f, 0f, 3f), NPC_Category.Category3, false);
@@ -158,15 +157,6 @@ public static class StadiumLevel
 		stadium.m_organ = Organ(stadium.m_introPlayer, new[] { InstrumentItem.InstrumentId.BoiteAMeuhMeuh }, new uint[] { 1, 1, 1 });
 		go.SetActive(true);
 		return stadium;
-	}
-
-	// the rest of the chameleon as the scene serializes it: its tongue's (empty) list of catch offsets, the skin its
-	// spitting turns back to normal
-	public static void Tongue(itemChameleonGun _chameleon)
-	{
-		FieldInfo offsets = typeof(MallMiniGame.ChameleonThrowTongue).GetField("catchedObjects", BindingFlags.Instance | BindingFlags.NonPublic);
-		offsets.SetValue(_chameleon.GetComponent<MallMiniGame.ChameleonThrowTongue>(), Array.CreateInstance(offsets.FieldType.GetElementType(), 0));
-		Scenes.Set(_chameleon.GetComponent<MallMiniGame.ChameleonShoot>(), "materialController", _chameleon.GetComponent<MallMiniGame.ChameleonMaterialController>());
 	}
 
 	static GameObject Code(Vector3 _position)

@@ -260,9 +260,14 @@ public static class Tools
 		Scenes.Set(tongue, "catchPosition", Scenes.Child("CatchPosition", Canon(gun).gameObject).transform);
 		Scenes.Set(tongue, "tongueSpeed", 20f); Scenes.Set(tongue, "tonngueBackSpeed", 20f);
 		tongue.materialController = skin;
+		// its (empty) list of catch offsets, as the scene serializes it
+		System.Reflection.FieldInfo offsets = typeof(ChameleonThrowTongue).GetField("catchedObjects", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		offsets.SetValue(tongue, System.Array.CreateInstance(offsets.FieldType.GetElementType(), 0));
+		ChameleonShoot shoot = go.AddComponent<ChameleonShoot>();
+		Scenes.Set(shoot, "materialController", skin);
 		ChameleonSFX sfx = go.AddComponent<ChameleonSFX>();
 		sfx.wwiseThrowTongueID = 201;
-		Scenes.Set(gun, "chameleonThrowTongue", tongue); Scenes.Set(gun, "chameleonShoot", go.AddComponent<ChameleonShoot>());
+		Scenes.Set(gun, "chameleonThrowTongue", tongue); Scenes.Set(gun, "chameleonShoot", shoot);
 		Scenes.Set(gun, "chameleonDrop", go.AddComponent<ChameleonDrop>()); Scenes.Set(gun, "chameleonSFX", sfx);
 		Scenes.Set(gun, "maxTongueDistance", 4f);
 		return gun;
