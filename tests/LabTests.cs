@@ -380,6 +380,76 @@ public class LabTests
 		NoExceptions();
 	}
 
+	// The player takes (the hand's GrabEvent to LaboManager) and uses each toy.
+	[Fact]
+	public void EachToyMakesARabbidReactInItsOwnWay()
+	{
+		(POI_Toy_Frisbee frisbee, POI_Toy_Hand hand, POI_Toy_Radio radio, POI_Toy_Stick stick) = (null, null, null, null);
+		NPC_Controller rabbid = null;
+		Rabbids.LoadLevel(() =>
+		{
+			Lab.ToyStates();
+			rabbid = Rabbids.Spawn(new Vector3(2f, 0f, 3f), new BTAction_FindPOI(), new BTAction_ActivatePOI());
+			(frisbee, hand, radio, stick) = Lab.OtherToys(rabbid);
+			UnityEngine.Object.FindObjectOfType<NPC_PerfManager>().m_frustrumMask |= NavMask.Rigidbody; // seen rabbids can be hit
+			Lab.LabManager(Tools.SuckerGun(new Vector3(-2f, 1f, 1f)), rabbid).m_toys = new Toy_POI[] { frisbee, hand, radio, stick }.Select(_t => new Toy { m_toyPOI = _t }).ToArray();
+		});
+		void Use(Toy_POI _toy, bool _take)
+		{
+			EventManager.Instance.SendEvent(new GrabEvent(GVRHalfHand.Instance.gameObject, _toy.gameObject, _take));
+			Engine.Step();
+		}
+
+		// radio: music, the rabbid in sight dances, changing dance; let go, the music stops, the dance ends
+		Use(radio, true);
+		Assert.True(Posted("Play_Radio") && radio.mb_enabled);
+		Until(() => radio.IsActive());
+		Until(() => rabbid.m_animator.GetInteger(Rabbids.AnimConfig.PARAM_DanceIndex) > 0);
+		Use(radio, false);
+		Assert.True(Posted("Stop_Radio"));
+		Until(() => !radio.IsActive(), 2f); // MRK_Dance_Stop
+
+		// stick: raised, the rabbid sings; lowered, it stops (Wwise 7300)
+		Use(stick, true);
+		Until(() => stick.m_waitPOI.IsActive());
+		stick.transform.position = new Vector3(0.2f, 1.5f, 0.5f);
+		Engine.RunFrames(3);
+		Assert.True(rabbid.m_animator.GetCurrentAnimatorStateInfo(0).IsName("Bwaah"));
+		stick.transform.position = new Vector3(0.2f, 0.8f, 0.5f);
+		Engine.RunFrames(2);
+		stick.transform.position = Vector3.zero;
+		Engine.RunFrames(2);
+		Assert.Equal(1, Count(7300u));
+		Use(stick, false);
+		Until(() => !stick.m_waitPOI.mb_enabled, 3.5f);
+
+		// hand: the rabbid's body grows, it is held 0.925 m ahead; a fast hit slaps it
+		Use(hand, true);
+		CapsuleCollider body = hand.m_rabbidCollider;
+		Assert.True(body.radius == 0.5f && body.height == 1.85f && !hand.m_idleCollider.enabled);
+		Assert.Equal(new Vector3(0f, 0f, 0.925f), hand.m_waitPOI.transform.position);
+		Until(() => rabbid.transform.position == hand.m_waitPOI.transform.position); // warped there
+		Scenes.Set(GVRHalfHand.Instance, "m_lastSpeed", new Vector3(0f, 0f, 3f));
+		hand.transform.position = rabbid.transform.position + new Vector3(0.3f, 1f, 0f);
+		Until(() => rabbid.m_animator.GetCurrentAnimatorStateInfo(0).IsName("SlapMirror"), 1f); // on the player's right
+		Use(hand, false);
+		Assert.True(body.radius != 0.5f && !hand.m_grabbedCollider.enabled);
+		Until(() => !hand.m_waitPOI.mb_enabled, 3.5f);
+
+		// frisbee: the near rabbid waits where it is; thrown, the frisbee flies on, the rabbid runs after it
+		Use(frisbee, true);
+		Assert.True(frisbee.m_waitPOI.mb_enabled && !frisbee.m_waitPOI.mb_moveToPOI);
+		Until(() => frisbee.m_waitPOI.IsActive());
+		frisbee.mb_enabled = true; // the frisbee in flight is a place to go
+		frisbee.m_rigidBody.velocity = new Vector3(0f, 1f, 4f);
+		Use(frisbee, false);
+		Until(() => frisbee.m_npcController == rabbid && frisbee.transform.position.z > 2f);
+		Until(() => Vector3.Distance(rabbid.m_navMeshAgent.destination, frisbee.transform.position) < 1f);
+		Until(() => Posted("Play_Frisbee_Impact"));
+		Assert.InRange(frisbee.transform.position.z, 6f, 8f);
+		NoExceptions();
+	}
+
 	[Fact]
 	public void AnUnlockedPortalShotLoadsItsSceneALockedOneCannotBeShot()
 	{

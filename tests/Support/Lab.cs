@@ -238,6 +238,55 @@ public static class Lab
 	}
 
 
+	// The rabbids' toy states (before Spawn): dance (StartDance, StopDance: MRK_Dance_Stop), Bwaah, slaps.
+	public static void ToyStates()
+	{
+		foreach (string state in new[] { "Bwaah", "Slap", "SlapMirror" })
+			Rabbids.AddState(state, 1f);
+		Rabbids.AddState("DanceStop", 1f, Rabbids.Frames(Rabbids.Frame(10, "MRK_Dance_Stop")));
+		RuntimeAnimatorController c = Rabbids.Controller;
+		c.AddState("Dance", 1f, true);
+		c.AddParameter("Laugh", AnimatorControllerParameterType.Trigger);
+		c.AddAnyStateTransition("Dance").AddCondition(AnimatorConditionMode.If, 0f, "StartDance");
+		c.AddTransition("Dance", "DanceStop").AddCondition(AnimatorConditionMode.If, 0f, "StopDance");
+	}
+
+	// The frisbee, hand, radio and stick as the Labo holds them (places off), for _npc.
+	public static (POI_Toy_Frisbee, POI_Toy_Hand, POI_Toy_Radio, POI_Toy_Stick) OtherToys(NPC_Controller _npc)
+	{
+		POI_Toy_Frisbee frisbee = Toy<POI_Toy_Frisbee>(new Vector3(-1f, 0.8f, 0.5f), _npc);
+		frisbee.m_impulseByForce = AnimationCurve.Linear(0f, 0f, 10f, 10f);
+		frisbee.m_minLaunchingForce = 1f;
+		Scenes.Set(frisbee, "m_impactSfx", "Play_Frisbee_Impact");
+		POI_Toy_Hand hand = Toy<POI_Toy_Hand>(new Vector3(1f, 0.8f, 0.5f), _npc);
+		hand.m_rootBone = Scenes.Child("Root", hand.gameObject).transform;
+		hand.m_rabbidCollider = _npc.GetComponentInChildren<CapsuleCollider>();
+		hand.m_idleCollider = hand.gameObject.AddComponent<BoxCollider>();
+		hand.m_grabbedCollider = hand.gameObject.AddComponent<BoxCollider>();
+		hand.m_grabbedCollider.size = Vector3.one * 0.2f;
+		hand.m_grabbedCollider.enabled = false;
+		hand.m_hitAnimID = Animator.StringToHash("Slap");
+		hand.m_hitAnimMirrorID = Animator.StringToHash("SlapMirror");
+		hand.m_laughParamID = Animator.StringToHash("Laugh");
+		hand.m_hitSpeedByTime = new AnimationCurve();
+		POI_Toy_Radio radio = Toy<POI_Toy_Radio>(new Vector3(-1f, 0.8f, -1f), _npc);
+		radio.m_wwiseMusic = "Play_Radio";
+		radio.m_wwiseMusicStop = "Stop_Radio";
+		radio.m_raycastOffset = radio.m_changingDanceDelay = 1f;
+		radio.mb_moveToPOI = false; // CheckNeedMoving moves it
+		POI_Toy_Stick stick = Toy<POI_Toy_Stick>(new Vector3(1f, 0.8f, -1f), _npc);
+		Scenes.Set(stick, "m_bwaahAnimHash", Animator.StringToHash("Bwaah"));
+		Scenes.Set(stick, "m_stopBwahID", 7300u);
+		stick.m_highPos = 1.2f;
+		stick.m_lowPos = 0.5f;
+		foreach (Toy_POI toy in new Toy_POI[] { frisbee, hand, radio, stick })
+		{
+			toy.mb_enabled = false;
+			toy.gameObject.SetActive(true);
+		}
+		return (frisbee, hand, radio, stick);
+	}
+
 	static void BuildLabo()
 	{
 		Level();
