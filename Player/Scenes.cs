@@ -152,13 +152,7 @@ public static class Scenes
 		emulator.m_pauseMenu = pause;
 		MenuItemGoogle google = Button<MenuItemGoogle>("Google", root, new Vector3(-0.6f, 1.5f, 2f), "Daydream");
 		google.m_pauseMenu = pause;
-		MenuItemBase[] items = { resume, reload, mainMenu, elbow, emulator, google };
-		foreach (MenuItemBase item in items)
-		{
-			item.gameObject.SetActive(false);
-		}
-		Set(pause, "m_items", items);
-		Set(pause, "m_object", new GameObject[0]);
+		MenuButtons(pause, new MenuItemBase[] { resume, reload, mainMenu, elbow, emulator, google });
 	}
 
 	static void BuildQuitMenu(GameObject _rig)
@@ -174,13 +168,18 @@ public static class Scenes
 		stay.m_quitMenu = quit;
 		MenuItemExit exit = Button<MenuItemExit>("Exit", root, new Vector3(0.4f, 1.5f, 2f), "Yes");
 		exit.m_quitMenu = quit;
-		MenuItemBase[] items = { stay, exit };
-		foreach (MenuItemBase item in items)
+		MenuButtons(quit, new MenuItemBase[] { stay, exit });
+	}
+
+	// The buttons a pause or quit menu shows while it is up: hidden until then.
+	static void MenuButtons(MonoBehaviour _menu, MenuItemBase[] _items)
+	{
+		foreach (MenuItemBase item in _items)
 		{
 			item.gameObject.SetActive(false);
 		}
-		Set(quit, "m_items", items);
-		Set(quit, "m_object", new GameObject[0]);
+		Set(_menu, "m_items", _items);
+		Set(_menu, "m_object", new GameObject[0]);
 	}
 
 	// ---- Boot: splash pages, permission and strings check, then the legal or the first scene
