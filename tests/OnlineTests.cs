@@ -32,10 +32,14 @@ public class OnlineTests : IDisposable
 	public void AMasterStreamsItsControllerAndASynchronousSlaveReplaysItInTheGame()
 	{
 		SaveData.setLegalAccepted();
-		UINetworkCanvas canvas = OnlineScene.Slave();
+		// the master's game: its scene's manager starts the link and is the instance its loadingManager sends through
 		OnlineManager master = OnlineScene.Manager(OnlineManager.RunningMode.Master);
-		Assert.True(OnlineScene.Follow(canvas), "the slave never follows the master");
-		OnlineManager slave = OnlineManager.Instance;
+		OnlineManager slave = OnlineScene.Manager(OnlineManager.RunningMode.SlaveSynchronous);
+		Assert.True(OnlineScene.RunUntil(() => slave.getClientsInfo() != null && slave.getClientsInfo().Length == 1));
+		slave.connectToSession(slave.getClientsInfo()[0], slave.getClientsInfo()[0].getSessionsInfo()[0]);
+		Assert.True(OnlineScene.RunUntil(() => slave.isSynchronousSlaveReady()), "the slave never follows the master");
+		// the viewer's game reads its own manager, as in its own process
+		GVRProxy.onlineMgr = slave;
 
 		Quaternion turned = Quaternion.Euler(-20f, 30f, 0f);
 		GvrController.SetOrientation(turned);
@@ -57,10 +61,54 @@ public class OnlineTests : IDisposable
 		Assert.True(Near(turned, GameObject.Find("HalfHandPivot").transform.localRotation));
 		Assert.False(GvrController.ClickButton);
 
-		// the master's scene, as its loadingManager sends it: the slave's loadingManager goes there
+		// the master loads a scene: its loadingManager sends it, the viewer gets it (here both games share one loadingManager)
 		Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.c_mainMenu, 30f));
-		master.setScene(Scenes.c_hub);
-		Assert.True(OnlineScene.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.c_hub));
+		loadingManager.Instance.LoadScene(Scenes.c_hub);
+		Assert.True(OnlineScene.RunUntil(() => Array.IndexOf(m_server.Logs, "OnSceneSync received " + Scenes.c_hub) >= 0));
+		Assert.Equal(Scenes.c_hub, SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void AViewerReplaysAMastersSessionFromTheCanvasThroughGVRProxy()
+	{
+		UINetworkCanvas canvas = OnlineScene.Slave();
+		OnlineManager master = OnlineScene.Manager(OnlineManager.RunningMode.Master);
+		// a live viewer: once it has the master's last frame, the server has kept them all
+		OnlineManager live = OnlineScene.Manager(OnlineManager.RunningMode.SlaveSynchronous);
+		Assert.True(OnlineScene.RunUntil(() => live.getClientsInfo() != null && live.getClientsInfo().Length == 1));
+		live.connectToSession(live.getClientsInfo()[0], null);
+		Assert.True(OnlineScene.RunUntil(() => live.isSynchronousSlaveReady()));
+		Quaternion[] turns = { Quaternion.Euler(10f, 0f, 0f), Quaternion.Euler(0f, 20f, 0f), Quaternion.Euler(0f, 0f, 30f) };
+		bool[] clicks = { true, false, true };
+		for (int i = 0; i < turns.Length; i++)
+		{
+			GvrController.SetOrientation(turns[i]);
+			if (clicks[i])
+			{
+				GvrController.Press(GvrController.Button.Click);
+			}
+			else
+			{
+				GvrController.Release(GvrController.Button.Click);
+			}
+			Engine.Step();
+		}
+		master.enabled = false;
+		GvrController.Release(GvrController.Button.Click);
+		GvrController.SetOrientation(Quaternion.identity);
+		Assert.True(OnlineScene.RunUntil(() => Near(turns[2], live.GvrOrientation())));
+
+		Assert.True(OnlineScene.RunUntil(() => canvas.m_buttonReplay.interactable));
+		Assert.True(OnlineScene.Click(canvas.m_buttonReplay));
+		int next = 0;
+		Assert.True(OnlineScene.RunUntil(() =>
+		{
+			if (Near(turns[next], GVRProxy.Orientation) && GVRProxy.ClickButton == clicks[next])
+			{
+				next++;
+			}
+			return next == turns.Length;
+		}), "the replay gave " + next + " of the master's frames");
 	}
 
 	[Fact]

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 // The controller state the game reads. It comes from the Daydream controller (GvrController), unless an
-// OnlineManager replays a session: once it is a synchronous slave, the state is the one received from the master.
+// OnlineManager replays a session: once it is a synchronous slave, or an asynchronous one replaying a session, the
+// state is the one received from the master.
 public static class GVRProxy
 {
 	// set by OnlineManager.Instance when it is created
@@ -33,6 +34,6 @@ public static class GVRProxy
 
 	private static bool isReplaying()
 	{
-		return onlineMgr != null && onlineMgr.isSynchronousSlaveReady();
+		return onlineMgr != null && (onlineMgr.isSynchronousSlaveReady() || onlineMgr.isAsynchronousSlaveReady());
 	}
 }

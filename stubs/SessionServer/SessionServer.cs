@@ -8,7 +8,9 @@
 // - "subscribe.query" (masterSocketId, slaveSocketId): the slave follows the master's session: "subscribe.response"
 //   (error or "", false) to the slave, ("", true, {socketId, userId}) to the master, then the session's scene
 //   ("scene.sync") and save ("save.sync") to the slave;
-// - "frame" (counter, bytes, sessionId, _): relayed to the session's slaves as "frame" (counter, base64 bytes);
+// - "frame" (counter, bytes, sessionId, _): kept in the session's memory, and relayed to the session's slaves as
+//   "frame" (counter, base64 bytes);
+// - "replay" (sessionId): the frames the session kept, sent back in order to the asking socket as "frame";
 // - "scene.set" (scene, sessionId), "save.set" (bytes): kept, and synced to the session's slaves;
 // - "log", "exception" (text, userId), "screenshot.save" (bytes): kept (Logs, Exceptions, Screenshots);
 // - a master's connection closing: "master.disconnect" to its slaves, and a new client list to everyone.
@@ -47,6 +49,7 @@ public sealed class SessionServer : IDisposable
 		public Client Owner;
 		public string Scene;
 		public byte[] Save;
+		public readonly List<object[]> Frames = new List<object[]>();
 		public readonly List<Client> Slaves = new List<Client>();
 	}
 
@@ -308,9 +311,21 @@ public sealed class SessionServer : IDisposable
 					session = FindSession(args[3] as string);
 					if (session != null && args[2] is byte[])
 					{
+						object[] frame = { args[1], Convert.ToBase64String((byte[])args[2]) };
+						session.Frames.Add(frame);
 						foreach (Client slave in session.Slaves)
 						{
-							Emit(slave, "frame", args[1], Convert.ToBase64String((byte[])args[2]));
+							Emit(slave, "frame", frame);
+						}
+					}
+					break;
+				case "replay":
+					session = FindSession(args[1] as string);
+					if (session != null)
+					{
+						foreach (object[] frame in session.Frames)
+						{
+							Emit(_client, "frame", frame);
 						}
 					}
 					break;

@@ -21,8 +21,8 @@ public static class OnlineScene
 	}
 
 	// A synchronous slave's viewer: its OnlineManager and the network canvas, their UI callbacks joined as the scene
-	// joins them. After their Start the canvas has made the slave the game's OnlineManager.Instance; back once the
-	// slave's session is open (the server sent it the client list).
+	// joins them. After its Start the slave is the game's OnlineManager.Instance; back once the slave's session is open
+	// (the server sent it the client list).
 	public static UINetworkCanvas Slave()
 	{
 		Manager(OnlineManager.RunningMode.SlaveSynchronous);

@@ -212,7 +212,11 @@ public class OnlineManager : MonoBehaviour
 	}
 	public void replaySession(NetworkClient _client, NetworkClient.NetworkSession _session)
 	{
-
+		// not live: the session server sends back the frames the session's master streamed
+		m_runningMode = RunningMode.SlaveAsynchronous;
+		m_status = ConnectionState.SubscribedAsSlave;
+		m_receivedFrames.Clear();
+		socket.Emit("replay", _session.SessionId);
 	}
 
 	private void OnSubscribeResponse(Socket _socket, Packet packet, params object[] args)
@@ -307,6 +311,16 @@ public class OnlineManager : MonoBehaviour
 	public bool isSynchronousSlaveReady()
 	{
 		if (m_runningMode == RunningMode.SlaveSynchronous && m_status == ConnectionState.SubscribedAsSlave)
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	public bool isAsynchronousSlaveReady()
+	{
+		if (m_runningMode == RunningMode.SlaveAsynchronous && m_status == ConnectionState.SubscribedAsSlave)
 		{
 			return true;
 		}
@@ -860,6 +874,12 @@ public class OnlineManager : MonoBehaviour
 		UnityEngine.Random.InitState(43);
 		if (m_startRunningMode != RunningMode.Uninitialized)
 		{
+			// the scene's manager that starts the link is the instance (loadingManager sends the scenes through it)
+			if (s_Instance == null)
+			{
+				s_Instance = this;
+				GVRProxy.onlineMgr = this;
+			}
 			setupNetworkConnection(m_startRunningMode);
 		}
 	}

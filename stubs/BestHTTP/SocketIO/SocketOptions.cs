@@ -1,6 +1,6 @@
-// Stand-in for BestHTTP's BestHTTP.SocketIO.SocketOptions (BestHTTP's defaults). Timeout bounds each connection attempt
-// (until the server accepts the "/" namespace); after a failed attempt or a lost connection, with Reconnection on, the
-// manager tries again up to ReconnectionAttempts times, waiting attempt seconds but at most ReconnectionDelayMax.
+// Stand-in for BestHTTP's BestHTTP.SocketIO.SocketOptions (BestHTTP's defaults). SocketManager hands them to the
+// SocketIOClient package: Timeout bounds each connection attempt; after a failed attempt or a lost connection, with
+// Reconnection on, it tries again up to ReconnectionAttempts times, waiting at most ReconnectionDelayMax.
 using System;
 using BestHTTP.SocketIO.Transports;
 

@@ -1,4 +1,4 @@
-// Stand-in for BestHTTP's BestHTTP.SocketIO.Transports.TransportTypes. This stand-in always connects over WebSocket.
+// Stand-in for BestHTTP's BestHTTP.SocketIO.Transports.TransportTypes. SocketManager maps it onto SocketIOClient's TransportProtocol.
 namespace BestHTTP.SocketIO.Transports
 {
 	public enum TransportTypes
