@@ -34,10 +34,8 @@ public class OnlineTests : IDisposable
 		SaveData.setLegalAccepted();
 		// the master's game: its scene's manager starts the link and is the instance its loadingManager sends through
 		OnlineManager master = OnlineScene.Manager(OnlineManager.RunningMode.Master);
-		OnlineManager slave = OnlineScene.Manager(OnlineManager.RunningMode.SlaveSynchronous);
-		Assert.True(OnlineScene.RunUntil(() => slave.getClientsInfo() != null && slave.getClientsInfo().Length == 1));
-		slave.connectToSession(slave.getClientsInfo()[0], slave.getClientsInfo()[0].getSessionsInfo()[0]);
-		Assert.True(OnlineScene.RunUntil(() => slave.isSynchronousSlaveReady()), "the slave never follows the master");
+		OnlineManager slave = OnlineScene.Follower();
+		Assert.True(slave != null, "the slave never follows the master");
 		// the viewer's game reads its own manager, as in its own process
 		GVRProxy.onlineMgr = slave;
 
@@ -74,10 +72,8 @@ public class OnlineTests : IDisposable
 		UINetworkCanvas canvas = OnlineScene.Slave();
 		OnlineManager master = OnlineScene.Manager(OnlineManager.RunningMode.Master);
 		// a live viewer: once it has the master's last frame, the server has kept them all
-		OnlineManager live = OnlineScene.Manager(OnlineManager.RunningMode.SlaveSynchronous);
-		Assert.True(OnlineScene.RunUntil(() => live.getClientsInfo() != null && live.getClientsInfo().Length == 1));
-		live.connectToSession(live.getClientsInfo()[0], null);
-		Assert.True(OnlineScene.RunUntil(() => live.isSynchronousSlaveReady()));
+		OnlineManager live = OnlineScene.Follower();
+		Assert.True(live != null, "the live viewer never follows the master");
 		Quaternion[] turns = { Quaternion.Euler(10f, 0f, 0f), Quaternion.Euler(0f, 20f, 0f), Quaternion.Euler(0f, 0f, 30f) };
 		bool[] clicks = { true, false, true };
 		for (int i = 0; i < turns.Length; i++)

@@ -68,6 +68,18 @@ public static class OnlineScene
 			&& RunUntil(() => OnlineManager.Instance.isSynchronousSlaveReady());
 	}
 
+	// A synchronous slave without a canvas, following the one master listed, as the canvas's Connect does; null if it never follows.
+	public static OnlineManager Follower()
+	{
+		OnlineManager slave = Manager(OnlineManager.RunningMode.SlaveSynchronous);
+		if (!RunUntil(() => slave.getClientsInfo() != null && slave.getClientsInfo().Length == 1))
+		{
+			return null;
+		}
+		slave.connectToSession(slave.getClientsInfo()[0], slave.getClientsInfo()[0].getSessionsInfo()[0]);
+		return RunUntil(() => slave.isSynchronousSlaveReady()) ? slave : null;
+	}
+
 	// Steps frames until the condition holds, for at most _seconds of real time.
 	public static bool RunUntil(Func<bool> _condition, double _seconds = 10.0)
 	{
