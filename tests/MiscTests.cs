@@ -280,6 +280,16 @@ public class MiscTests
 		Assert.True(Quaternion.Angle(plug.SnapPosition.rotation, plug.transform.rotation) < 0.1f);
 		Assert.False(plug.orientator.enabled);
 
+		// caught again and let go (Uncatch) while the remote still points at the socket: the released plug does not snap,
+		// caught once more it does
+		plug.Catch();
+		plug.Uncatch();
+		Engine.RunFrames(2);
+		Assert.False(plug.snapped);
+		plug.Catch();
+		Engine.RunFrames(2);
+		Assert.True(plug.snapped);
+
 		// the door button: outlined when pointed at, clicked it opens the door, which closes 10 s later
 		DoorOpening door = MiscScene.Door(new Vector3(-0.6f, 1.1f, 1.5f));
 		Engine.Step();

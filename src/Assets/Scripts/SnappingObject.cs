@@ -40,12 +40,18 @@ public class SnappingObject : MonoBehaviour {
     {
         m_snapItem.OnOver += OverCB;
         m_snapItem.OnOut += OutCB;
+        if (m_snapItem.IsOver)
+        {
+            OverCB();
+        }
     }
 
     void OnDisable()
     {
         m_snapItem.OnOver -= OverCB;
         m_snapItem.OnOut -= OutCB;
+        StopAllCoroutines();
+        m_overSnapItem = false;
     }
 
     void OutCB()
