@@ -137,6 +137,21 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
+	public void AMasterOpensItsSessionAgainAfterEachDroppedConnection()
+	{
+		OnlineManager master = OnlineScene.Manager(OnlineManager.RunningMode.Master);
+		string socketId = null;
+		for (int drop = 0; drop < 3; drop++)
+		{
+			// the client list the server sends to every socket lists the master's session under its new connection
+			Assert.True(OnlineScene.RunUntil(() => master.getClientsInfo() != null && master.getClientsInfo().Length == 1
+				&& master.getClientsInfo()[0].SocketId != socketId), "no session after " + drop + " drops");
+			socketId = master.getClientsInfo()[0].SocketId;
+			m_server.Drop(socketId);
+		}
+	}
+
+	[Fact]
 	public void TheSlaveUploadsItsLogOfTheSyncsAndTheExceptionsOfItsHandlers()
 	{
 		UINetworkCanvas canvas = OnlineScene.Slave();

@@ -783,11 +783,11 @@ public class OnlineManager : MonoBehaviour
 		m_manager.Socket.On("frame", OnFrame);
 
 		m_manager.Socket.Once("connect", OnConnected);
-		m_manager.Socket.Once("disconnect", OnDisconnected);
-		m_manager.Socket.Once("reconnect", OnReconnect);
-		m_manager.Socket.Once("reconnecting", OnReconnecting);
-		m_manager.Socket.Once("reconnect_attempt", OnReconnectAttempt);
-		m_manager.Socket.Once("reconnect_failed", OnReconnectFailed);
+		m_manager.Socket.On("disconnect", OnDisconnected);
+		m_manager.Socket.On("reconnect", OnReconnect);
+		m_manager.Socket.On("reconnecting", OnReconnecting);
+		m_manager.Socket.On("reconnect_attempt", OnReconnectAttempt);
+		m_manager.Socket.On("reconnect_failed", OnReconnectFailed);
 		m_manager.Socket.On("error", OnError);
 
 		//Sync
