@@ -187,6 +187,7 @@ public class BootTests
 		Assert.False(PauseMenu.Instance.isPaused());
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Null(GameObject.Find("Resume"));
+		Assert.True(pausable.activeSelf, "the hidden item shows again on resume");
 
 		PlayerInput.Back();
 		GvrSettings.Handedness = GvrSettings.UserPrefsHandedness.Left;

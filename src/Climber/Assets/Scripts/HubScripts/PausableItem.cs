@@ -3,12 +3,12 @@ using UnityEngine;
 public class PausableItem : MonoBehaviour 
 {
 
-    void OnEnable()
+    void Awake()
     {
         PauseMenu.Instance.OnPause += PauseCB;
     }
 
-    void OnDisable()
+    void OnDestroy()
     {
         PauseMenu.Instance.OnPause -= PauseCB;
     }
