@@ -318,6 +318,7 @@ public class BootTests
 		List<string> unity = UnityEngine.Analytics.Analytics.sentEvents.ConvertAll(_event => _event.name);
 		Assert.Equal(new[] { "01_START_SESSION", "scene.exit" }, unity);
 		Assert.Equal("Boot", UnityEngine.Analytics.Analytics.sentEvents[1].data["scene"]);
+		Assert.NotEqual("NoConnected", UnityEngine.Analytics.Analytics.sentEvents[0].data["Connection_Type"]);
 		Assert.Equal(1, SaveData.GetSessionNumber());
 
 		Engine.SetApplicationPaused(true);

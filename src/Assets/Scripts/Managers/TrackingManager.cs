@@ -167,8 +167,8 @@ public class TrackingManager : MonoBehaviour {
                 connectionActive = ConnectionType.NoConnected;
             }
         }
-#endif
         connectionType = connectionActive.ToString();
+#endif
 
         Debug.Log("connectionType : " + connectionType);
 
