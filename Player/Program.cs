@@ -16,9 +16,9 @@ public static class Program
 		bool fast = false;
 		for (int i = 0; i < _args.Length; i++)
 		{
-			if (_args[i] == "--frames" && i + 1 < _args.Length)
+			if (_args[i] == "--frames" && i + 1 < _args.Length && int.TryParse(_args[i + 1], out maxFrames))
 			{
-				maxFrames = int.Parse(_args[++i]);
+				i++;
 			}
 			else if (_args[i] == "--fast")
 			{

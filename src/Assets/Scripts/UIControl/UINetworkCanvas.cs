@@ -98,6 +98,11 @@ public class UINetworkCanvas : MonoBehaviour {
         }
 
         OnlineManager.NetworkClient.NetworkSession[] sessions = m_Client.getSessionsInfo();
+        if (sessions == null || sessions.Length == 0)
+        {
+            m_sesssionsSlider.value = 0;
+            return;
+        }
 
         //Clamping slider value to sessions length because of close connexion causing slider value changed too
         int sliderIndex = (int)newValue;

@@ -84,9 +84,9 @@ public class Credits : MonoBehaviour
         {
             sb.Append ("\n");
         }
-        foreach (string s in m_credits)
+        for (int i = 0; i < actualCreditsLines; i++)
         {
-            sb.AppendFormat("{0}\n", s);
+            sb.AppendFormat("{0}\n", m_credits[i]);
         }
         m_textMesh.text = sb.ToString();
     }

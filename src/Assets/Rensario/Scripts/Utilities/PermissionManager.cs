@@ -84,6 +84,14 @@ public class PermissionManager : MonoBehaviour
 
 				m_waitingPermission = false;
 				enabled = false;
+
+				TextAsset data = Resources.Load<TextAsset>("Data/Localization/Strings");
+				if (data == null)
+				{
+					m_art.SetActive(false);
+					m_loadingMenu.enabled = false;
+					m_dataWarning.SetActive(true);
+				}
 			}
 		}
 	}

@@ -232,6 +232,7 @@ public static class SaveData
 				catch (System.Exception serializeError)
 				{
 					Debug.Log("Error while trying to save : " + serializeError);
+					file.Close();
 					return false;
 				}
 				file.Close();
