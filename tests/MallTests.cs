@@ -198,6 +198,41 @@ public class MallTests
 		Throw();
 		Engine.RunSeconds(4.2f);
 		Assert.True(listed.IsOnChecklist && listed.gameObject.activeSelf && listed.spawnPoint.ingredientRef == listed);
+		// repositioned with no spawn point: it stays where it lies, still listed
+		listed.RepositionIngredient(null, listed.details, true);
+		Assert.True(listed.IsOnChecklist && listed.spawnPoint.ingredientRef == listed && listed.transform.parent == listed.spawnPoint.transform);
+		Done();
+	}
+
+	[Fact]
+	public void WithFewerPlainIngredientsThanTheChecklistNeedsAllAreListedAndTheShelfFills()
+	{
+		L.Load(() => Scenes.Set(Object.FindObjectOfType<IngredientsManager>(), "numberOfNeededIngredients", 7));
+		Assert.All(L.Points[0], _p => Assert.NotNull(_p.ingredientRef));
+		Assert.Equal(6, Listed().Count);
+		Done();
+	}
+
+	[Fact]
+	public void AShelfIngredientBlownByABlastHitsARabbidOnceReused()
+	{
+		L.Load();
+		NPC_Controller rabbid = Rabbids.Spawn(new Vector3(-0.8f, 0f, 1.8f));
+		IngredientsIDs id = L.Shelf.Keys.First(_id => _id >= L.Plain && !Listed().Any(_i => _i.details.ingredientId == _id));
+		// thrown, caught by a blast's area on its way: pooled
+		Ingredient ingredient = L.Place(id, new Vector3(1f, 1.2f, 1f));
+		Tongue(ingredient.gameObject);
+		Throw();
+		Assert.True(Until(() => !ingredient.GetComponent<Rigidbody>().isKinematic, 1f));
+		((ExplosionArea)itemChameleonGun.poolManager.GetObjectOfType(typeof(ExplosionArea))).Init(ingredient.transform.position, 1f, 1f, 0.2f);
+		Assert.True(Until(() => InPool(ingredient, id.ToString()), 3f));
+		// reused from the pool, shot at the rabbid: it hits
+		Assert.Same(ingredient, L.Place(id, new Vector3(1f, 1.2f, 1f)));
+		Tongue(ingredient.gameObject);
+		Camera.main.transform.rotation = Quaternion.LookRotation(rabbid.transform.position - Camera.main.transform.position);
+		Assert.True(Tools.PointAt(rabbid.m_rabbidHead.gameObject));
+		PlayerInput.Click();
+		Assert.True(Until(() => Hit(rabbid) == HitEvent.HitType.DefaultProjectile, 2f));
 		Done();
 	}
 
@@ -319,6 +354,14 @@ public class MallTests
 		RabbidsFlame fire = rabbid.GetComponentInChildren<RabbidsFlame>();
 		Assert.True(Hit(rabbid) == HitEvent.HitType.FlameThrower && flame.attachedFlame.isPlaying && fire.enabled && fire.mainParticleSystem.isPlaying);
 		Assert.True(Until(() => InPool(flame, "HotPepper"), 6f));
+		// a flame thrower with nothing in its reach: its flame goes forward, its whole length
+		FlameThrowerController thrower = new GameObject("FlameThrowerController").AddComponent<FlameThrowerController>();
+		thrower.transform.position = new Vector3(0f, 20f, 0f);
+		thrower.transform.rotation = Quaternion.Euler(-90f, 0f, 0f);
+		Scenes.Set(thrower, "attachedParticleSystem", thrower.gameObject.AddComponent<ParticleSystem>());
+		Scenes.Set(thrower, "raycastDistance", 3f);
+		thrower.fireOnce();
+		Assert.Equal(3f, thrower.GetComponent<ParticleSystem>().startSpeed);
 		// watermelon: a grenade; splash, blast, splatter, then all pooled
 		Grenade grenade = (Grenade)Shoot(IngredientsIDs.Watermelon, rabbid);
 		Assert.True(Until(() => InPool(grenade, "Watermelon"), 3f));

@@ -61,6 +61,11 @@ namespace MallMiniGame
                 StopCoroutine(revertRoutine);
             }
 
+            if (changeTextureRoutine != null)
+            {
+                StopCoroutine(changeTextureRoutine);
+            }
+
             changeTextureRoutine = StartCoroutine(StaticMethods.lerp(chameleonMaterial.GetFloat(blend), 1, pickPowerupDuration, (intermVal, finish) =>
             {
                 chameleonMaterial.SetFloat(blend, intermVal);
@@ -108,6 +113,11 @@ namespace MallMiniGame
             if (changeTextureRoutine != null)
             {
                 StopCoroutine(changeTextureRoutine);
+            }
+
+            if (revertRoutine != null)
+            {
+                StopCoroutine(revertRoutine);
             }
 
             revertRoutine = StartCoroutine(StaticMethods.lerp(chameleonMaterial.GetFloat(blend), 0, revertToNormalDuration, (intermVal, finish) =>

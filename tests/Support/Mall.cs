@@ -25,10 +25,10 @@ public static class MallLevel
 	public static UI_ScorePoints Score;
 	public static Dictionary<IngredientsIDs, ShelfIngredientScriptableObject> Shelf;
 
-	// Loads the Mall, PEZ vaults unlocked, until the ingredients lie on the shelves.
-	public static GVRHalfHand Load()
+	// Loads the Mall, PEZ vaults unlocked, until the ingredients lie on the shelves; _edit changes the scene as built.
+	public static GVRHalfHand Load(Action _edit = null)
 	{
-		Engine.RegisterScene("Mall", Build);
+		Engine.RegisterScene("Mall", () => { Build(); _edit?.Invoke(); });
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Mall");
 		Engine.Step();
 		SaveData.SetPezUnlocked();

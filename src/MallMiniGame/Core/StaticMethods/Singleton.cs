@@ -35,7 +35,8 @@ namespace MallMiniGame
 
         public virtual void OnDestroy()
         {
-            _instance = null;
+            if (_instance == this)
+                _instance = null;
         }
     }
 }

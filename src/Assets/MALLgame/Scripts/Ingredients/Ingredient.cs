@@ -152,6 +152,7 @@ namespace MallMiniGame
             SetCollidersStatus(true);
             putOnShelfTime = Time.time;
             isWaitingToBeRepositioned = false;
+            isMoving = false;
             gameObject.SetActive(true);
 
             details = _object;
@@ -192,17 +193,18 @@ namespace MallMiniGame
             SetCollidersStatus(true);
             putOnShelfTime = Time.time;
             isWaitingToBeRepositioned = false;
+            isMoving = false;
 
             details = _object;
 
             IsOnChecklist = _isOnChecklist;
-            transform.SetParent(_spawnPoint.transform);
 
             mRigidbody.isKinematic = true;
             IsOnSpawnPoint = true;
 
             if (_spawnPoint != null)
             {
+                transform.SetParent(_spawnPoint.transform);
                 ShowSmoke(_spawnPoint.transform, new Vector3(0f, -.15f, 0f), true);
                 spawnPoint = _spawnPoint;
                 spawnPoint.ingredientRef = this;
@@ -357,6 +359,7 @@ namespace MallMiniGame
             collidersContainer.SetActive(true);
             npcController = null;
             chameleonGun = null;
+            isMoving = false;
             mRigidbody.isKinematic = false;
 
             mRigidbody.angularVelocity = mRigidbody.velocity = Vector3.zero;

@@ -40,7 +40,7 @@ namespace MallMiniGame
 
         public float getDistance(Transform raycastForward)
         {
-            float _distance = -1;
+            float _distance = raycastDistance;
             Ray rayCastMe = new Ray(raycastForward.position, raycastForward.forward);
             RaycastHit hit;
             if (Physics.Raycast(rayCastMe, out hit, raycastDistance))

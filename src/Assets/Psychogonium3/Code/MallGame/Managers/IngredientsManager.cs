@@ -37,7 +37,6 @@ namespace MallMiniGame
         private void createIngredientsList()
         {
             UnityEngine.Random.InitState(DateTime.Now.Millisecond);
-            var limit = Mathf.Min(numberOfNeededIngredients, allIngredients.availableIngredients.Count);
             var randomIndex = 0;
             checklistIngredients = new List<UIIngredientScriptableObject>();
             unregenerableIngredients = new List<ShelfIngredientScriptableObject>();
@@ -46,6 +45,7 @@ namespace MallMiniGame
             var hasProjectileIngredients = allIngredients.availableIngredients.FindAll(x => x.projectileRef != null);
             var allIngredientsWithouProjectiles = new List<ShelfIngredientScriptableObject>(allIngredients.availableIngredients);
             allIngredientsWithouProjectiles.RemoveAll(x => x.projectileRef != null);
+            var limit = Mathf.Min(numberOfNeededIngredients, allIngredientsWithouProjectiles.Count);
 
             for (int i = 0; i < limit; i++)
             {
