@@ -384,6 +384,122 @@ public class CoreAiTests
 		Assert.Empty(Engine.exceptions);
 	}
 
+	[Fact]
+	public void AnimationEventsWithoutABusTakenBackFXAndReenabledSoundListenersKeepWorking()
+	{
+		Rabbids.LoadLevel();
+		// a prop animated by a controller whose states send events, with no event bus of its own
+		RuntimeAnimatorController controller = new RuntimeAnimatorController();
+		controller.AddState("Idle", 1f, true);
+		controller.AddState("Swing", 0.5f).AddBehaviour(Rabbids.Events(Rabbids.Enter("MRK_Swing_Start"), Rabbids.Enter("MRK_Swing_Stop"), Rabbids.Frame(5, "MRK_Swing_5")));
+		controller.AddTransition("Swing", "Idle").SetExitTime(1f);
+		Animator sign = new GameObject("Sign").AddComponent<Animator>();
+		sign.runtimeAnimatorController = controller;
+		sign.Play("Swing");
+		Engine.RunSeconds(1f);
+		Assert.Equal(Animator.StringToHash("Idle"), sign.GetCurrentAnimatorStateInfo(0).shortNameHash);
+		Assert.Empty(Engine.exceptions);
+
+		// a rabbid's puff stops by itself, another rabbid's puff takes it from the pool and stops it at once
+		GameObject puff = Rabbids.FX("FX_Puff");
+		ParticleSystem system = puff.GetComponentInChildren<ParticleSystem>();
+		system.loop = false;
+		EventValue atHead = new EventValue { m_fx = puff, m_fxParented = true, m_fxPosIndex = 1 };
+		Rabbids.AddState("Puff", 0.5f, Rabbids.Events(atHead));
+		Rabbids.AddState("PuffCut", 0.5f, Rabbids.Events(atHead, new EventValue { m_fx = puff, m_disableFX = true, m_instantDisableFX = true }));
+		NPC_Controller first = Rabbids.Spawn(new Vector3(-1f, 0f, 4f));
+		NPC_Controller second = Rabbids.Spawn(new Vector3(1f, 0f, 4f));
+		Engine.Step();
+		first.m_animator.Play("Puff");
+		Engine.RunSeconds(system.duration + 0.5f);
+		second.m_animator.Play("PuffCut");
+		Engine.RunSeconds(1f);
+		// the first rabbid's next puff plays one from the pool again
+		first.m_animator.Play("Puff");
+		Engine.Step();
+		ParticleSystem played = first.m_animRefs.m_headBone.GetComponentInChildren<ParticleSystem>();
+		Assert.NotNull(played);
+		Assert.True(played.isPlaying);
+		Assert.Empty(Engine.exceptions);
+
+		// a sound listener disabled and enabled again still posts its object's Wwise events
+		GameObject radio = new GameObject("Radio");
+		radio.SetActive(false);
+		GameplayEventSystem events = radio.AddComponent<GameplayEventSystem>();
+		AudioEventListener listener = radio.AddComponent<AudioEventListener>();
+		listener.m_eventSystem = events;
+		radio.SetActive(true);
+		Engine.Step();
+		listener.enabled = false;
+		Engine.Step();
+		listener.enabled = true;
+		Engine.Step();
+		events.SendEvent(new WwiseEvent(radio, 88u, 0u, WwiseEvent.SoundPosition.Head));
+		AkSoundEngine.PostedEvent posted = AkSoundEngine.PostedEvents[AkSoundEngine.PostedEvents.Count - 1];
+		Assert.Equal(88u, posted.EventId);
+		Assert.Same(radio, posted.GameObject);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void TutorialsResetAndIconsAndTheReenabledDroneKeepTheirState()
+	{
+		TutorialAsset general = Tutorial(tutorialID.Tuto_Lab01_GEN_14, true, 101u, 102u);
+		general.m_delay_1 = 1f;
+		TutorialAsset synthetic = Tutorial(tutorialID.Tuto_Lab01_SYN_186, false, 201u, 202u);
+		TutorialAsset icon = Tutorial(tutorialID.Tuto_Lab02_SYN_82, false, 301u, 302u);
+		icon.m_IconOnScreen = MiscScene.NewMaterial("Icon");
+		FlyingSpeaker drone = null;
+		Rabbids.LoadLevel(() =>
+		{
+			Object.FindObjectOfType<TutorialManager>().tutorials = new[] { general, synthetic, icon };
+			drone = Drone();
+		});
+		MeshRenderer screen = new GameObject("Screen").AddComponent<MeshRenderer>();
+		Material video = MiscScene.NewMaterial("Video");
+		screen.sharedMaterial = video;
+		TutorialManager.Instance.setScreenSource(screen);
+		List<tutorialID> stopped = new List<tutorialID>();
+		TutorialManager.Instance.OnTutoStop += stopped.Add;
+
+		// the drone, disabled and enabled again, still comes to say the general's lines
+		drone.enabled = false;
+		Engine.Step();
+		drone.enabled = true;
+		Engine.Step();
+		AkSoundEngine.PostedEvents.Clear();
+		TutorialManager.Instance.PlayTutorial(general.m_tutoID);
+		Assert.True(Engine.RunUntil(() => AkSoundEngine.PostedEvents.Exists(_e => _e.EventId == 101u), 3f));
+		Assert.Same(drone.gameObject, AkSoundEngine.PostedEvents.Find(_e => _e.EventId == 101u).GameObject);
+		// reset between its lines, then another tutorial: the general's line stops and it drives nothing more
+		Engine.RunSeconds(0.3f);
+		AIUtils.ResetTutoPlayed();
+		TutorialManager.Instance.PlayTutorial(synthetic.m_tutoID);
+		Engine.RunSeconds(3f);
+		Assert.Equal(new[] { general.m_tutoID, synthetic.m_tutoID }, stopped);
+		List<string> said = AkSoundEngine.PostedEvents.ConvertAll(_e => (_e.EventName ?? _e.EventId.ToString()) + "@" + _e.GameObject.name);
+		Assert.Equal(new[] { "Play_UI_Drone_Appear@Drone", "101@Drone", "Stop_Dial@Drone", "201@SyntheticSpeaker", "202@SyntheticSpeaker", "Play_UI_Drone_Disappear@Drone" }, said);
+
+		// each line of a tutorial shows its icon: the screen's own material comes back after them
+		TutorialManager.Instance.PlayTutorial(icon.m_tutoID);
+		Engine.Step();
+		Assert.Same(icon.m_IconOnScreen, screen.sharedMaterial);
+		Engine.RunSeconds(3f);
+		Assert.Same(video, screen.sharedMaterial);
+
+		// hit, the drone flashes red; a yes nodded while it does turns it green and the red off
+		YesNoRecognizer.Instance.mb_tutoWaitAnswer = true;
+		System.Func<float, Vector3> nod = _t => new Vector3(8f * Mathf.Sin(_t * 5f * Mathf.PI), 0f, 0f);
+		MiscScene.MoveHead(nod, 0.3f);
+		drone.m_hitReceiver.SendEvent(new HitEvent(HitEvent.HitType.Plunger));
+		MiscScene.MoveHead(_t => nod(_t + 0.3f), 0.9f);
+		AkSoundEngine.PostedEvent green = AkSoundEngine.PostedEvents.Find(_e => _e.EventName == "Play_UI_Drone_GreenLight");
+		Assert.NotNull(green);
+		Engine.RunSeconds(1.5f);
+		Assert.False(drone.GetComponent<Animation>()[drone.m_addAnimRed.name].enabled);
+		Assert.Empty(Engine.exceptions);
+	}
+
 	static TutorialAsset Tutorial(tutorialID _id, bool _general, uint _line0, uint _line1)
 	{
 		TutorialAsset tutorial = ScriptableObject.CreateInstance<TutorialAsset>();

@@ -4,9 +4,19 @@ public class AudioEventListener : MonoBehaviour
 {
 	public GameplayEventSystem m_eventSystem;
 
+	private bool mb_started;
+
 	private void Start()
 	{
-		m_eventSystem.RegisterListener< WwiseEvent >( PostWwiseEvent );
+		mb_started = true;
+		OnEnable();
+	}
+
+	// registered again when enabled again (OnDisable unregisters)
+	private void OnEnable()
+	{
+		if ( mb_started )
+			m_eventSystem.RegisterListener< WwiseEvent >( PostWwiseEvent );
 	}
 
 	private void OnDisable()

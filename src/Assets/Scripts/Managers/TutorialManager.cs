@@ -54,8 +54,8 @@ public class TutorialManager : MonoBehaviour
 
     public void ResetTutos()
     {
-        if (m_currentlyPlaying != tutorialID.invalid && OnTutoStop != null)
-            OnTutoStop(m_currentlyPlaying);
+        if (m_currentlyPlaying != tutorialID.invalid)
+            cancelTutorial(m_currentlyPlaying);
 
         m_currentlyPlaying = tutorialID.invalid;
         m_waitingToPlay = tutorialID.invalid;
@@ -204,7 +204,8 @@ public class TutorialManager : MonoBehaviour
 
     public void changeScreenTexture(Material _mat)
     {
-        m_materialBackup = m_screenSource.sharedMaterial;
+        if (!m_materialBackup)    // an icon still shown: keep the screen's own material to restore
+            m_materialBackup = m_screenSource.sharedMaterial;
         m_screenSource.sharedMaterial = _mat;
         m_materialForced = _mat;
     }

@@ -12,7 +12,7 @@ public class AnimationOffset : StateMachineBehaviour
 
     override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        m_randomFramesCount = s_lastIndex + (Random.Range(1, c_maxFrameOffset) * c_granularity);
+        m_randomFramesCount = s_lastIndex + (Random.Range(1, c_maxFrameOffset + 1) * c_granularity);
         if (m_randomFramesCount > (c_granularity * c_maxDifferentRabbids * c_maxFrameOffset))
         {
             m_randomFramesCount -= (c_granularity * c_maxDifferentRabbids * c_maxFrameOffset);

@@ -14,7 +14,8 @@ public class FXLauncher
 	public void EnableFX(FXEvent _fxEvent)
 	{
 		GameObject fxGo = null;
-		if (m_fxs.ContainsKey(_fxEvent.m_fx) && m_fxs[_fxEvent.m_fx] != null)
+		// an instance the pool deactivated (cleanup, instant stop) is back in the pool: take one from it
+		if (m_fxs.ContainsKey(_fxEvent.m_fx) && m_fxs[_fxEvent.m_fx] != null && m_fxs[_fxEvent.m_fx].activeSelf)
 		{
 			fxGo = m_fxs[_fxEvent.m_fx];
 			fxGo.GetComponentInChildren<ParticleSystem>().Play();

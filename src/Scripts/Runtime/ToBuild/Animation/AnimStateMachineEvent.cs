@@ -157,6 +157,11 @@ public class AnimEventSender : StateMachineBehaviour
 
     private void SendEvent(EventValue _eventVal, int _stateInfoFullPath)
     {
+        if (!m_gameplayEventSystem)
+        {
+            return;
+        }
+
         if (_eventVal.m_eventHash != 0)
         {
             AnimEvent newEvent = new AnimEvent(m_gameObject, _eventVal.m_eventHash, _stateInfoFullPath);

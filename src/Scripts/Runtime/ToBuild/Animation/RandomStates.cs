@@ -27,6 +27,7 @@ public class RandomStates : StateMachineBehaviour
 		if(stateInfo.normalizedTime > delaiRandom)
 		{
 			animator.CrossFade(GetRandomState(),m_blendTime,layerIndex);
+			delaiRandom = float.MaxValue;	// once per entry, while the crossfade runs: OnStateEnter draws the next delay
 		}
 	}
 

@@ -26,18 +26,29 @@ public class FlyingSpeaker : MonoBehaviour
 	private AnimationClip	m_currentAdditive;
 	private AnimationState	m_additiveAnim;
 	private Coroutine		m_coroutine;
+	private bool			mb_started;
 	
 	private Color			m_normalColor = new Color(0.25098039f, 0.87843137f, 0.81568627f);
 	private Color			m_greenColor = new Color(0.10196078f, 0.66274510f, 0.25098039f);
 
 	void Start()
 	{
+		mb_started = true;
+		OnEnable();
+		m_hitReceiver.RegisterListener<HitEvent>(OnHit);
+		m_shaderID = Shader.PropertyToID("_MainColor");
+	}
+
+	// listens again when enabled again (OnDisable stops listening)
+	void OnEnable()
+	{
+		if (!mb_started)
+			return;
+
 		TutorialManager.Instance.OnGeneralSpeechStart += OnSpeakStart;
 		TutorialManager.Instance.OnGeneralSpeechStop  += OnSpeakStop;
 		TutorialManager.Instance.OnYesNoAsked         += WaitingYesNo;
 		YesNoRecognizer.Instance.OnYes				  += OnYes;
-		m_hitReceiver.RegisterListener<HitEvent>(OnHit);
-		m_shaderID = Shader.PropertyToID("_MainColor");
 	}
 
 	void OnHit(GameplayEvent _event)
@@ -52,6 +63,8 @@ public class FlyingSpeaker : MonoBehaviour
 		{
 			if (m_coroutine != null)
 				StopCoroutine(m_coroutine);
+			if (m_additiveAnim != null)
+				m_additiveAnim.enabled = false;	// the red hit's coroutine, stopped, no longer turns it off
 
 			m_coroutine = StartCoroutine(PlayGreenCor(m_colorAnim.length));
 			AkSoundEngine.PostEvent("Play_UI_Drone_GreenLight", gameObject);
