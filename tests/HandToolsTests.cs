@@ -18,6 +18,9 @@ public class HandToolsTests
 	static void Near(Vector3 _expected, Vector3 _actual, float _tolerance = 0.01f) =>
 		Assert.True(Vector3.Distance(_expected, _actual) < _tolerance, "expected " + _expected + ", got " + _actual);
 
+	static bool Listens(object _source, string _event, object _listener) =>
+		((Delegate)_source.GetType().GetField(_event, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(_source))?.GetInvocationList().Any(_d => _d.Target == _listener) == true;
+
 	static bool Posted(object _event) => AkSoundEngine.PostedEvents.Any(_e => Equals(_e.EventName, _event) || Equals(_e.EventId, _event));
 
 	static void Take(GameObject _tool)
@@ -76,6 +79,11 @@ public class HandToolsTests
 		Take(gun.gameObject);
 		Assert.True(SaveData.IsToolUnlocked(InventoryTools.ToolSuckerGun));
 		Assert.False(hand.m_ourRemoteObject.activeSelf);
+		// switched off and on, it still hides its meshes
+		gun.gameObject.SetActive(false);
+		gun.gameObject.SetActive(true);
+		gun.showItem(false);
+		Assert.False(gun.GetComponent<MeshRenderer>().enabled);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -327,6 +335,12 @@ public class HandToolsTests
 		Vector3 velocity = crate.GetComponent<Rigidbody>().velocity;
 		Assert.True(Vector3.Dot(velocity.normalized, gun.transform.forward) > 0.98f && Mathf.Abs(velocity.magnitude - 10f) < 0.5f, "launched at " + velocity);
 		Assert.True(beam.enabled);
+
+		// destroyed, it no longer listens to the hand and the ray
+		UnityEngine.Object.Destroy(gun.gameObject);
+		Engine.Step();
+		Assert.False(Listens(GVRHalfHand.Instance, "OnInventoryOpen", gun) || Listens(GVRHalfHand.Instance, "OnInventoryClose", gun));
+		Assert.False(Listens(RaycastManager.Instance, "OnRemoteRaycasthit", gun));
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -410,6 +424,55 @@ public class HandToolsTests
 		MoveHead(1f, _t => Vector3.zero);
 		MoveHead(1f, _t => new Vector3(swing(_t), 0f, 0f));
 		Assert.True(yes > nods && no == shakes, yes + " yes, " + no + " no");
+		// and after its object is switched off while its values are locked
+		nods = yes;
+		YesNoRecognizer.Instance.ClearValues();
+		YesNoRecognizer.Instance.gameObject.SetActive(false);
+		Engine.Step();
+		YesNoRecognizer.Instance.gameObject.SetActive(true);
+		MoveHead(1f, _t => Vector3.zero);
+		MoveHead(1f, _t => new Vector3(swing(_t), 0f, 0f));
+		Assert.True(yes > nods, yes + " yes");
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void NothingIsLostWhenTheHandStartsWithAToyAndTheVaultOrInventoryGetsAnExtraOrEmptyOne()
+	{
+		SaveData.UnlockTool(InventoryTools.ToolSuckerGun);
+		GameObject ball = null, cup = null;
+		GVRHalfHand hand = Tools.LoadMap(_hand =>
+		{
+			ball = Tools.Prop("Ball", new Vector3(0.2f, 1.2f, 1.3f));
+			cup = Tools.Prop("Cup", new Vector3(-0.2f, 1.2f, 1.3f));
+			_hand.m_startingItem = ball;
+		});
+
+		// the map puts a ball in the hand, no tool: let go, the hand holds its remote
+		Assert.Same(ball, hand.m_grabbedObject);
+		PlayerInput.Click();
+		Assert.Same(hand.gameObject, hand.m_grabbedObject);
+
+		// a cup put in the vault while it shows the ball: the ball waits in reserve
+		SaveData.SetPezUnlocked();
+		Engine.Step();
+		Stanag vault = hand.getArmchair().m_stanag[1];
+		Assert.True(vault.enterZone(ball) && vault.captureItem(ball));
+		vault.exitZone();
+		vault.enterZone();
+		Assert.True(vault.captureItem(cup));
+		Assert.True(vault.IsIn(ball) && vault.IsIn(cup));
+		// the cup taken, then gone from the hand: the vault goes on
+		hand.GrabObject(cup);
+		UnityEngine.Object.Destroy(cup);
+		Engine.RunFrames(2);
+		Assert.True(vault.IsIn(ball));
+
+		// an empty slot first in the inventory: the sucker gun after it is still set up
+		InventoryItem gunSlot = InventoryManager.Instance.m_Slots[0];
+		InventoryManager.Instance.m_Slots = new[] { null, gunSlot };
+		InventoryManager.Instance.setSurchargeConfig(null, gunSlot);
+		Assert.Equal("itemSuckerGun(Clone)", hand.m_startingItem.name);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -421,6 +484,8 @@ public class HandToolsTests
 		GVRHalfHand hand = Tools.LoadMap(_hand => apple = Tools.EndlessProp("Apple", shelf));
 		Func<GameObject[]> copies = () => UnityEngine.Object.FindObjectsOfType<Rigidbody>().Where(_b => _b.name == "Apple(Clone)").Select(_b => _b.gameObject).ToArray();
 		Assert.Empty(copies());
+		Func<bool> shown = () => apple.GetComponent<MeshRenderer>().enabled && !apple.GetComponent<Rigidbody>().isKinematic;
+		Assert.False(shown());
 
 		Assert.True(Tools.PointAt(apple));
 		GvrController.Press(GvrController.Button.Click);
@@ -428,6 +493,10 @@ public class HandToolsTests
 		Assert.Same(apple, hand.m_grabbedObject);
 		Near(shelf, copies().Single().transform.position);
 		Assert.True(Vector3.Distance(shelf, apple.transform.position) > 0.1f);
+		Assert.False(shown());
+		GvrController.Release(GvrController.Button.Click);
+		Engine.Step();
+		Assert.True(shown());
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -480,15 +549,20 @@ public class HandToolsTests
 			Engine.RunFrames(3);
 		};
 
-		// sucker gun: a touch shoots a plunger, which sticks to the wall
+		// sucker gun: its plunger loaded at its end; a touch shoots it, and it sticks to the wall
 		only(sucker);
 		aim(wall);
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<PlungerBehavior>(), _p => Vector3.Distance(_p.transform.position, sucker.transform.position) < 0.01f);
 		touch();
 		Engine.RunSeconds(1f);
 		Assert.Same(wall.transform, SceneController.Instance.m_lastPlunger.transform.parent);
 
-		// gravity gun: a touch pulls the object (and sends the rabbid there)
+		// gravity gun: a touch at nothing leaves the rabbid where it is; at an object pulls it (and sends the rabbid there)
 		only(gravity);
+		GvrController.SetOrientation(Quaternion.Euler(-80f, 0f, 0f));
+		Engine.RunFrames(2);
+		touch();
+		Assert.True(Vector3.Distance(Vector3.zero, rabbid.m_navMeshAgent.destination) > 1f);
 		aim(crate);
 		touch();
 		Assert.True(crate.GetComponent<Rigidbody>().isKinematic);

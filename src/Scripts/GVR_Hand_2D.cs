@@ -1793,6 +1793,11 @@ public class GVRHalfHand : GameplayEventSystem
 
     void GrabItem(GameObject _obj)
     {
+        // no tool held yet (a toy let go first): the hand holds its remote, as when it starts
+        if (!_obj)
+        {
+            _obj = gameObject;
+        }
         if (_obj)
         {
             GrabEvent grab = new GrabEvent(gameObject, _obj, true);

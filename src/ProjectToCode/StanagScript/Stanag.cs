@@ -97,7 +97,7 @@ public class Stanag : MonoBehaviour
 	void Update ()
 	{
 		// automatically put back the item object if grabbed by the user
-		if( m_active && m_itemdisplayed == GVRHalfHand.Instance.m_grabbedObject )
+		if( m_active && m_itemdisplayed && m_itemdisplayed == GVRHalfHand.Instance.m_grabbedObject )
 		{
 			releaseItem();
 		}
@@ -205,6 +205,11 @@ public class Stanag : MonoBehaviour
 		Rigidbody itemRigidBody = _item.GetComponent<Rigidbody>();
 		itemRigidBody.isKinematic = true;
 		itemRigidBody.velocity = Constant.Vector3.zero;
+		if( m_itemdisplayed && m_itemdisplayed != _item )
+		{
+			m_reserve.Push( m_itemdisplayed );
+			showItem( m_itemdisplayed, false );
+		}
 		m_itemdisplayed = _item;
 		m_itemdisplayed.transform.rotation = m_FXRotate.transform.rotation;
 		m_displayNextItem = true;

@@ -228,6 +228,10 @@ public class InventoryManager : MonoBehaviour
 
 		foreach (InventoryItem _invitem in m_Slots)
 		{
+			if (!_invitem)
+			{
+				continue;
+			}
 			var _invObject = InstantiateInventoryItems(_invitem, id, _position, false);
 			//Correction to the case when the remote is on desk
 			if (_item && isEqual(_invitem, _item))

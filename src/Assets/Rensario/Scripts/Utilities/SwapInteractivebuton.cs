@@ -50,7 +50,7 @@ public class SwapInteractivebuton : MonoBehaviour {
                 m_newUI.gameObject.SetActive(true);
                 m_newUI.GetChild(0).gameObject.SetActive(true);
             }
-            if ((m_scale - transform.localScale).sqrMagnitude < 0.001f || m_scale.sqrMagnitude < 0.001f)
+            if (m_newUI && ((m_scale - transform.localScale).sqrMagnitude < 0.001f || m_scale.sqrMagnitude < 0.001f))
             {
                 m_newUI.position = transform.position;
                 m_newUI.rotation = transform.rotation;

@@ -50,11 +50,13 @@ public class YesNoRecognizer : MonoBehaviour
         loadingManager.Instance.onSceneChange += ResetListeners;
 
         m_stop = false;
+        m_lock = false;
         m_coroutine = StartCoroutine(Record());
     }
 
     private void OnDisable()
     {
+        loadingManager.Instance.onSceneChange -= ResetListeners;
         m_stop = true;
         if (m_coroutine != null)
         {

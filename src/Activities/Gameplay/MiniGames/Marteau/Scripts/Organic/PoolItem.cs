@@ -27,6 +27,10 @@ public class PoolItem : MonoBehaviour {
 
 	private IEnumerator WaitingForUngrab()
 	{
+		while (!m_grabbed)
+		{
+			yield return false;
+		}
 		while (m_grabbed)
 		{
 			yield return false;

@@ -39,6 +39,15 @@ public class itemGravityGun : usableItem {
 			m_canonTransform = gameObject.transform;
 	}
 	
+	protected override void OnDestroy() {
+		base.OnDestroy();
+		if (m_initialised) {
+			m_remoteScript.OnInventoryOpen -= OnInventoryOpen;
+			m_remoteScript.OnInventoryClose -= OnInventoryClose;
+			RaycastManager.Instance.OnRemoteRaycasthit -= OnRaycastHit;
+		}
+	}
+	
 	protected override void Update()
 	{
 		base.Update();

@@ -145,7 +145,7 @@ public class GravityGun : MonoBehaviour
     void HandleTouch ()
     {
         NavMeshHit navMeshHit;
-        if(NavMesh.SamplePosition(m_hoveredPos, out navMeshHit, 3f, NavMesh.AllAreas))
+        if(m_hoveredPos != Constant.Vector3.zero && NavMesh.SamplePosition(m_hoveredPos, out navMeshHit, 3f, NavMesh.AllAreas))
         {
             m_npc.SetDestination(navMeshHit.position);
         }

@@ -107,7 +107,7 @@ public class SuckerGun : MonoBehaviour
         if (!m_curProjectile)
             return;
 
-        m_curProjectile.transform.position = Vector3.zero;
+        m_curProjectile.transform.position = gameObject.transform.position;
         m_curProjectile.transform.rotation = gameObject.transform.rotation;
 
         m_lineRenderer.enabled = false;

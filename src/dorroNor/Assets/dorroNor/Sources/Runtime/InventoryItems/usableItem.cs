@@ -100,7 +100,7 @@ public class usableItem : GameplayEventSystem
             RegisterListener<GrabEvent>(OnGrabEvent);
         }
 
-        if (m_meshRenderer == null)
+        if (m_meshRenderer == null || m_meshRenderer.Count == 0)
         {
             m_meshRenderer = new List<MeshRenderer>();
 
@@ -123,10 +123,15 @@ public class usableItem : GameplayEventSystem
         m_meshRenderer.Clear();
     }
 
-    void OnDestroy()
+    protected virtual void OnDestroy()
     {
         SaveData.UpdateToolPlaytime(m_toolType, m_timeUsed);
         UnregisterEvents();
+        if (m_initialised)
+        {
+            m_remoteScript.OnInventoryOpen -= ActionOnInventoryOpen;
+            m_remoteScript.OnInventoryClose -= ActionOnInventoryClose;
+        }
     }
 
     protected virtual void Update()
