@@ -28,9 +28,8 @@ public class itemSuckerGun : usableItem {
 		}
 	}
 	
-	protected override void OnDestroy()
+	private void OnDestroy()
 	{
-		base.OnDestroy();
 		m_plungerPool.Flush();
 	}
 	

@@ -102,9 +102,8 @@ public class itemChameleonGun : usableItem
 		forceReticleTrue = false;
 	}
 
-	protected override void OnDestroy()
+	void OnDestroy()
 	{
-		base.OnDestroy();
 		if (EventManager.Instance != null)
 		{
 			EventManager.Instance.UnregisterListener<GrabEvent>(OnGrabEventBroadcast);
