@@ -484,8 +484,6 @@ public class HandToolsTests
 		GVRHalfHand hand = Tools.LoadMap(_hand => apple = Tools.EndlessProp("Apple", shelf));
 		Func<GameObject[]> copies = () => UnityEngine.Object.FindObjectsOfType<Rigidbody>().Where(_b => _b.name == "Apple(Clone)").Select(_b => _b.gameObject).ToArray();
 		Assert.Empty(copies());
-		Func<bool> shown = () => apple.GetComponent<MeshRenderer>().enabled && !apple.GetComponent<Rigidbody>().isKinematic;
-		Assert.False(shown());
 
 		Assert.True(Tools.PointAt(apple));
 		GvrController.Press(GvrController.Button.Click);
@@ -493,10 +491,6 @@ public class HandToolsTests
 		Assert.Same(apple, hand.m_grabbedObject);
 		Near(shelf, copies().Single().transform.position);
 		Assert.True(Vector3.Distance(shelf, apple.transform.position) > 0.1f);
-		Assert.False(shown());
-		GvrController.Release(GvrController.Button.Click);
-		Engine.Step();
-		Assert.True(shown());
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -27,10 +27,6 @@ public class PoolItem : MonoBehaviour {
 
 	private IEnumerator WaitingForUngrab()
 	{
-		while (!m_grabbed)
-		{
-			yield return false;
-		}
 		while (m_grabbed)
 		{
 			yield return false;
