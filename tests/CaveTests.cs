@@ -132,6 +132,26 @@ public class CaveTests
 	}
 
 	[Fact]
+	public void TheShrinkerTakenFromTheRabbidBeforeItsShowEndsTheShow()
+	{
+		SaveData.SetGiftPicked(Levels.BatCave);
+		Cave.Load(true);
+		NPC_Controller rabbid = Cave.Rabbid;
+		Assert.True(Engine.RunUntil(() => Cave.GrabPOI.IsActive(), 5f));
+		Cave.TeleportTo(Cave.Entrance);
+		LookAway();
+		Assert.True(Engine.RunUntil(() => Cave.DemoPOI.IsActive(), 8f));
+
+		// taken before the rabbid grows (or shrinks): the show stops there, the rabbid keeps its size
+		GVRHalfHand.Instance.GrabObject(Cave.Shrinker.gameObject);
+		Engine.RunSeconds(3f);
+		Assert.False(Cave.DemoPOI.IsActive());
+		Assert.Equal(Vector3.one, rabbid.transform.localScale);
+		Assert.DoesNotContain(AkSoundEngine.PostedEvents, _e => _e.EventName != null && _e.EventName.StartsWith("Play_Sfx_Rabbid_Mutator"));
+		NoExceptions();
+	}
+
+	[Fact]
 	public void OnThePlatformTheRabbidEatsTheBombWhenThePlayerNodsAndTheWorldIsSaved()
 	{
 		SaveData.SetGiftPicked(Levels.BatCave);

@@ -48,6 +48,11 @@ public class POI_Demo_Shrinker : POI_AnimSequence
 
     protected override void OnDeactivate()
     {
+        if (m_coroutine != null)
+        {
+            StopCoroutine(m_coroutine);
+        }
+        m_npcController.UnregisterListener<AnimEvent>(OnAnimEvent);
         m_npcController.m_LODGroup.ForceLOD(-1);
         m_npcController.mb_immuneHit = false;
         m_npcController.mb_immuneCoucou = false;
@@ -64,6 +69,10 @@ public class POI_Demo_Shrinker : POI_AnimSequence
     protected override void UpdateActive()
     {
         base.UpdateActive();
+        if (!mb_active)
+        {
+            return;
+        }
 
         if (mb_transformed && mb_ritualEnded)
         {
