@@ -164,9 +164,12 @@ public class SurgeryTests
 		s.PlayIntro();
 		Assert.NotNull(s.AnswerNext());
 		Assert.True(Engine.RunUntil(() => s.m_surgery.m_win, 3f));
-		// both dance and leave, the one woken last too
+		// both dance and leave, the one woken last too: at its place after the win, it dances once
 		Assert.True(Engine.RunUntil(() => s.m_left.IsActive(), 5f));
+		int dances = 0;
+		s.m_leftRabbid.RegisterListener<AnimEvent>(_e => dances += ((AnimEvent)_e).m_eventHash == Rabbids.AnimConfig.MRK_IsDancing ? 1 : 0);
 		Assert.True(Engine.RunUntil(() => !s.m_introRabbid.gameObject.activeSelf && !s.m_leftRabbid.gameObject.activeSelf, 15f));
+		Assert.Equal(1, dances);
 
 		// once the game is won, the code rabbid comes, takes the pliers and shows how they take the code
 		Assert.True(Engine.RunUntil(() => s.m_codePOI.IsActive(), 20f));
@@ -193,6 +196,28 @@ public class SurgeryTests
 		Assert.True(SaveData.IsCodePicked(Levels.Surgery));
 		Assert.True(Engine.RunUntil(() => loadingManager.Instance.GetCurrentScene() == "Labo", 15f));
 		Assert.True(Said(tutorialID.Tuto_Surgery_GEN_30));
+		NoExceptions();
+	}
+
+	[Fact]
+	public void WithoutTheIntroTheRabbidTakesItsPlaceAtOnce()
+	{
+		SurgeryScene s = SurgeryScene.Load(_s => _s.m_surgery.m_PlayIntroPOI = false);
+		Assert.True(Engine.RunUntil(() => s.m_center.IsActive(), 10f));
+		Assert.Same(s.m_introRabbid, s.m_center.m_npcController);
+		Assert.True(s.m_surgery.IsIntroSequenceCompleted());
+		Assert.False(s.m_lookAtMe.mb_enabled || s.m_turnOnECG.mb_enabled);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void TheCodeDemoLetsGoOfACodeSetWithoutRigidbody()
+	{
+		SurgeryScene s = SurgeryScene.Load(_s => _s.m_codePOI.m_targetRigidbody = null);
+		s.m_codeRabbid.gameObject.SetActive(true);
+		Transform tip = s.m_plier.transform.Find("Tip");
+		Assert.True(Engine.RunUntil(() => s.m_code.transform.parent == tip, 20f));
+		Assert.True(Engine.RunUntil(() => s.m_code.transform.parent == null, 4f));
 		NoExceptions();
 	}
 

@@ -104,7 +104,10 @@ public class POI_Demo_GrabTool : POI_AnimSequence
         else if (npcEvent.m_eventHash == m_MRK_GrabObjStop_Hash )
         {
             ReleaseTarget();
-            m_targetRigidbody.AddForce(-m_npcController.m_transform.forward * 1.5f, ForceMode.Impulse);
+            if (m_targetRigidbody)
+            {
+                m_targetRigidbody.AddForce(-m_npcController.m_transform.forward * 1.5f, ForceMode.Impulse);
+            }
         }
     }
 

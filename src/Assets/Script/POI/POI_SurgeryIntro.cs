@@ -14,12 +14,12 @@ public class POI_SurgeryIntro : NPC_PointOfInterest
         {
             Disable();
             mb_complete = true;
-            OnDeactivate();
+            if (m_npcController != null)
+            {
+                OnDeactivate();
+            }
         }
-        else
-        {
-            base.Start();
-        }
+        base.Start();
     }
 
     bool mb_isLookingPlayer = false;

@@ -34,6 +34,7 @@ public class POI_SurgeryMiniGame : NPC_PointOfInterest
 
     private float m_ShowingDuration = 0.0f;
     private bool m_win = false;
+    private Coroutine m_winCoroutine = null;
     public int m_danceIndex = 0;
 
     private bool m_playerGiantExitSheet = false;
@@ -846,13 +847,14 @@ public class POI_SurgeryMiniGame : NPC_PointOfInterest
         m_npcController.m_animator.SetInteger(m_npcController.m_animConfig.PARAM_DanceIndex, m_danceIndex);
         m_npcController.m_animator.SetBool(m_npcController.m_animConfig.PARAM_SurgeryWin, true);
         SetState(POI_Surgery_State.Dance);
+        m_winCoroutine = null;
     }
 
     public void OnMiniGameWin()
     {
-        if (CanSpawnItem())
+        if (CanSpawnItem() && m_winCoroutine == null)
         {
-            StartCoroutine(WinSequence());
+            m_winCoroutine = StartCoroutine(WinSequence());
         }
     }
 
