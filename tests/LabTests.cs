@@ -371,7 +371,8 @@ public class LabTests
 		Engine.RunSeconds(1.2f);
 		Assert.Equal(NavMask.NavMeshAgent, rabbid.GetComponentActivityMask(true) & NavMask.NavMeshAgent);
 
-		// let go: tracked, the place closes 3 s later
+		// let go: tracked, the place closes 3 s later (the toy respawns after that)
+		puppet.m_respawner.m_repawnDelay = 5f;
 		GvrController.Release(GvrController.Button.Click);
 		Engine.Step();
 		Assert.True(puppet.m_rigidBody.useGravity && puppet.m_waitPOI.mb_enabled);
@@ -434,6 +435,12 @@ public class LabTests
 		Until(() => rabbid.m_animator.GetCurrentAnimatorStateInfo(0).IsName("SlapMirror"), 1f); // on the player's right
 		Use(hand, false);
 		Assert.True(body.radius != 0.5f && !hand.m_grabbedCollider.enabled);
+		// taken again within 3 s, its place stays open while it is held
+		Engine.RunSeconds(1f);
+		Use(hand, true);
+		Engine.RunSeconds(3f);
+		Assert.True(hand.m_waitPOI.mb_enabled);
+		Use(hand, false);
 		Until(() => !hand.m_waitPOI.mb_enabled, 3.5f);
 
 		// frisbee: the near rabbid waits where it is; thrown, the frisbee flies on, the rabbid runs after it

@@ -11,6 +11,16 @@ public abstract class Toy_POI_WithWaiter : Toy_POI
 
 	protected IEnumerator m_disableCoroutine;
 
+	public override void UpdateToy(bool _taken, bool _grabbedByPlayer)
+	{
+		base.UpdateToy(_taken, _grabbedByPlayer);
+		if (_taken && m_disableCoroutine != null)
+		{
+			StopCoroutine(m_disableCoroutine);
+			m_disableCoroutine = null;
+		}
+	}
+
 	protected void DisableWaitPOI()
 	{
 		if (m_disableCoroutine != null)

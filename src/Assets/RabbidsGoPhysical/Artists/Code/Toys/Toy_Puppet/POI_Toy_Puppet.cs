@@ -45,12 +45,12 @@ public class POI_Toy_Puppet : Toy_POI_WithWaiter
 			StartCoroutine(CheckShake());
 			return;
 		}
-		DisableWaitPOI();
 		if (m_stopRabbidCoroutine != null)
 		{
 			m_npc.SetComponentActivityMask(m_npc.GetComponentActivityMask(_getVisibleMask: true) | NPC_Controller.ComponentActivityMask.NavMeshAgent, _forceUpdate: false, _updateDefault: true);
 		}
 		StopAllCoroutines();
+		DisableWaitPOI();
 	}
 
 	protected override void OnTimeOut()

@@ -38,9 +38,9 @@ public class POI_Toy_Stick : Toy_POI_WithWaiter
 			StartCoroutine(CheckShake());
 			return;
 		}
-		DisableWaitPOI();
 		m_stickActive = false;
 		StopAllCoroutines();
+		DisableWaitPOI();
 	}
 
 	private IEnumerator CheckShake()
