@@ -22,6 +22,7 @@ public class ToyRespawn : MonoBehaviour
 	private bool				m_grabbed = false;
 	private bool				m_useGravity = false;
 	private GrabEvent			m_respawnGrabEvent = null;
+	private bool				m_respawning = false;
 
 	void Start()
 	{
@@ -50,16 +51,18 @@ public class ToyRespawn : MonoBehaviour
 				m_rigidbody.useGravity = true;
 			}
 			m_respawnTimer += Time.deltaTime;
-			if (m_respawnTimer > m_repawnDelay ||
-			    (m_respawnIfUnderGround && m_transform.position.y < -1.0f))
+			if (!m_respawning && (m_respawnTimer > m_repawnDelay ||
+			    (m_respawnIfUnderGround && m_transform.position.y < -1.0f)))
 			{
 				m_respawnTimer = 0.0f;
+				m_respawning = true;
 				StartCoroutine(Respawn());
 			}
 		}
 		else
 		{
 			m_respawnTimer = 0.0f;
+			m_respawning = false;
 		}
 	}
 
