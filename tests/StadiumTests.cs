@@ -195,6 +195,11 @@ public class StadiumTests
 		GVRHalfHand.Instance.GrabObject(box.gameObject);
 		Moo();
 
+		// the sheet played, the player throws the moo box, which lands upside down: it moos, the organ asks nothing more
+		GVRHalfHand.Instance.DropObject(box.gameObject);
+		box.transform.rotation = Quaternion.Euler(180f, 0f, 0f);
+		Engine.RunSeconds(1.5f);
+
 		Assert.Equal(new[] { "wrong", "good", "good", "last", "good", "end" }, calls);
 		Assert.Equal(3, score.PointCompleted);
 		Assert.Equal(UI_ScorePoints.eScoreMedals.ScoreMedalsSilver, score.GetMedal());
@@ -207,11 +212,17 @@ public class StadiumTests
 	{
 		OrganicOrgan organ = null;
 		ItemMoveHit whack = null;
+		ItemMusic parrot = null;
 		StadiumLevel.Load(() =>
 		{
 			organ = Organ(4, 4);
 			// the hammer's head comes down there when the player tilts the controller 40 degrees down
 			whack = StadiumLevel.Whack(new Vector3(0.5f, 1f, 0.6f), new Vector3(0.2f, 0.76f, 0.46f));
+			// a toucan whose head an Animator moves (no legacy Animation)
+			parrot = StadiumLevel.Instrument(InstrumentItem.InstrumentId.Toucan, new Vector3(-0.5f, 1f, 0.3f));
+			Object.DestroyImmediate(parrot.GetComponent<Animation>());
+			Scenes.Set(parrot, "m_animation", null);
+			Scenes.Set(parrot, "m_animator", parrot.gameObject.AddComponent<Animator>());
 		});
 		ItemMusic box = organ.m_InstrumentOnTheKeyboard[0], bell = organ.m_InstrumentOnTheKeyboard[1], toucan = organ.m_InstrumentOnTheKeyboard[2];
 		List<InstrumentItem.InstrumentId> notes = new List<InstrumentItem.InstrumentId>();
@@ -243,6 +254,10 @@ public class StadiumTests
 		Assert.True(heard.IndexOf("Play_Toucan_Generic") > heard.IndexOf("Play_Note_Toucan"));
 		Assert.Single(notes, InstrumentItem.InstrumentId.Toucan);
 		Assert.Single(notes, InstrumentItem.InstrumentId.Dwarf);
+		// the Animator's toucan taken and held still: it goes back to its held pose
+		GVRHalfHand.Instance.GrabObject(parrot.gameObject);
+		Engine.RunSeconds(1f);
+		Assert.Empty(Engine.exceptions);
 
 		// the hammer taken, the mole comes out of its hole; hit, it squeaks the asked note; dropped, it hides again
 		GVRHalfHand.Instance.GrabObject(whack.gameObject);
@@ -253,6 +268,12 @@ public class StadiumTests
 		Assert.True(Posted("Play_Whack_Yell"));
 		Assert.Equal(1, UI_ScorePoints.Instance.PointCompleted);
 		GvrController.SetOrientation(Quaternion.identity);
+		// dropped and taken back at once, the mole stays out
+		GVRHalfHand.Instance.DropObject(whack.gameObject);
+		Engine.RunSeconds(0.2f);
+		GVRHalfHand.Instance.GrabObject(whack.gameObject);
+		Engine.RunSeconds(1f);
+		Assert.True(whack.m_hittingTarget.activeSelf);
 		GVRHalfHand.Instance.DropObject(whack.gameObject);
 		Engine.RunSeconds(1f);
 		Assert.False(whack.m_hittingTarget.activeSelf);
@@ -276,6 +297,18 @@ public class StadiumTests
 		Assert.Equal(new uint[] { 302, 305, 301 }, Sounds(crowd.gameObject));
 		Assert.Equal(Vector4.one * 1f, wave.GetVector(amplitude));
 		Assert.Equal(Vector4.one * 11f, wave.GetVector(speed));
+		// a good note: a while of cheers, then calm again
+		crowd.SetTemporaryState(CrowdState.Jubilation, 1f);
+		Engine.RunFrames(5);
+		Assert.Equal(Vector4.one * 3f, wave.GetVector(amplitude));
+		Engine.RunSeconds(1.2f);
+		Assert.Equal(Vector4.one * 1f, wave.GetVector(amplitude));
+		// a mistake, a good note while it mocks, then silence: it stays silent
+		crowd.SetTemporaryState(CrowdState.MakeFun, 1f);
+		crowd.SetTemporaryState(CrowdState.Jubilation, 1f);
+		crowd.UpdateState(CrowdState.Dead);
+		Engine.RunSeconds(1.2f);
+		Assert.Equal(Vector4.zero, wave.GetVector(amplitude));
 
 		// silence when the rabbid shows the player; a good note: a while of cheers, then silence again, without saying it
 		crowd.UpdateState(CrowdState.Dead);
@@ -288,10 +321,57 @@ public class StadiumTests
 		crowd.SetTemporaryState(CrowdState.MakeFun, 2f);
 		crowd.UpdateState(CrowdState.OlaOn);
 		Engine.RunSeconds(2.5f);
-		Assert.Equal(new uint[] { 302, 305, 301, 303, 302, 306, 304 }, Sounds(crowd.gameObject));
-		Assert.Equal(new uint[] { 3021, 3021 }, Sounds(crowd.m_back.gameObject));
+		Assert.Equal(new uint[] { 302, 305, 301, 302, 306, 303, 302, 306, 304 }, Sounds(crowd.gameObject));
+		Assert.Equal(new uint[] { 3021, 3021, 3021 }, Sounds(crowd.m_back.gameObject));
 		Assert.Equal(Vector4.zero, wave.GetVector(amplitude));
 		Assert.Equal(1f, wave.GetFloat(ola));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void TheCodeTakenGoesBackToTheHubWhenItsLastWordsOutlastTheTimeout()
+	{
+		Stadium stadium = null;
+		StadiumLevel.Load(() => stadium = StadiumLevel.Level());
+		// the words on the way back: a line, a long pause, a second line
+		TutorialAsset words = System.Array.Find(TutorialManager.Instance.tutorials, _tuto => _tuto.m_tutoID == tutorialID.Tuto_Stadium_GEN_44);
+		words.m_delay_1 = 20f;
+		words.m_wwiseGUID_1 = StadiumLevel.Line(tutorialID.Tuto_Stadium_GEN_44) + 1;
+		GVRHalfHand.Instance.GrabObject(stadium.m_code);
+		Assert.True(Engine.RunUntil(() => Posted(StadiumLevel.Line(tutorialID.Tuto_Stadium_GEN_44) + 1), 25f));
+		Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Labo", 3f));
+	}
+
+	[Fact]
+	public void ARabbidDancesAtItsPlaceAndDancesAgainWhenItComesBack()
+	{
+		NPC_Controller rabbid = null;
+		POI_Dance place = null;
+		StadiumLevel.Load(() =>
+		{
+			RuntimeAnimatorController c = Rabbids.Controller;
+			c.AddState("StadiumDance", 1f, true).AddBehaviour(Rabbids.Events(Rabbids.Enter("MRK_IsDancing")));
+			c.AddAnyStateTransition("StadiumDance").AddCondition(AnimatorConditionMode.If, 0f, "StartDance");
+			c.AddTransition("StadiumDance", "Idle").AddCondition(AnimatorConditionMode.If, 0f, "StopDance");
+			rabbid = Rabbids.Spawn(new Vector3(3f, 0f, 4f), new BTAction_FindPOI(), new BTAction_ActivatePOI());
+			rabbid.m_category = NPC_Category.Category1;
+			GameObject go = new GameObject("POI_Dance");
+			go.transform.position = new Vector3(3f, 0f, 5f);
+			place = go.AddComponent<POI_Dance>();
+			place.m_category = NPC_Category.Category1;
+			place.m_maxDanceIndex = 0;	// a place with one dance
+		});
+		int dances = 0;
+		rabbid.RegisterListener<AnimEvent>(_e => dances += ((AnimEvent)_e).m_eventHash == Rabbids.Mark("MRK_IsDancing") ? 1 : 0);
+
+		// it goes to its place and dances
+		Assert.True(Engine.RunUntil(() => dances == 1, 6f));
+		Assert.True(place.active && place.m_npcController == rabbid);
+		// the place is closed: it stops; opened again, it comes back and dances again
+		place.mb_enabled = false;
+		Assert.True(Engine.RunUntil(() => !place.active, 1f));
+		place.mb_enabled = true;
+		Assert.True(Engine.RunUntil(() => dances == 2, 6f));
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -14,6 +14,7 @@ public class RespawnItem : MonoBehaviour {
 	private bool m_INeedToRespawn = false;//as soon as an organ dies, every instrument that play it are in this "list"
 	private bool m_grabbedByPlayer = false;
 	private GrabEvent m_respawnGrabEvent = null;
+	private Coroutine m_respawnCor = null;
 	
 	private void Start() {
 		initialise();
@@ -47,6 +48,11 @@ public class RespawnItem : MonoBehaviour {
 	private void OnDestroy()
 	{
 		FXPoolManager.Instance.UnregisterFX(m_smokeFXPrefab);
+		EventManager.Instance.UnregisterListener(typeof(OrganicRespawnEvent), OnOrganicRespawnEvent);
+		EventManager.Instance.UnregisterListener(typeof(GrabEvent), OnGrabEventRabbid);
+		if (m_respawnCor != null) {
+			GVRHalfHand.Instance.StopCoroutine(m_respawnCor);
+		}
 	}
 	
 	private void Update() {
@@ -176,7 +182,10 @@ public class RespawnItem : MonoBehaviour {
 		if (!m_grabbed || !m_grabbedByPlayer) {
 			if (m_INeedToRespawn && itemMusic) {
 				itemMusic.mb_played = false;
-				GVRHalfHand.Instance.StartCoroutine(RespawnCor(itemMusic));
+				if (m_respawnCor != null) {
+					GVRHalfHand.Instance.StopCoroutine(m_respawnCor);
+				}
+				m_respawnCor = GVRHalfHand.Instance.StartCoroutine(RespawnCor(itemMusic));
 			}
 		}
 	}

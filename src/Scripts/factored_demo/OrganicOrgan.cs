@@ -246,7 +246,7 @@ public class OrganicOrgan : MonoBehaviour
 	private void OnInstrumentThrownPlayGoodNote(GameplayEvent _event)
 	{
 		OrganicTHrownItemPlayNote organicTHrownItemPlayNote = (OrganicTHrownItemPlayNote)(object)_event;
-		if (organicTHrownItemPlayNote != null && m_currentNote > 0 && organicTHrownItemPlayNote.m_instrumentId == m_musiqueSheet[m_currentNote - 1])
+		if (organicTHrownItemPlayNote != null && m_goodNoteAlreadyPlayed && m_currentNote > 0 && organicTHrownItemPlayNote.m_instrumentId == m_musiqueSheet[m_currentNote - 1])
 		{
 			StartCoroutine(AskNewInstrument(1f));
 		}

@@ -79,7 +79,10 @@ public class ItemMoveTurn : ItemMusic
 	private void Start()
 	{
 		RegisterListener<GrabEvent>(OnGrabEvent);
-		m_animationStateIdle = m_animation[m_animIdle.name];
+		if ((bool)m_animation)
+		{
+			m_animationStateIdle = m_animation[m_animIdle.name];
+		}
 		m_slowDownTimer = 0f;
 	}
 
@@ -160,7 +163,14 @@ public class ItemMoveTurn : ItemMusic
 				m_angularSpeed = Quaternion.Lerp(m_angularSpeed, Constant.Quaternion.identity, 5f * Time.deltaTime);
 				if (m_slowDownTimer > 0.5f)
 				{
-					m_animation.Play(m_animGrab.name);
+					if ((bool)m_animation)
+					{
+						m_animation.Play(m_animGrab.name);
+					}
+					else
+					{
+						m_animator.Play(m_animGrabHash);
+					}
 				}
 			}
 			m_gyroOld = gyro;

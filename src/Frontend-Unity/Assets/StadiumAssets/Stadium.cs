@@ -210,9 +210,9 @@ public class Stadium : MonoBehaviour
         yield return Yielders.Get( 19f );
         if( !m_generalBackToHub )
         {
-            m_generalBackToHub = true;
             if( !TutorialManager.Instance.IsPlaying( tutorialID.Tuto_Stadium_GEN_44 ) )
             {
+                m_generalBackToHub = true;
                 TutorialManager.Instance.cancelTutorial( tutorialID.Tuto_Stadium_GEN_44 );
                 TutorialManager.Instance.PlayTutorial( tutorialID.Tuto_Stadium_GEN_44 );
                 yield return Yielders.Get( 8f );

@@ -111,7 +111,7 @@ public class CrowdManager : MonoBehaviour
 
     public void SetTemporaryState(CrowdState _state, float _duration = c_temporaryStateDuration)
     {
-        if (_state == m_currentState)
+        if (_state == m_currentState || m_temporaryState)
             return;
 
         m_tempStateCoroutine = StartCoroutine(TemporaryState(_state, _duration));
@@ -201,7 +201,7 @@ public class CrowdManager : MonoBehaviour
     {
         yield return Yielders.Get(10f);
         if (m_currentCD == m_jubilation)
-            SetCrowd(m_normal);
+            SetState(CrowdState.Normal);
     }
 
     void SetCrowd(CrowdDescription _cd, bool _init = false)

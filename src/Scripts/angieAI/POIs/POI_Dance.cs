@@ -21,6 +21,7 @@ public class POI_Dance : NPC_PointOfInterest
 	{
 		NPC_Controller npcController = m_npcController;
 		StopDance();
+		m_dancing = false;
 		if ((bool)m_nextPOI)
 		{
 			m_nextPOI.TryReservation(npcController);
@@ -77,7 +78,7 @@ public class POI_Dance : NPC_PointOfInterest
 			{
 				m_index = UnityEngine.Random.Range(0, m_maxDanceIndex + 1);
 			}
-			while (index == m_index);
+			while (index == m_index && m_maxDanceIndex > c_minDanceIndex);
 			m_npcController.m_animator.SetInteger(m_npcController.m_animConfig.PARAM_DanceIndex, m_index);
 		}
 	}

@@ -16,6 +16,8 @@ public class ItemMoveHit : GameplayEventSystem
 
     private Vector3 m_offsetTarget = Constant.Vector3.zero;
 
+    private Coroutine m_hideCoroutine;
+
 
     #region UNITY METHODS
     void Start()
@@ -40,6 +42,8 @@ public class ItemMoveHit : GameplayEventSystem
 
     void OnGrab()
     {
+        if (m_hideCoroutine != null)
+            StopCoroutine(m_hideCoroutine);
         StartCoroutine(activeHole());
     }
 
@@ -76,7 +80,7 @@ public class ItemMoveHit : GameplayEventSystem
     
     void OnDrop()
     {
-        StartCoroutine(hideInHole());
+        m_hideCoroutine = StartCoroutine(hideInHole());
     }
 
     private IEnumerator hideInHole()
