@@ -281,6 +281,36 @@ public class StadiumTests
 	}
 
 	[Fact]
+	public void AnInstrumentAskedTwiceIsNoLongerCalledBackOncePlayed()
+	{
+		OrganicOrgan organ = null;
+		StadiumLevel.Load(() => organ = Organ(1, 1));
+		ItemMusic box = organ.m_InstrumentOnTheKeyboard[0];
+		organ.enabled = true;
+		Assert.True(Engine.RunUntil(() => organ.allInstrumentsAreSpawned, 4f));
+		organ.StartOrganPlay();
+		Engine.Step();
+
+		// the moo box asked, the player throws it: it lands upside down and moos, the organ asks it again
+		GVRHalfHand.Instance.GrabObject(box.gameObject);
+		Engine.Step();
+		GVRHalfHand.Instance.DropObject(box.gameObject);
+		box.transform.rotation = Quaternion.Euler(180f, 0f, 0f);
+		Engine.RunSeconds(1.5f);
+		Assert.Equal(1, UI_ScorePoints.Instance.PointCompleted);
+		// played in the hand, the sheet ends; the player puts the box down on the floor: it stays there
+		box.transform.rotation = Quaternion.identity;
+		GVRHalfHand.Instance.GrabObject(box.gameObject);
+		Moo();
+		Assert.Equal(2, UI_ScorePoints.Instance.PointCompleted);
+		GVRHalfHand.Instance.DropObject(box.gameObject);
+		box.transform.position = new Vector3(0.5f, 0.1f, 1.5f);
+		Engine.RunSeconds(26f);
+		Assert.Equal(new Vector3(0.5f, 0.1f, 1.5f), box.transform.position);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void TheCrowdChangesItsMoodWithItsSoundsAndComesBackFromATemporaryOne()
 	{
 		CrowdManager crowd = null;
