@@ -370,6 +370,7 @@ public class StadiumTests
 		GVRHalfHand.Instance.GrabObject(stadium.m_code);
 		Assert.True(Engine.RunUntil(() => Posted(StadiumLevel.Line(tutorialID.Tuto_Stadium_GEN_44) + 1), 25f));
 		Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Labo", 3f));
+		Assert.Empty(Engine.exceptions);
 	}
 
 	[Fact]
