@@ -125,7 +125,7 @@ public static class AIUtils
             NPC_PointOfInterest poi = POIs[i];
             float poiSqrDist = (poi.transform.position - _pos).sqrMagnitude;
             NPC_PointOfInterest.Priority poiPriority = poi.m_priority;
-            if (poi.IsAvailable(_controller))
+            if (poi.IsAvailable(_controller) && poiSqrDist <= _maxRadius * _maxRadius)
             {
                 if (poiPriority < bestPriority || (poiPriority == bestPriority && poiSqrDist < minSqrDist) )
                 {
@@ -147,7 +147,7 @@ public static class AIUtils
         NPC_PointOfInterest.Priority bestPriority = _minPriority;
         for (int i = 0; i < POIs.Count; ++i)
         {
-            if (POIs[i].IsAvailable(_controller))
+            if (POIs[i].IsAvailable(_controller) && (POIs[i].transform.position - _pos).sqrMagnitude <= _maxRadius * _maxRadius)
             {
                 if (POIs[i].m_priority < bestPriority)
                 {
@@ -197,6 +197,8 @@ public static class AIUtils
     {
         _angularVelocity = _angularVelocity * _deltaTime * Constant.degtorad;
         var magnitude = _angularVelocity.magnitude;
+        if (magnitude == 0f)
+            return;
         var halfMagnitude = magnitude * 0.5f;
         var cos = Mathf.Cos(halfMagnitude);
 

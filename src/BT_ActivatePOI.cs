@@ -72,7 +72,7 @@ public class BTAction_ActivatePOI : ActionTask
                         m_alignCoroutine = StartCoroutine( AlignWithPOI() );
                     }
 
-                    if( m_pointOfInterest.mb_usePOIPosition )
+                    if( m_pointOfInterest.mb_usePOIPosition && AIUtils.ComputeValidDestination( poiTransform.position, out m_samplePos, m_pointOfInterest.m_maxSampleDistance ) )
                     {
                         m_positionCoroutine = StartCoroutine( PositionOnPOI() );
                     }
@@ -94,7 +94,10 @@ public class BTAction_ActivatePOI : ActionTask
             }
 
             //Cancel PoI by giant
-            EventManager.Instance.RegisterListener<GiantEvent>( OnGiantEventBroadcast );
+            if( isRunning )
+            {
+                EventManager.Instance.RegisterListener<GiantEvent>( OnGiantEventBroadcast );
+            }
         }
         else
         {

@@ -94,6 +94,15 @@ public class CoreAiTests
 		Assert.False(ball.GetComponent<Rigidbody>().isKinematic);
 		Assert.Null(rabbid.m_blackboard.GetValue<GameObject>("CarriedObject"));
 		Assert.Equal(new[] { true, false }, grabs.ConvertAll(_g => _g.m_take));
+		// an object with no body of its own is thrown and let go of as well
+		GameObject cup = new GameObject("Cup");
+		cup.transform.position = rabbid.transform.position + new Vector3(0f, 0.2f, 0.5f);
+		Assert.True(rabbid.GrabStart(cup, cup.transform));
+		Engine.RunFrames(6);
+		rabbid.m_animator.Play(Rabbids.AnimConfig.ANIM_ThrowObj);
+		Engine.RunSeconds(1f);
+		Assert.Null(cup.transform.parent);
+		Assert.Equal(new[] { true, false, true, false }, grabs.ConvertAll(_g => _g.m_take));
 
 		// thrown by a giant player (BTAction_GiantPlayer lets it respawn) and lost far away: back at the spawner
 		List<GameObject> spawned = new List<GameObject>();
@@ -103,6 +112,16 @@ public class CoreAiTests
 		Engine.Step();
 		Assert.Equal(Rabbids.Spawner.position, rabbid.transform.position);
 		Assert.Equal(new[] { rabbid.gameObject }, spawned);
+
+		// the game pauses while it turns round to walk back: it keeps its heading, and walks on when the game resumes
+		rabbid.SetDestination(rabbid.transform.position - 3f * rabbid.transform.forward);
+		Engine.RunFrames(6);
+		Quaternion heading = rabbid.transform.rotation;
+		Time.timeScale = 0f;
+		Engine.RunFrames(3);
+		Assert.True(Quaternion.Angle(heading, rabbid.transform.rotation) < 0.01f);
+		Time.timeScale = 1f;
+		Assert.True(Engine.RunUntil(() => rabbid.DestinationReached(), 5f));
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -119,6 +138,26 @@ public class CoreAiTests
 		Assert.Equal(1.5f * Vector3.one, shadow.m_blob.transform.localScale);
 		Assert.InRange(shadow.m_blob.transform.position.y, 0f, 0.001f);
 		Assert.Equal(0.25f, shadow.m_blob.GetComponent<Renderer>().sharedMaterial.color.a, 3);
+		// out of its range the shadow hides until the rabbid is back down
+		Renderer blob = shadow.m_blob.GetComponent<Renderer>();
+		rabbid.transform.position = new Vector3(3f, 3f, 3f);
+		Engine.Step();
+		Assert.False(blob.enabled);
+		rabbid.transform.position = new Vector3(3f, 1f, 3f);
+		Engine.Step();
+		Assert.True(blob.enabled);
+
+		// two rabbids whose shadows share one material asset: each shadow shows its own rabbid's height
+		Material asset = new Material(Shader.Find("Standard")) { name = "BlobShadow" };
+		float alpha = asset.color.a;
+		NPC_Controller up = Rabbids.Spawn(new Vector3(1.5f, 1f, 5f));
+		NPC_Controller down = Rabbids.Spawn(new Vector3(-1.5f, 0f, 5f));
+		up.GetComponent<BlobShadow>().m_blob.GetComponent<Renderer>().sharedMaterial = asset;
+		down.GetComponent<BlobShadow>().m_blob.GetComponent<Renderer>().sharedMaterial = asset;
+		Engine.RunFrames(2);
+		Assert.Equal(0.25f, up.GetComponent<BlobShadow>().m_blob.GetComponent<Renderer>().sharedMaterial.color.a, 3);
+		Assert.Equal(0.5f, down.GetComponent<BlobShadow>().m_blob.GetComponent<Renderer>().sharedMaterial.color.a, 3);
+		Assert.Equal(alpha, asset.color.a);
 	}
 
 	[Fact]
@@ -203,6 +242,151 @@ public class CoreAiTests
 		Assert.True(Engine.RunUntil(() => first.m_animator.GetBool(trigger) && second.m_animator.GetBool(trigger), 6f));
 		Assert.True((first.transform.position - near.transform.position).magnitude <= near.m_keepDistance + 0.1f);
 		Assert.True((second.transform.position - far.transform.position).magnitude <= far.m_keepDistance + 0.1f);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void PointsOfInterestAreSoughtWithinTheRadiusAndTakenWhereTheRabbidStands()
+	{
+		POI_SetTrigger far = null, here = null, near = null;
+		NPC_Controller nearest = null, random = null;
+		Rabbids.LoadLevel(() =>
+		{
+			// a better one out of both rabbids' reach
+			far = PointOfInterest<POI_SetTrigger>("Far", new Vector3(0f, 0f, 20f));
+			far.m_priority = NPC_PointOfInterest.Priority.HighPriority;
+			// one where the first rabbid stands, to be stood on
+			here = PointOfInterest<POI_SetTrigger>("Here", new Vector3(-6f, 0f, 3.3f));
+			here.m_keepDistance = 0.5f;
+			here.mb_usePOIPosition = true;
+			near = PointOfInterest<POI_SetTrigger>("Near", new Vector3(6f, 0f, 5f));
+			nearest = Rabbids.Spawn(new Vector3(-6f, 0f, 3f), new BTAction_FindNearestPOI { m_maxCheckDist = 5f }, new BTAction_ActivatePOI());
+			random = Rabbids.Spawn(new Vector3(6f, 0f, 3f), new BTAction_FindPOI { m_maxCheckDist = 5f }, new BTAction_ActivatePOI());
+		});
+		int trigger = Rabbids.AnimConfig.PARAM_StopSingBwaah;
+		Assert.True(Engine.RunUntil(() => nearest.m_animator.GetBool(trigger) && random.m_animator.GetBool(trigger), 4f));
+		Assert.Null(far.m_npcController);
+		Assert.True((random.transform.position - near.transform.position).magnitude <= near.m_keepDistance + 0.1f);
+		Engine.RunFrames(20);
+		Assert.InRange(nearest.transform.position.x, -6.01f, -5.99f);
+		Assert.InRange(nearest.transform.position.z, 3f, 3.31f);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void RabbidsTakeDifferentPlacesBesideTheGiantPlayer()
+	{
+		Rabbids.LoadLevel();
+		TeleportWaypoint waypoint = new GameObject("Waypoint").AddComponent<TeleportWaypoint>();
+		waypoint.m_giantPlayerPos = new[] { Scenes.Child("Left", waypoint.gameObject, new Vector3(-1f, 0f, 2f)).transform, Scenes.Child("Right", waypoint.gameObject, new Vector3(1f, 0f, 2f)).transform };
+		Engine.Step();
+		GVRHalfHand.Instance.m_curWaypoint = waypoint;
+		// three rabbids, two places: the third has no target of its own and stays
+		NPC_Controller[] rabbids = new NPC_Controller[3];
+		for (int i = 0; i < rabbids.Length; i++)
+			rabbids[i] = Rabbids.Spawn(new Vector3(-3f + 3f * i, 0f, 6f), new BTAction_MoveToGiantPlayer());
+		Engine.RunSeconds(3f);
+		Assert.Equal(2, new HashSet<NPC_Controller>(waypoint.m_giantPlayerPosIsFree).Count);
+		Assert.DoesNotContain(null, waypoint.m_giantPlayerPosIsFree);
+		for (int i = 0; i < 2; i++)
+			Assert.True((waypoint.m_giantPlayerPosIsFree[i].transform.position - waypoint.m_giantPlayerPos[i].position).magnitude < 0.3f);
+		NPC_Controller left = System.Array.Find(rabbids, _r => System.Array.IndexOf(waypoint.m_giantPlayerPosIsFree, _r) < 0);
+		Assert.True((left.transform.position - new Vector3(-3f + 3f * System.Array.IndexOf(rabbids, left), 0f, 6f)).magnitude < 0.01f);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void AGiveReportsItsOwnEndAndHearsNoLaterGrab()
+	{
+		Rabbids.LoadLevel();
+		BTAction_Give give = new BTAction_Give { m_giveDistanceMin = 0.5f, m_giveDistanceMax = 4f };
+		give.m_giveTargetRoot.name = "GiveTarget";
+		give.m_giveTargetHand.name = "GiveTargetHand";
+		NPC_Controller rabbid = Rabbids.Spawn(new Vector3(0f, 0f, 2f), give, new BTAction_Idle { m_exitTimer = 1f });
+		GameObject ball = Ball(rabbid.m_animRefs.m_snapBone.position);
+		rabbid.GrabStart(ball, ball.transform);
+		rabbid.BringObjectToPlayer();
+		List<bool> ends = new List<bool>();
+		System.Action<NPC_Controller, bool> onEnd = (_npc, _success) => ends.Add(_success);
+		BTAction_Give.OnGiveEnd += onEnd;
+		try
+		{
+			// the player takes it
+			Assert.True(Engine.RunUntil(() => rabbid.m_animator.GetBool(Rabbids.AnimConfig.PARAM_Give), 3f));
+			Engine.RunFrames(2);
+			GVRHalfHand.Instance.GrabObject(ball);
+			Assert.True(Engine.RunUntil(() => ends.Count == 1, 2f));
+			Assert.Equal(new[] { true }, ends);
+			// the give is over: the player's next grab of the ball is no longer its business
+			rabbid.m_blackboard.SetValue("LookAtTarget", null);
+			GVRHalfHand.Instance.DropObject(ball);
+			GVRHalfHand.Instance.GrabObject(ball);
+			Assert.Null(rabbid.m_blackboard.GetValue<Transform>("LookAtTarget"));
+			// it has another one to give, and finds the player out of reach: that give fails at once, and says so
+			rabbid.transform.position = new Vector3(0f, 0f, 8f);
+			GameObject other = Ball(rabbid.m_animRefs.m_snapBone.position);
+			rabbid.GrabStart(other, other.transform);
+			rabbid.BringObjectToPlayer();
+			Assert.True(Engine.RunUntil(() => ends.Count == 2, 2f));
+			Assert.Equal(new[] { true, false }, ends);
+		}
+		finally
+		{
+			BTAction_Give.OnGiveEnd -= onEnd;
+		}
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void TasksThatEndLeaveTheRabbidAlone()
+	{
+		Rabbids.LoadLevel();
+		// held by the giant player when the player turns normal size again: let go of as the task ends
+		NPC_Controller held = Rabbids.Spawn(new Vector3(2f, 0f, 3f), new Selector(new ActionNode(new BTAction_GiantPlayer()), new ActionNode(new BTAction_Idle { m_exitTimer = 20f })));
+		held.m_blackboard.SetValue("GiantPlayer", true);
+		Engine.RunFrames(8);
+		GVRHalfHand.Instance.GrabObject(held.gameObject);
+		Engine.RunFrames(8);
+		Assert.True(held.mb_immuneHit);
+		held.m_blackboard.SetValue("GiantPlayer", false);
+		Engine.RunFrames(8);
+		Assert.False(held.mb_immuneHit);
+		Assert.NotEqual((NPC_Controller.ComponentActivityMask)0, held.GetComponentActivityMask() & NPC_Controller.ComponentActivityMask.NavMeshAgent);
+		GVRHalfHand.Instance.DropObject(held.gameObject);
+
+		// the AI is stopped while the rabbid reaches for a switch: the switch is not toggled
+		Rabbids.AddState("Toggle", 1f, Rabbids.Frames(Rabbids.Frame(15, "MRK_Toggle")));
+		GPE_Switch button = Lab.Switch("Button", new GameObject("Props"), new Vector3(0f, 0.5f, 5f), false);
+		button.m_rabbidOverrideHashOn = button.m_rabbidOverrideHashOff = Animator.StringToHash("Toggle");
+		BTAction_ToggleSwitch toggle = new BTAction_ToggleSwitch { m_toggleDelay = 0.1f };
+		Scenes.Set(toggle, "m_toggleMRKHash", Rabbids.Mark("MRK_Toggle"));
+		NPC_Controller toggler = Rabbids.Spawn(new Vector3(0f, 0f, 4.5f), toggle);
+		toggler.m_blackboard.SetValue("TargetSwitch", button.transform);
+		Assert.True(Engine.RunUntil(() => toggler.m_animator.GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("Toggle"), 1f));
+		toggler.GetComponent<BehaviourTreeOwner>().enabled = false;
+		Engine.RunSeconds(1f);
+		Assert.False(button.m_on);
+
+		// it walks off and gives up the object it was to take, then is pointed at it again: no take without the task
+		BTAction_GrabObject grab = new BTAction_GrabObject { m_mrkTimeOut = 10f };
+		grab.m_targetObject.name = "TargetObject";
+		NPC_Controller taker = Rabbids.Spawn(new Vector3(-2f, 0f, 3f), new Selector(new ActionNode(grab), new ActionNode(new BTAction_Idle { m_exitTimer = 20f })));
+		GameObject ball = Ball(new Vector3(-2f, 0.2f, 3.5f));
+		taker.m_blackboard.SetValue("TargetObject", ball.transform);
+		Assert.True(Engine.RunUntil(() => grab.isRunning, 1f));
+		taker.SendEvent(new AnimEvent(Rabbids.AnimConfig.MRK_Idle_Start, 0));
+		taker.SetDestination(new Vector3(-2f, 0f, 7f));
+		Assert.True(Engine.RunUntil(() => !grab.isRunning, 2f));
+		taker.m_blackboard.SetValue("TargetObject", ball.transform);
+		Assert.True(Engine.RunUntil(() => taker.DestinationReached(), 3f));
+		List<int> states = new List<int>();
+		for (int i = 0; i < 10; i++)
+		{
+			Engine.Step();
+			states.Add(taker.m_animator.GetCurrentAnimatorStateInfo(0).shortNameHash);
+		}
+		Assert.DoesNotContain(Rabbids.AnimConfig.ANIM_TakeObjectGround, states);
+		Assert.DoesNotContain(Rabbids.AnimConfig.ANIM_TakeObject, states);
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -131,7 +131,7 @@ public class NPC_LookAt : MonoBehaviour {
             m_eyeV = Mathf.Lerp(m_eyeV, 0.5f, this.m_lookAtSpeed * Time.deltaTime);
         }
 
-        if (m_lookAtTarget == null && m_headH == 0.5f && m_headV == 0.5f) {
+        if (m_lookAtTarget == null && Mathf.Approximately(m_headH, 0.5f) && Mathf.Approximately(m_headV, 0.5f)) {
             SetTiltWeight(0f);
             return;
         }

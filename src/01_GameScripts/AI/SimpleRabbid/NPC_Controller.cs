@@ -684,6 +684,7 @@ public class NPC_Controller : GameplayEventSystem
         {
             if (bCachedWaitReachableDest)
                 mb_checkAnimRun = true;
+            mb_waitReachableDest = false;
             m_unreachableDestTimeOut = 0f;
         }
     }
@@ -770,7 +771,7 @@ public class NPC_Controller : GameplayEventSystem
     {
         Vector3 initForward = m_transform.forward;
         float i = 1;
-        while (i < c_quickBlendFrames)
+        while (i <= c_quickBlendFrames)
         {
             m_transform.forward = Vector3.Lerp(initForward, _targetDir, i / c_quickBlendFrames);
             yield return null;
@@ -1002,7 +1003,8 @@ public class NPC_Controller : GameplayEventSystem
             {
                 RemoveCarriedObject(true);
                 Rigidbody rigidbody = carriedObject.GetComponent<Rigidbody>();
-                rigidbody.AddForce(m_carriedObjManager.m_direction.normalized * m_config.m_dropObjForce, ForceMode.Impulse);
+                if (rigidbody)
+                    rigidbody.AddForce(m_carriedObjManager.m_direction.normalized * m_config.m_dropObjForce, ForceMode.Impulse);
 
                 GrabEvent grabEvent = new GrabEvent(gameObject, carriedObject, false);
 

@@ -31,6 +31,12 @@ public class BTAction_CheckLook : ActionTask
         m_looked = false;
     }
 
+    protected override void OnStop()
+    {
+        m_controller.m_VRInteractiveItem.OnOut -= VRInteractiveItem_OnOut;
+        m_controller.m_VRInteractiveItem.OnOver -= VRInteractiveItem_OnOver;
+    }
+
     protected override void OnUpdate()
     {
         if (m_looked)

@@ -22,6 +22,7 @@ public class BTAction_MoveToGiantPlayer : BTAction_MoveToPos
     {
         m_initKeepDitance = m_keepDistance;
         m_defaultTargetPos = m_targetPos.value;
+        m_controller = blackboard.GetValue<NPC_Controller>("Controller");
 
         TeleportWaypoint curWaypoint = GVRHalfHand.Instance.m_curWaypoint;
         if (curWaypoint.m_giantPlayerPos.Length > 0)

@@ -64,7 +64,8 @@ public class BTAction_MoveToPos : ActionTask
         m_controller.SetSpeed(m_moveSpeed);
         m_coroutine = null;
         mb_canExit = false;
-        m_samplePos = m_targetPos.value.position;
+        if (m_targetPos.value != null)
+            m_samplePos = m_targetPos.value.position;
     }
 
     protected override void OnStop()

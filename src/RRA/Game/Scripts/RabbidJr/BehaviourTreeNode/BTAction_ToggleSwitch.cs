@@ -51,6 +51,8 @@ public class BTAction_ToggleSwitch : ActionTask
     protected override void OnStop()
     {
         blackboard.SetValue("TargetSwitch", null);
+        if (m_controller)
+            m_controller.UnregisterListener<AnimEvent>(OnAnimEvent);
     }
 
     protected override void OnUpdate()

@@ -23,7 +23,7 @@ public class BlobShadow : MonoBehaviour
 
     void Start()
     {
-        m_sharedMat = m_blobRenderer.sharedMaterial;
+        m_sharedMat = m_blobRenderer.material;
         m_blobInitialRotation = m_blob.transform.rotation;
     }
 
@@ -43,7 +43,7 @@ public class BlobShadow : MonoBehaviour
 
     private void Update()
     {
-        if (!m_blobRenderer.isVisible)
+        if (m_blobRenderer.enabled && !m_blobRenderer.isVisible)
         {
             return;
         }
@@ -59,6 +59,7 @@ public class BlobShadow : MonoBehaviour
         if (hauteur > distanceMax)
         {
             m_blobRenderer.enabled = false;
+            return;
         }
 
         floorPos.y += onGroundOffset;

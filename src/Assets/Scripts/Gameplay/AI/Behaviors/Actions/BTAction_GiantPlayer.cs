@@ -91,6 +91,7 @@ public class BTAction_GiantPlayer : ActionTask
         if (!blackboard.GetValue<bool>("GiantPlayer"))
         {
             EndAction(true);
+            return;
         }
         if (m_grabbed)
         {

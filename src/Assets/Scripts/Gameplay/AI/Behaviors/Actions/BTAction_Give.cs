@@ -47,6 +47,8 @@ public class BTAction_Give : ActionTask
         m_giveHand = m_giveTargetHand.value;
 
         m_carriedObject = blackboard.GetValue<GameObject>("CarriedObject");
+        m_event = null;
+        m_success = false;
 
         float giveSqrDistance = (m_giveTargetPos.position - m_controller.transform.position).sqrMagnitude;
 
@@ -85,6 +87,7 @@ public class BTAction_Give : ActionTask
             OnGiveEnd(m_controller, m_success);
         }
         m_controller.UnregisterListener(typeof(AnimEvent), OnAnimEventReceive);
+        EventManager.Instance.UnregisterListener<GrabEvent>(OnGrabBroadcast);
 
         m_controller.m_animator.SetBool(m_controller.m_animConfig.PARAM_Give, false);
 

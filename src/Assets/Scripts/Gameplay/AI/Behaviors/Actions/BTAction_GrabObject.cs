@@ -16,6 +16,7 @@ public class BTAction_GrabObject : ActionTask
     Transform m_pivot;
 
     private bool m_animPlayed = false;
+    private Coroutine m_grabCoroutine;
 
     public string m_animOverride;
     [HideInInspector]public int ANIM_animOverride = 0;
@@ -92,6 +93,11 @@ public class BTAction_GrabObject : ActionTask
             m_controller.UnregisterListener(typeof(AnimEvent), OnAnimEvent);    
         }
         EventManager.Instance.UnregisterListener<GrabEvent>(OnGrabEvent);
+        if (m_grabCoroutine != null)
+        {
+            StopCoroutine(m_grabCoroutine);
+            m_grabCoroutine = null;
+        }
 
         m_targetObject.value = null;
 
@@ -109,9 +115,9 @@ public class BTAction_GrabObject : ActionTask
         AnimEvent animEvent = (AnimEvent)_event;
         if (animEvent.m_eventHash == m_controller.m_animConfig.MRK_Idle_Start)
         {
-            if (!m_animPlayed)
+            if (!m_animPlayed && m_grabCoroutine == null)
             {
-                StartCoroutine(StartGrab());
+                m_grabCoroutine = StartCoroutine(StartGrab());
             }
         }
         else if (animEvent.m_eventHash == m_controller.m_animConfig.MRK_Grab_Start)
@@ -156,6 +162,7 @@ public class BTAction_GrabObject : ActionTask
             yield return WaitForTick();
         }
 
+        m_grabCoroutine = null;
         PlayTakeObject();
     }
 

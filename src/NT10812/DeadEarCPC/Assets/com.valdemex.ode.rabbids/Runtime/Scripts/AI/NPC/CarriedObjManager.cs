@@ -44,7 +44,7 @@ public class CarriedObjManager
         if (m_frame <= c_frameToBlend)
         {
             m_carriedTr.rotation = Quaternion.Lerp(m_initRot, m_animRefs.m_snapBone.rotation * m_orientation, m_frame / c_frameToBlend);
-            m_carriedTr.position = Vector3.Lerp(m_initPos, m_animRefs.m_snapBone.position + m_offset, m_frame / c_frameToBlend);
+            m_carriedTr.position = Vector3.Lerp(m_initPos, m_animRefs.m_handSnap.TransformPoint(m_offset), m_frame / c_frameToBlend);
 
             if (m_frame == c_frameToBlend)
             {
