@@ -84,6 +84,14 @@ public class HandToolsTests
 		gun.gameObject.SetActive(true);
 		gun.showItem(false);
 		Assert.False(gun.GetComponent<MeshRenderer>().enabled);
+		// another, never taken, destroyed: it no longer listens to the hand and keeps the saved playtime
+		itemSuckerGun spare = Tools.SuckerGun(new Vector3(0.4f, 1f, 1f));
+		Engine.Step();
+		SaveData.UpdateToolPlaytime(InventoryTools.ToolSuckerGun, 5f);
+		UnityEngine.Object.Destroy(spare.gameObject);
+		Engine.Step();
+		Assert.False(Listens(hand, "OnInventoryOpen", spare));
+		Assert.Equal(5f, SaveData.GetToolPlaytime(InventoryTools.ToolSuckerGun));
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -28,8 +28,9 @@ public class itemSuckerGun : usableItem {
 		}
 	}
 	
-	private void OnDestroy()
+	protected override void OnDestroy()
 	{
+		base.OnDestroy();
 		m_plungerPool.Flush();
 	}
 	

@@ -102,8 +102,9 @@ public class itemChameleonGun : usableItem
 		forceReticleTrue = false;
 	}
 
-	void OnDestroy()
+	protected override void OnDestroy()
 	{
+		base.OnDestroy();
 		if (EventManager.Instance != null)
 		{
 			EventManager.Instance.UnregisterListener<GrabEvent>(OnGrabEventBroadcast);

@@ -125,7 +125,9 @@ public class usableItem : GameplayEventSystem
 
     protected virtual void OnDestroy()
     {
-        SaveData.UpdateToolPlaytime(m_toolType, m_timeUsed);
+        // a tool not held saved its playtime when dropped; one never taken has not loaded it
+        if (m_grabbed)
+            SaveData.UpdateToolPlaytime(m_toolType, m_timeUsed);
         UnregisterEvents();
         if (m_initialised)
         {
