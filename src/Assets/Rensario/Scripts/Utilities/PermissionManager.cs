@@ -85,13 +85,7 @@ public class PermissionManager : MonoBehaviour
 				m_waitingPermission = false;
 				enabled = false;
 
-				TextAsset data = Resources.Load<TextAsset>("Data/Localization/Strings");
-				if (data == null)
-				{
-					m_art.SetActive(false);
-					m_loadingMenu.enabled = false;
-					m_dataWarning.SetActive(true);
-				}
+				Awake();	// permission granted: the localization data check
 			}
 		}
 	}
