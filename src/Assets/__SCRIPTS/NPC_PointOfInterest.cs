@@ -57,6 +57,13 @@ public class NPC_PointOfInterest : MonoBehaviour {
     }
 
     protected virtual void OnDisable() {
+        if (mb_active) {
+            if (mb_resetLookAtTargetOnExit) {
+                ResetLookAtTarget();
+            }
+            m_npcController = null;
+            m_curCooldown = m_cooldown;
+        }
         mb_active = false;
     }
 
