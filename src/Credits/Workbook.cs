@@ -1,5 +1,7 @@
+using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Xml.Serialization;
 
 [XmlRoot(ElementName = "Font", Namespace = "http://www.w3.org/TR/REC-html40")]
@@ -74,4 +76,28 @@ public class Column
     public string Width { get; set; }
     [XmlAttribute(AttributeName = "Span", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
     public string Span { get; set; }
+}
+
+// Root of the credits sheet (SpreadsheetML 2003, the XML form of an Excel workbook); the other types of the
+// sheet are above and in the files beside this one.
+[XmlRoot(ElementName = "Workbook", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+public class Workbook
+{
+    private const string c_creditsPath = "Data/Credits";
+
+    [XmlElement(ElementName = "Styles", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+    public Styles Styles { get; set; }
+    [XmlElement(ElementName = "Worksheet", Namespace = "urn:schemas-microsoft-com:office:spreadsheet")]
+    public Worksheet Worksheet { get; set; }
+
+    // reads the credits sheet shipped as the text asset Resources/Data/Credits
+    public static Workbook Load()
+    {
+        TextAsset sheet = Resources.Load<TextAsset>(c_creditsPath);
+        XmlSerializer serializer = new XmlSerializer(typeof(Workbook));
+        using (StringReader reader = new StringReader(sheet.text))
+        {
+            return (Workbook)serializer.Deserialize(reader);
+        }
+    }
 }
