@@ -216,7 +216,7 @@ public class TrackingManager : MonoBehaviour {
 
             SendEvent("02_SESSION_END", new Dictionary<string, object> {
                 {"totalPlayTime", (int)SaveData.GetPlayTime() },
-                {"Session_nb", (int)SaveData.GetSessionNumber() },
+                {"Session_nb", SaveData.GetSessionNumber() },
                 {"sessionPlayTime", (int)Time.time },
                 {"nbKey", SaveData.GetObtainedCodeCount() },
                 {"nbtoy", SaveData.GetObtainedGiftsCount() },
@@ -280,7 +280,7 @@ public class TrackingManager : MonoBehaviour {
 	public void SendEventItemChange(InventoryTools _item, bool bymenu)
 	{
         SendEvent("tool.change", new Dictionary<string, object> {
-            { "totalPlayTime",  (int)SaveData.GetPlayTime() + (float)loadingManager.Instance.GetCurrentMapPlayTime() },
+            { "totalPlayTime",  (int)SaveData.GetPlayTime() + loadingManager.Instance.GetCurrentMapPlayTime() },
             { "nbKey",  SaveData.GetObtainedCodeCount() },
             { "lastScene", GetMapShortName(loadingManager.Instance.m_currentScene) },
             { "toolName", _item.ToString() },
