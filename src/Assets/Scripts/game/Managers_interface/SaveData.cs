@@ -67,7 +67,7 @@ public static class SaveData
 
 	public static void UnlockEverything()
 	{
-		for (int level = 0; level < 6; level++)
+		for (int level = 0; level < (int)Levels.Count; level++)
 		{
 			SetCodePicked((Levels)level);
 			SetCodeDecrypted((Levels)level);
@@ -91,7 +91,7 @@ public static class SaveData
 	public static void ClearCollectedGifts()
 	{
 		UnlockEverything();
-		for (int level = 0; level < 6; level++)
+		for (int level = 0; level < (int)Levels.Count; level++)
 		{
 			saveData.m_levelInfos[level].m_giftPicked = false;
 			saveData.m_levelInfos[level].m_giftUnpacked = false;
