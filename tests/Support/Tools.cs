@@ -273,7 +273,7 @@ public static class Tools
 		return gun;
 	}
 
-	// ---- prototypes (dorroNor): the guns turn their own pivot, the teleporter rides in front of the hand
+	// ---- prototypes (Sources/Runtime/InventoryItems): the guns turn their own pivot, the teleporter rides in front of the hand
 
 	public static T Prototype<T>(GameObject _parent) where T : MonoBehaviour
 	{
