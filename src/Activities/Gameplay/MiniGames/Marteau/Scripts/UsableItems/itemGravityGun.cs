@@ -25,8 +25,8 @@ public class itemGravityGun : usableItem {
 		m_remoteScript.OnInventoryClose += OnInventoryClose;
 		
 		//detect if we're dead and came back to life
-		GrabItem component = GetComponent<GrabItem>();
-		if (component && m_remoteScript.m_grabbedObject == gameObject)
+		GrabItem grabItem = GetComponent<GrabItem>();
+		if (grabItem && m_remoteScript.m_grabbedObject == gameObject)
 		{
 			OnGrab();
 		}
