@@ -85,7 +85,7 @@ public class itemSuckerGun : usableItem {
 
 			if (wwiseIdShoot.Length > 0)
 			{
-				AkSoundEngine.PostEvent(wwiseIdShoot, base.gameObject);
+				AkSoundEngine.PostEvent(wwiseIdShoot, gameObject);
 			}
 
 			StartCoroutine(PrepareNextPlunger());
@@ -107,7 +107,7 @@ public class itemSuckerGun : usableItem {
 
 		if (wwiseIdRefill.Length > 0)
 		{
-			AkSoundEngine.PostEvent(wwiseIdRefill, base.gameObject);
+			AkSoundEngine.PostEvent(wwiseIdRefill, gameObject);
 		}
 	}
 	
@@ -166,7 +166,7 @@ public class itemSuckerGun : usableItem {
 					
 					if (wwiseIdRefill.Length > 0)
 					{
-						AkSoundEngine.PostEvent(wwiseIdRefill, base.gameObject);
+						AkSoundEngine.PostEvent(wwiseIdRefill, gameObject);
 					}
 				}
 				
