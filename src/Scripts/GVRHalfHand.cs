@@ -469,8 +469,7 @@ public class GVRHalfHand : GameplayEventSystem
 
     private void OnGiveEvent(GameplayEvent _event)
     {
-        GiveEvent events = _event as GiveEvent;
-        m_giveEvent = events;
+        m_giveEvent = _event as GiveEvent;
     }
 
     public void ElbowConfigChange()
