@@ -742,15 +742,15 @@ public class GVRHalfHand : GameplayEventSystem
 
     void ResetLayers()
     {
-        gameObject.layer = 12;
-        m_reticle.layer = 2;
+        gameObject.layer = (int)Constant.Layer.Interactive;
+        m_reticle.layer = (int)Constant.Layer.IgnoreRaycast;
         if (m_grabbedObject)
         {
             m_grabbedObject.layer = m_toolLayer;
         }
         if (m_ourRemoteObject)
         {
-            m_ourRemoteObject.layer = 0;
+            m_ourRemoteObject.layer = (int)Constant.Layer.Default;
         }
     }
 
@@ -1481,7 +1481,7 @@ public class GVRHalfHand : GameplayEventSystem
         }
         else
         {
-            if (_selectedObject.layer == 18)
+            if (_selectedObject.layer == (int)Constant.Layer.Switch)
             {//switch
                 GPE_Switch gs = _selectedObject.GetComponent<GPE_Switch>();
                 if (gs && (!gs.CanToggle()))
@@ -1628,7 +1628,7 @@ public class GVRHalfHand : GameplayEventSystem
 
     bool CanTryGrab()
     {
-        return m_selectedObject && m_selectedObject.layer != 18 && m_grabbedUsableItem && m_grabbedUsableItem.IsGrabAllowed();
+        return m_selectedObject && m_selectedObject.layer != (int)Constant.Layer.Switch && m_grabbedUsableItem && m_grabbedUsableItem.IsGrabAllowed();
     }
 
     void ActivateGrabbedItem()

@@ -412,7 +412,7 @@ public class itemWorldShrinker : usableItem {
 		if(AIUtils.IsInventoryUI(_selectedObject))
 			return;
 
-        if(_selectedObject.layer == 18)
+        if(_selectedObject.layer == (int)Constant.Layer.Switch)
         {
             GPE_Switch _switch = _selectedObject.GetComponent<GPE_Switch>();
             if(_switch && !_switch.CanToggle())

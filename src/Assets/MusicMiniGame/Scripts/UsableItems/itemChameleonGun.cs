@@ -166,11 +166,11 @@ public class itemChameleonGun : usableItem
 	{
 		if (_transformHit != null)
 		{
-			if (_transformHit.gameObject.layer == 12)
+			if (_transformHit.gameObject.layer == (int)Constant.Layer.Interactive)
 			{
 				RaycastManager.Instance.m_reticleDisplay.setReticleInteraction(reticleIsActive);
 			}
-			else if (_transformHit.gameObject.layer == 11)
+			else if (_transformHit.gameObject.layer == (int)Constant.Layer.PlayerInteractive)
 			{
 				Stanag stanagPainting = _transformHit.gameObject.GetComponent<Stanag>();
 				

@@ -165,7 +165,7 @@ public class GravityGun : MonoBehaviour
 
             m_grabbedObject = null;
         }
-        else if (m_hoveredObject && m_hoveredObject.layer == 12)
+        else if (m_hoveredObject && m_hoveredObject.layer == (int)Constant.Layer.Interactive)
         {
             // Grabbe hovered object
             m_curGrabTime = m_grabTime;

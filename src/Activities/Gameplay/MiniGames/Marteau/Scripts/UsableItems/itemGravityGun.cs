@@ -82,7 +82,7 @@ public class itemGravityGun : usableItem {
 			
 			m_grabbedObject = null;
 			m_lineRenderer.enabled = true;
-		} else if (m_hoveredObject && m_hoveredObject.layer == 12) {
+		} else if (m_hoveredObject && m_hoveredObject.layer == (int)Constant.Layer.Interactive) {
 			//Grab an item
 			m_curGrabTime = m_grabTime;
 			m_grabbedObject = m_hoveredObject;
