@@ -25,8 +25,8 @@ public class itemGravityGun : usableItem {
 		m_remoteScript.OnInventoryClose += OnInventoryClose;
 		
 		//detect if we're dead and came back to life
-		GrabItem component = GetComponent<GrabItem>();
-		if (component && m_remoteScript.m_grabbedObject == gameObject)
+		GrabItem grabItem = GetComponent<GrabItem>();
+		if (grabItem && m_remoteScript.m_grabbedObject == gameObject)
 		{
 			OnGrab();
 		}
@@ -82,7 +82,7 @@ public class itemGravityGun : usableItem {
 			
 			m_grabbedObject = null;
 			m_lineRenderer.enabled = true;
-		} else if (m_hoveredObject && m_hoveredObject.layer == 12) {
+		} else if (m_hoveredObject && m_hoveredObject.layer == (int)Constant.Layer.Interactive) {
 			//Grab an item
 			m_curGrabTime = m_grabTime;
 			m_grabbedObject = m_hoveredObject;
