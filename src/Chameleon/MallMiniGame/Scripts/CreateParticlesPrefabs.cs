@@ -45,10 +45,10 @@ namespace MallMiniGame{
 
         // pour le projectile du flamethrower, besoin d'instancier un effet vfx, tout en y ajoutant des composants manquant comme les colliders
         IEnumerator createFlamethrowerPrefab(){ 
-            GameObject flameThrowerProj = Instantiate(flameThrowerProjectile, new Vector3(0, -500, 0), Quaternion.identity) as GameObject;
+            GameObject flameThrowerProj = Instantiate(flameThrowerProjectile, new Vector3(0, -500, 0), Quaternion.identity);
             flameThrowerProj.name = flameThrowerProjectile.name;
             FlameThrower flameThrowerScript = flameThrowerProj.GetComponent<FlameThrower>();
-            GameObject cloneParticle = Instantiate(flameThrowerFXPrefab, new Vector3(0, -500, 0), Quaternion.identity) as GameObject; // apparaît en dehors de l'écran tout d'abord
+            GameObject cloneParticle = Instantiate(flameThrowerFXPrefab, new Vector3(0, -500, 0), Quaternion.identity); // apparaît en dehors de l'écran tout d'abord
             cloneParticle.name = flameThrowerFXPrefab.name;
 
             yield return null;
@@ -83,10 +83,10 @@ namespace MallMiniGame{
 
         // pour le projectile du soda, besoin d'instancier un effet vfx, tout en y ajoutant des composants manquant comme les colliders
         IEnumerator createSodaPrefab(){ 
-            GameObject missileProj = Instantiate(sodaProjectile, new Vector3(0, -500, 0), Quaternion.identity) as GameObject;
+            GameObject missileProj = Instantiate(sodaProjectile, new Vector3(0, -500, 0), Quaternion.identity);
             missileProj.name = sodaProjectile.name;
             Missile missileScript = missileProj.GetComponent<Missile>();
-            GameObject cloneParticle = Instantiate(sodaFXPrefab, new Vector3(0, -500, 0), Quaternion.identity) as GameObject;
+            GameObject cloneParticle = Instantiate(sodaFXPrefab, new Vector3(0, -500, 0), Quaternion.identity);
             cloneParticle.name = sodaFXPrefab.name;
 
             yield return null;
@@ -106,7 +106,7 @@ namespace MallMiniGame{
 
         // on créé le prefab de l'effet de la watermelon avec le personnalisé qui permet de gérer les fragments
         IEnumerator createWatermelonSpash(){
-            GameObject cloneParticle = Instantiate(watermelonFXPrefab, new Vector3(0, -500, 0), Quaternion.identity) as GameObject;
+            GameObject cloneParticle = Instantiate(watermelonFXPrefab, new Vector3(0, -500, 0), Quaternion.identity);
             cloneParticle.name = watermelonFXPrefab.name;
 
             yield return null;
@@ -137,7 +137,7 @@ namespace MallMiniGame{
             GameObject obj = createObjectWithName(_objectName);
             GenericFXController script = obj.AddComponent<GenericFXController>();
 
-            GameObject cloneParticle = Instantiate(_prefab, new Vector3(0, -500, 0), Quaternion.identity) as GameObject;
+            GameObject cloneParticle = Instantiate(_prefab, new Vector3(0, -500, 0), Quaternion.identity);
             yield return null;
 
             setTransformProperties(cloneParticle, obj, _localPosition, _localScale, _localRotation);
@@ -162,7 +162,7 @@ namespace MallMiniGame{
             RabbidsFlame script = obj.AddComponent<RabbidsFlame>();
             script.enabled = false;
 
-            GameObject cloneParticle = Instantiate(flameFXPrefab, new Vector3(0, -500, 0), Quaternion.identity) as GameObject;
+            GameObject cloneParticle = Instantiate(flameFXPrefab, new Vector3(0, -500, 0), Quaternion.identity);
             yield return null;
 
             setTransformProperties(cloneParticle, obj, Vector3.zero, Vector3.one, Quaternion.identity);
@@ -183,7 +183,7 @@ namespace MallMiniGame{
             GameObject obj = createObjectWithName("CornProjectile");
             CornFx script = obj.AddComponent<CornFx>();
 
-            GameObject cloneParticle = Instantiate(cornFXPrefab, new Vector3(0, -500, 0), Quaternion.identity) as GameObject;
+            GameObject cloneParticle = Instantiate(cornFXPrefab, new Vector3(0, -500, 0), Quaternion.identity);
             yield return null;
 
             setTransformProperties(cloneParticle, obj, Vector3.zero, Vector3.one, Quaternion.identity);
@@ -224,7 +224,7 @@ namespace MallMiniGame{
             GameObject obj = createObjectWithName(_name);
             CornHit script = obj.AddComponent<CornHit>();
 
-            GameObject cloneParticle = Instantiate(_prefab, new Vector3(0, -500, 0), Quaternion.identity) as GameObject;
+            GameObject cloneParticle = Instantiate(_prefab, new Vector3(0, -500, 0), Quaternion.identity);
             yield return null;
 
             setTransformProperties(cloneParticle, obj, Vector3.zero, Vector3.one, Quaternion.identity);

@@ -160,7 +160,7 @@ namespace MallMiniGame
             IsOnChecklist = _isOnChecklist;
             name = name.Replace("(Clone)", string.Empty);
 
-            offset = (float)heightOffset.localPosition.y / 2f;
+            offset = heightOffset.localPosition.y / 2f;
 
             mRigidbody = GetComponent<Rigidbody>();
             mRigidbody.isKinematic = true;

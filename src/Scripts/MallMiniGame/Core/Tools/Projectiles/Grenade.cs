@@ -28,7 +28,7 @@ namespace MallMiniGame
             }
 
 
-            NPC_Controller rabbid = ((Component)_other.transform).GetComponent<NPC_Controller>();
+            NPC_Controller rabbid = _other.transform.GetComponent<NPC_Controller>();
             if (rabbid != null)
             {
                 rabbid.SendEvent(new HitEvent(HitEvent.HitType.SodaWatermelon, true));

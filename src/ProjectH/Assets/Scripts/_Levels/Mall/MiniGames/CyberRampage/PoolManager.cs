@@ -146,7 +146,7 @@ namespace MallMiniGame
 
 		private GameObject instantiateObjectOfType(string _type)
 		{
-			clone = (GameObject)Instantiate(originalObjects[_type]);
+			clone = Instantiate(originalObjects[_type]);
 			clone.transform.position = new Vector3(0, -1000, 0);
 			return clone;
 		}
