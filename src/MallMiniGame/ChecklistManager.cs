@@ -104,7 +104,7 @@ namespace MallMiniGame
 
         public void CheckSessionStatus()
         {
-            if (Singleton<GameState>.Instance.status == GameStatus.victory)
+            if (GameState.Instance.status == GameStatus.victory)
             {
                 return;
             }
@@ -114,14 +114,14 @@ namespace MallMiniGame
             {
                 remainingObjects += (checklistIngredients[i].IsCollected || checklistIngredients[i].status == ChecklistIngredientStatus.destroyed) ? 0 : 1;
             }
-            if(remainingObjects == 5 - Singleton<GameState>.Instance.activateRabbidsAfter && !introActivated)
+            if(remainingObjects == 5 - GameState.Instance.activateRabbidsAfter && !introActivated)
             {
                 introActivated = true;
-                Singleton<GameState>.Instance.Intro();
+                GameState.Instance.Intro();
             }
 
             int destroyedIngredientsNumber=checklistIngredients.FindAll(x => x.status == ChecklistIngredientStatus.destroyed).Count;
-            Singleton<GameState>.Instance.CheckActivateRabbid(5-destroyedIngredientsNumber-remainingObjects);
+            GameState.Instance.CheckActivateRabbid(5-destroyedIngredientsNumber-remainingObjects);
 
             if (remainingObjects == 0)
             {
@@ -138,7 +138,7 @@ namespace MallMiniGame
                 {
                     scores.m_UI_Medal.ShowMedal(UI_ScorePoints.eScoreMedals.ScoreMedalsSilver, true);
                 }
-                Singleton<GameState>.Instance.GameWon();
+                GameState.Instance.GameWon();
 
                 AkSoundEngine.PostEvent("Play_Jingle_Mall_Win", scores.gameObject);
             }
@@ -210,7 +210,7 @@ namespace MallMiniGame
 
         void collectIngredient(IngredientsIDs _itemId, int quantity = 1)
         {
-            if (Singleton<GameState>.Instance.status == GameStatus.victory)
+            if (GameState.Instance.status == GameStatus.victory)
             {
                 return;
             }
@@ -231,7 +231,7 @@ namespace MallMiniGame
 
         void releaseIngredient(IngredientsIDs _itemId, int _quantity = 1)
         {
-            if (Singleton<GameState>.Instance.status == GameStatus.victory)
+            if (GameState.Instance.status == GameStatus.victory)
             {
                 return;
             }
@@ -247,7 +247,7 @@ namespace MallMiniGame
 
         void collectByRabbid(IngredientsIDs _itemId)
         {
-            if (Singleton<GameState>.Instance.status == GameStatus.victory)
+            if (GameState.Instance.status == GameStatus.victory)
             {
                 return;
             }
@@ -261,7 +261,7 @@ namespace MallMiniGame
 
         void rabbidDrop(IngredientsIDs _itemId)
         {
-            if (Singleton<GameState>.Instance.status == GameStatus.victory)
+            if (GameState.Instance.status == GameStatus.victory)
             {
                 return;
             }
@@ -276,7 +276,7 @@ namespace MallMiniGame
 
         void eatenByRabbid(IngredientsIDs _itemId)
         {
-            if (Singleton<GameState>.Instance.status == GameStatus.victory)
+            if (GameState.Instance.status == GameStatus.victory)
             {
                 return;
             }
@@ -428,7 +428,7 @@ namespace MallMiniGame
                 return;
             }
 
-            Ingredient _ingredient = Singleton<MallIngredientsSpawnController>.Instance.GetChecklistIngredientWithId(checklistIngredients[index].ingredientId);
+            Ingredient _ingredient = MallIngredientsSpawnController.Instance.GetChecklistIngredientWithId(checklistIngredients[index].ingredientId);
             if(!_ingredient.IsOnTheShelf)
             {
                 return;
@@ -456,7 +456,7 @@ namespace MallMiniGame
 
         public void PlaySecondRunTeleportTutorial()
         {
-            Ingredient _ingredient = Singleton<MallIngredientsSpawnController>.Instance.GetChecklistIngredientWithId(checklistIngredients[index].ingredientId);
+            Ingredient _ingredient = MallIngredientsSpawnController.Instance.GetChecklistIngredientWithId(checklistIngredients[index].ingredientId);
             if(!_ingredient.gameObject.activeInHierarchy && secondRunTutorialPlayed<2)
             {
                 TutorialManager.Instance.PlayTutorial(tutorialID.Tuto_Mall_GEN_200);

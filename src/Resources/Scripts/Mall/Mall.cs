@@ -63,7 +63,7 @@ namespace MallMiniGame
 				}
 			}
 
-			Vector3 pos = Singleton<POIController>.Instance.GetPOIBackMallScene(_activateRabbid.rabbidIndex).transform.position;
+			Vector3 pos = POIController.Instance.GetPOIBackMallScene(_activateRabbid.rabbidIndex).transform.position;
 			npcControllers[_activateRabbid.rabbidIndex].transform.position = pos;
 			npcControllers[_activateRabbid.rabbidIndex].mb_immuneCoucou = true;
 			npcControllers[_activateRabbid.rabbidIndex].gameObject.SetActive(true);

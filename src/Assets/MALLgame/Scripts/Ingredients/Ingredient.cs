@@ -134,7 +134,7 @@ namespace MallMiniGame
         public void TakeHit(Vector3 forceDirection)
         {
             mRigidbody.isKinematic = false;
-            mRigidbody.AddForce(Singleton<IngredientsManager>.Instance.forceDirectionMultiplier * forceDirection, ForceMode.Impulse);
+            mRigidbody.AddForce(IngredientsManager.Instance.forceDirectionMultiplier * forceDirection, ForceMode.Impulse);
             IsOnSpawnPoint = false;
 
             StartCoroutine(waitToReposition(false));
@@ -262,8 +262,8 @@ namespace MallMiniGame
 
             OnCollectByRabbidEvent?.Fire(details.uiIngredientRef.ingredientId);
 
-            if (Singleton<GameState>.Instance != null)
-                Singleton<GameState>.Instance.RabbidCollectsIngredient(this.gameObject);
+            if (GameState.Instance != null)
+                GameState.Instance.RabbidCollectsIngredient(this.gameObject);
 
             if (chameleonGun != null && chameleonGun.currentMunition != null)
             {
@@ -292,8 +292,8 @@ namespace MallMiniGame
                 npcController.m_blackboard.SetValue("Mad", true);
                 OnChameleonStealIngredient?.Fire(details.ingredientId);
 
-                if (Singleton<GameState>.Instance != null)
-                    Singleton<GameState>.Instance.RabbidDropsIngredient(this.gameObject);
+                if (GameState.Instance != null)
+                    GameState.Instance.RabbidDropsIngredient(this.gameObject);
 
                 npcController = null; //  needed to avoid ingredient to be repositioned after it's dropped by the rabbid on map
             }
@@ -436,12 +436,12 @@ namespace MallMiniGame
 
                 if (IsOnChecklist)
                 {
-                    yield return Yield.Get(Singleton<IngredientsManager>.Instance.reposionTimeForChecklistIngredients);
+                    yield return Yield.Get(IngredientsManager.Instance.reposionTimeForChecklistIngredients);
                     repositionChecklistIngredient();
                 }
                 else
                 {
-                    random = UnityEngine.Random.Range(Singleton<IngredientsManager>.Instance.repoolTimeForNormalIngredients.x, Singleton<IngredientsManager>.Instance.repoolTimeForNormalIngredients.y);
+                    random = UnityEngine.Random.Range(IngredientsManager.Instance.repoolTimeForNormalIngredients.x, IngredientsManager.Instance.repoolTimeForNormalIngredients.y);
                     yield return Yield.Get(random);
                     RepoolObject();
                 }
@@ -451,7 +451,7 @@ namespace MallMiniGame
         private float calculateHeight()
         {
             result = 0;
-            if (Physics.Raycast(disapperSmokePosition.position, Vector3.down, out hit, 5, Singleton<MallIngredientsSpawnController>.Instance.checkHeightLayerMask))
+            if (Physics.Raycast(disapperSmokePosition.position, Vector3.down, out hit, 5, MallIngredientsSpawnController.Instance.checkHeightLayerMask))
             {
                 result = Vector3.Distance(disapperSmokePosition.position, hit.point);
             }

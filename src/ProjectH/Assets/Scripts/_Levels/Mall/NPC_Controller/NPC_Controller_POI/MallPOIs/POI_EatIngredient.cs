@@ -44,7 +44,7 @@ namespace MallMiniGame
                 }
 
             }
-            else if (Singleton<POIController>.Instance.GetEatIngredientPOI() != this)
+            else if (POIController.Instance.GetEatIngredientPOI() != this)
             {
                 ReleaseNPCController();
             }
@@ -87,7 +87,7 @@ namespace MallMiniGame
                 ReleaseNPCController();
                 return true;
             }
-            else if (m_npcController.m_blackboard.GetValue<bool>("HitRabbid") || m_npcController.m_blackboard.GetValue<bool>("Mad") || m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject") == null || Singleton<Mall>.Instance.gameEnd)
+            else if (m_npcController.m_blackboard.GetValue<bool>("HitRabbid") || m_npcController.m_blackboard.GetValue<bool>("Mad") || m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject") == null || Mall.Instance.gameEnd)
             {
                 m_npcController.m_blackboard.SetValue("EatIngredient", false);
                 BTAction_Mall.npcControllerStealIngredient = null;

@@ -19,7 +19,7 @@ namespace MallMiniGame
             {
                 m_npcController.m_blackboard.SetValue("BackMall", false);
 
-                if ((Singleton<Mall>.Instance.gameEnd && !m_npcController.m_blackboard.GetValue<bool>("GiantPlayer") && Vector3.Distance(transform.position, m_npcController.transform.position) < 1f))
+                if ((Mall.Instance.gameEnd && !m_npcController.m_blackboard.GetValue<bool>("GiantPlayer") && Vector3.Distance(transform.position, m_npcController.transform.position) < 1f))
                 {
                     m_npcController.gameObject.SetActive(false);
                 }
@@ -32,7 +32,7 @@ namespace MallMiniGame
         {
             base.Update();
 
-            if (mb_active && Singleton<Mall>.Instance.gameEnd && m_npcController != null)
+            if (mb_active && Mall.Instance.gameEnd && m_npcController != null)
             {
                 m_npcController.gameObject.SetActive(false);
             }
@@ -55,9 +55,9 @@ namespace MallMiniGame
                     _ingredient.Shoot(Vector3.zero, 0, 0);
                     _ingredient.AddHitedRabbid(_npcController);
                     BTAction_DropIngredient.OnDropIngredient.Fire(_ingredient.details.ingredientId);
-                    if (Singleton<GameState>.Instance != null)
+                    if (GameState.Instance != null)
                     {
-                        Singleton<GameState>.Instance.RabbidDropsIngredient(_carriedObject);
+                        GameState.Instance.RabbidDropsIngredient(_carriedObject);
                     }
                    
                 }
