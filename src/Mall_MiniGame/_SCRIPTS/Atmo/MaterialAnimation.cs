@@ -44,14 +44,14 @@ namespace MallMiniGame
             }
             frames.Add(frameKey, new Frame[lines * columns]);
 
-            float metrink1 = 1f / lines;
-            float metrink2 = 1f / columns;
+            float frameHeight = 1f / lines;
+            float frameWidth = 1f / columns;
             int counter = 0;
             for (int j = 0; j < lines; j++)
             {
                 for (int i = 0; i < columns; i++)
                 {
-                    frames[frameKey][counter] = new Frame(metrink2 * i, 1f - metrink1 * j + (1f - metrink1));
+                    frames[frameKey][counter] = new Frame(frameWidth * i, 1f - frameHeight * j + (1f - frameHeight));
                     counter++;
                 }
             }

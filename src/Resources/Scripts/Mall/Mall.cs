@@ -88,10 +88,10 @@ namespace MallMiniGame
 			{
 				if(npcControllerStealIngredient == BTAction_Mall.npcControllerStealIngredient)
 				{
-					Transform transform = npcControllerStealIngredient.m_blackboard.GetValue<Transform>("TargetObject");
-					if(transform != null)
+					Transform targetObject = npcControllerStealIngredient.m_blackboard.GetValue<Transform>("TargetObject");
+					if(targetObject != null)
 					{
-						Ingredient ingredient = transform.GetComponent<Ingredient>();
+						Ingredient ingredient = targetObject.GetComponent<Ingredient>();
 						if(ingredient != null && ingredient.stanag != null && Vector3.Distance(ingredient.stanag.transform.position, npcControllerStealIngredient.transform.position) <= mallConfig.MinDistancePlayIndicationTutorial)
 						{
 							if(ingredient.stanag.transform.localPosition.x < 0)

@@ -61,8 +61,8 @@ namespace MallMiniGame
             {
                 m_npcController.UnregisterListener(typeof(AnimEvent), OnAnimSwallowObjectExit);
 
-                var temp = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
-                Ingredient _ingredient = temp == null ? null : temp.GetComponent<Ingredient>();
+                var _carriedObject = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
+                Ingredient _ingredient = _carriedObject == null ? null : _carriedObject.GetComponent<Ingredient>();
                 
                 if (_ingredient != null)
                 {
