@@ -63,7 +63,7 @@ namespace MallMiniGame
 				}
 			}
 
-			Vector3 pos = Singleton<POIController>.Instance.GetPOIBackMallScene(_activateRabbid.rabbidIndex).transform.position;
+			Vector3 pos = POIController.Instance.GetPOIBackMallScene(_activateRabbid.rabbidIndex).transform.position;
 			npcControllers[_activateRabbid.rabbidIndex].transform.position = pos;
 			npcControllers[_activateRabbid.rabbidIndex].mb_immuneCoucou = true;
 			npcControllers[_activateRabbid.rabbidIndex].gameObject.SetActive(true);
@@ -88,10 +88,10 @@ namespace MallMiniGame
 			{
 				if(npcControllerStealIngredient == BTAction_Mall.npcControllerStealIngredient)
 				{
-					Transform transform = npcControllerStealIngredient.m_blackboard.GetValue<Transform>("TargetObject");
-					if(transform != null)
+					Transform targetObject = npcControllerStealIngredient.m_blackboard.GetValue<Transform>("TargetObject");
+					if(targetObject != null)
 					{
-						Ingredient ingredient = transform.GetComponent<Ingredient>();
+						Ingredient ingredient = targetObject.GetComponent<Ingredient>();
 						if(ingredient != null && ingredient.stanag != null && Vector3.Distance(ingredient.stanag.transform.position, npcControllerStealIngredient.transform.position) <= mallConfig.MinDistancePlayIndicationTutorial)
 						{
 							if(ingredient.stanag.transform.localPosition.x < 0)

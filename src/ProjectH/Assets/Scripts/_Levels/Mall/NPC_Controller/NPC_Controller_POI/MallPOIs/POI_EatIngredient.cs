@@ -44,7 +44,7 @@ namespace MallMiniGame
                 }
 
             }
-            else if (Singleton<POIController>.Instance.GetEatIngredientPOI() != this)
+            else if (POIController.Instance.GetEatIngredientPOI() != this)
             {
                 ReleaseNPCController();
             }
@@ -61,8 +61,8 @@ namespace MallMiniGame
             {
                 m_npcController.UnregisterListener(typeof(AnimEvent), OnAnimSwallowObjectExit);
 
-                var temp = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
-                Ingredient _ingredient = temp == null ? null : temp.GetComponent<Ingredient>();
+                var _carriedObject = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
+                Ingredient _ingredient = _carriedObject == null ? null : _carriedObject.GetComponent<Ingredient>();
                 
                 if (_ingredient != null)
                 {
@@ -87,7 +87,7 @@ namespace MallMiniGame
                 ReleaseNPCController();
                 return true;
             }
-            else if (m_npcController.m_blackboard.GetValue<bool>("HitRabbid") || m_npcController.m_blackboard.GetValue<bool>("Mad") || m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject") == null || Singleton<Mall>.Instance.gameEnd)
+            else if (m_npcController.m_blackboard.GetValue<bool>("HitRabbid") || m_npcController.m_blackboard.GetValue<bool>("Mad") || m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject") == null || Mall.Instance.gameEnd)
             {
                 m_npcController.m_blackboard.SetValue("EatIngredient", false);
                 BTAction_Mall.npcControllerStealIngredient = null;
