@@ -117,7 +117,7 @@ public class BTAction_Flee : ActionTask
         samplePos += fleeDir;
 
         NavMeshHit hitPoint;
-        if(NavMesh.SamplePosition(samplePos, out hitPoint, m_fleeRange, -1))
+        if(NavMesh.SamplePosition(samplePos, out hitPoint, m_fleeRange, NavMesh.AllAreas))
         {   
             m_controller.SetDestination(hitPoint.position);
         }
