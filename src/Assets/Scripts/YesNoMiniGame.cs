@@ -258,12 +258,12 @@ public class YesNoMiniGame : MiniGameBehavior
 
         else
         {
-            var oldIndex = m_index;
-            while (oldIndex == m_index || oldIndex == m_secondIndex)
+            var newIndex = m_index;
+            while (newIndex == m_index || newIndex == m_secondIndex)
             {
-                oldIndex = UnityEngine.Random.Range(0, Targets.Length);
+                newIndex = UnityEngine.Random.Range(0, Targets.Length);
             }
-            m_index = oldIndex;
+            m_index = newIndex;
             m_secondIndex = m_index;
             StartCoroutine(EnableGo(Targets[m_index].gameObject, m_index));
             m_twice = false;

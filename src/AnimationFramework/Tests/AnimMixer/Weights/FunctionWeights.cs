@@ -12,9 +12,9 @@ public class FunctionWeights
     {
         foreach (LayerWeight weight in this.m_layerWeights)
         {
-            foreach (int num in weight.m_targetLayers)
+            foreach (int layerIndex in weight.m_targetLayers)
             {
-                m_anim.SetLayerWeight(num, weight.m_weightCurve.Evaluate(this.m_userWeight));
+                m_anim.SetLayerWeight(layerIndex, weight.m_weightCurve.Evaluate(this.m_userWeight));
             }
         }
     }
