@@ -118,10 +118,7 @@ public class SpriteVertexAnim : MonoBehaviour
 
         curObj.GetComponent<MeshFilter>().mesh = _mesh;
 
-        Texture curTexture = _texture;
-        Material curMaterial = _material;
-
-        curObj.GetComponent<Renderer>().sharedMaterial = curMaterial;
-        curObj.GetComponent<Renderer>().sharedMaterial.mainTexture = curTexture;
+        curObj.GetComponent<Renderer>().sharedMaterial = _material;
+        curObj.GetComponent<Renderer>().sharedMaterial.mainTexture = _texture;
     }
 }
