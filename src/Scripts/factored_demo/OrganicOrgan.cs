@@ -158,7 +158,7 @@ public class OrganicOrgan : MonoBehaviour
 	{
 		m_goodNoteAlreadyPlayed = false;
 		yield return Yielders.Get(delay);
-		if ((bool)m_CardGood)
+		if (m_CardGood)
 		{
 			m_CardGood.SetActive(value: false);
 		}
@@ -185,7 +185,7 @@ public class OrganicOrgan : MonoBehaviour
 		{
 			OnHymnEnd();
 		}
-		if ((bool)m_currentCard)
+		if (m_currentCard)
 		{
 			m_currentCard.SetActive(value: false);
 		}
@@ -209,7 +209,7 @@ public class OrganicOrgan : MonoBehaviour
 				EventManager.Instance.SendEvent(evt);
 			}
 		};
-		if ((bool)m_currentCard)
+		if (m_currentCard)
 		{
 			m_currentCard.SetActive(value: false);
 		}
@@ -228,7 +228,7 @@ public class OrganicOrgan : MonoBehaviour
 	private void HideCurrentNote()
 	{
 		m_waitingNote = false;
-		if ((bool)m_currentCard)
+		if (m_currentCard)
 		{
 			m_currentCard.SetActive(value: false);
 		}
@@ -236,7 +236,7 @@ public class OrganicOrgan : MonoBehaviour
 
 	private void OnGrabEvent(GameplayEvent _event)
 	{
-		GrabEvent grabEvent = (GrabEvent)(object)_event;
+		GrabEvent grabEvent = (GrabEvent)_event;
 		if (grabEvent != null && !grabEvent.m_take && m_goodNoteAlreadyPlayed)
 		{
 			StartCoroutine(AskNewInstrument(1f));
@@ -245,7 +245,7 @@ public class OrganicOrgan : MonoBehaviour
 
 	private void OnInstrumentThrownPlayGoodNote(GameplayEvent _event)
 	{
-		OrganicTHrownItemPlayNote organicTHrownItemPlayNote = (OrganicTHrownItemPlayNote)(object)_event;
+		OrganicTHrownItemPlayNote organicTHrownItemPlayNote = (OrganicTHrownItemPlayNote)_event;
 		if (organicTHrownItemPlayNote != null && m_goodNoteAlreadyPlayed && m_currentNote > 0 && organicTHrownItemPlayNote.m_instrumentId == m_musiqueSheet[m_currentNote - 1])
 		{
 			StartCoroutine(AskNewInstrument(1f));
@@ -257,7 +257,7 @@ public class OrganicOrgan : MonoBehaviour
 		m_timeSinceLastNote = 0f;
 		if (m_waitingNote)
 		{
-			OrganicSoundEvent organicSoundEvent = (OrganicSoundEvent)(object)_event;
+			OrganicSoundEvent organicSoundEvent = (OrganicSoundEvent)_event;
 			if (organicSoundEvent.m_instrumentId == m_musiqueSheet[m_currentNote - 1])
 			{
 				if (!m_goodNoteAlreadyPlayed)
@@ -278,7 +278,7 @@ public class OrganicOrgan : MonoBehaviour
 					{
 						m_goodNoteAlreadyPlayed = true;
 						HideCurrentNote();
-						if ((bool)m_CardGood)
+						if (m_CardGood)
 						{
 							m_CardGood.SetActive(value: true);
 						}
@@ -323,10 +323,10 @@ public class OrganicOrgan : MonoBehaviour
 
 	private IEnumerator RespawnToy()
 	{
-		while ((bool)m_toyInRespawnZone)
+		while (m_toyInRespawnZone)
 		{
 			GameplayEventSystem component = m_toyInRespawnZone.GetComponent<GameplayEventSystem>();
-			if ((bool)component)
+			if (component)
 			{
 				RespawnEvent evt = new RespawnEvent();
 				component.SendEvent(evt);
@@ -362,7 +362,7 @@ public class OrganicOrgan : MonoBehaviour
 			yield return Yielders.Get(0.5f);
 			instruments.gameObject.SetActive(value: true);
 			instruments.Play();
-			if ((bool)m_playerIntroPOI.m_npcController)
+			if (m_playerIntroPOI.m_npcController)
 			{
 				m_playerIntroPOI.m_npcController.m_blackboard.SetValue("LookAtTarget", instruments.transform);
 			}

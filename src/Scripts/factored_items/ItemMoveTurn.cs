@@ -79,7 +79,7 @@ public class ItemMoveTurn : ItemMusic
 	private void Start()
 	{
 		RegisterListener<GrabEvent>(OnGrabEvent);
-		if ((bool)m_animation)
+		if (m_animation)
 		{
 			m_animationStateIdle = m_animation[m_animIdle.name];
 		}
@@ -111,7 +111,7 @@ public class ItemMoveTurn : ItemMusic
 		m_acceptRotation = true;
 		m_firstNotePlayed = false;
 		m_headrotation = Constant.Quaternion.identity;
-		if ((bool)m_animation)
+		if (m_animation)
 		{
 			m_animation.clip = m_animGrabStart;
 			m_animation.Play();
@@ -126,7 +126,7 @@ public class ItemMoveTurn : ItemMusic
 	private void OnDrop()
 	{
 		m_acceptRotation = false;
-		if ((bool)m_animation)
+		if (m_animation)
 		{
 			m_animation.clip = m_animBack;
 			m_animation.Play();
@@ -163,7 +163,7 @@ public class ItemMoveTurn : ItemMusic
 				m_angularSpeed = Quaternion.Lerp(m_angularSpeed, Constant.Quaternion.identity, 5f * Time.deltaTime);
 				if (m_slowDownTimer > 0.5f)
 				{
-					if ((bool)m_animation)
+					if (m_animation)
 					{
 						m_animation.Play(m_animGrab.name);
 					}
@@ -179,7 +179,7 @@ public class ItemMoveTurn : ItemMusic
 			m_headRotate.localRotation = m_headrotation;
 			m_headrotation = m_headRotate.localRotation;
 		}
-		else if ((bool)m_animationStateIdle && m_animationStateIdle.normalizedTime > 0f)
+		else if (m_animationStateIdle && m_animationStateIdle.normalizedTime > 0f)
 		{
 			m_lastVariantTime += Time.deltaTime;
 			if (m_lastVariantTime > m_nextVariantDelay)
@@ -207,7 +207,7 @@ public class ItemMoveTurn : ItemMusic
 			m_timeRotate += Time.deltaTime;
 			if (m_timeRotate > m_yellDelai)
 			{
-				if ((bool)m_animation)
+				if (m_animation)
 				{
 					m_animation.clip = m_animTurn;
 					m_animation.Play();

@@ -22,7 +22,7 @@ public class POI_Dance : NPC_PointOfInterest
 		NPC_Controller npcController = m_npcController;
 		StopDance();
 		m_dancing = false;
-		if ((bool)m_nextPOI)
+		if (m_nextPOI)
 		{
 			m_nextPOI.TryReservation(npcController);
 		}

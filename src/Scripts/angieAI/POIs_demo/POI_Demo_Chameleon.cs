@@ -47,7 +47,7 @@ public class POI_Demo_Chameleon : POI_AnimSequence
 
 	private void OnGrabEventBroadcast(GameplayEvent _event)
 	{
-		GrabEvent grabEvent = (GrabEvent)(object)_event;
+		GrabEvent grabEvent = (GrabEvent)_event;
 		if (!(grabEvent.m_grabbedObj == m_target.gameObject) || !(grabEvent.m_sender != base.gameObject) || !(m_npcController == null) && !(grabEvent.m_sender != m_chameleon.gameObject))
 		{
 			return;
@@ -136,7 +136,7 @@ public class POI_Demo_Chameleon : POI_AnimSequence
 
 	private void OnAnimEvent(GameplayEvent _event)
 	{
-		AnimEvent animEvent = (AnimEvent)(object)_event;
+		AnimEvent animEvent = (AnimEvent)_event;
 		if (animEvent.m_eventHash == m_shootChameleonMRKHash)
 		{
 			mb_shooting = true;

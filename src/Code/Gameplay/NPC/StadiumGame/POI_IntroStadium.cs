@@ -48,7 +48,7 @@ public class POI_IntroStadium : NPC_PointOfInterest
 
 	private void OnAnimEvent(GameplayEvent _event)
 	{
-		AnimEvent animEvent = (AnimEvent)(object)_event;
+		AnimEvent animEvent = (AnimEvent)_event;
 		if (animEvent.m_eventHash == m_npcController.m_animConfig.MRK_Stadium_ShowScreen && !m_classicHymnPlayed)
 		{
 			m_classicHymnPlayed = true;

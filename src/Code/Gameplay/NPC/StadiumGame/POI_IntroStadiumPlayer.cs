@@ -46,7 +46,7 @@ public class POI_IntroStadiumPlayer : NPC_PointOfInterest
 
 	private void OnAnimEvent(GameplayEvent _event)
 	{
-		AnimEvent animEvent = (AnimEvent)(object)_event;
+		AnimEvent animEvent = (AnimEvent)_event;
 		if (animEvent.m_eventHash == m_npcController.m_animConfig.MRK_Stadium_EnableOrgan && !m_toPlayerPlayed)
 		{
 			m_stadium.m_organ.enabled = true;

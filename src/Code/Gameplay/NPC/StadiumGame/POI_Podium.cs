@@ -111,7 +111,7 @@ public class POI_Podium : NPC_PointOfInterest
 	{
 		NPC_Controller npcController = m_npcController;
 		StartCoroutine(ResetLookTarget(npcController));
-		if ((bool)m_nextPOI)
+		if (m_nextPOI)
 		{
 			m_nextPOI.TryReservation(npcController);
 		}
@@ -145,7 +145,7 @@ public class POI_Podium : NPC_PointOfInterest
 			timer += Time.deltaTime;
 		}
 		GameObject carriedObj = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
-		if ((bool)carriedObj)
+		if (carriedObj)
 		{
 			m_npcController.RegisterListener<AnimEvent>(OnAnimEvent);
 			m_npcController.m_animator.Play(m_eatAnimHash);
@@ -156,7 +156,7 @@ public class POI_Podium : NPC_PointOfInterest
 	{
 		Transform value = m_npcController.m_blackboard.GetValue<Transform>("TargetObject");
 		GameObject value2 = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
-		if ((bool)value && !value2)
+		if (value && !value2)
 		{
 			return true;
 		}
@@ -189,15 +189,15 @@ public class POI_Podium : NPC_PointOfInterest
 
 	private void OnAnimEvent(GameplayEvent _evt)
 	{
-		AnimEvent animEvent = (AnimEvent)(object)_evt;
+		AnimEvent animEvent = (AnimEvent)_evt;
 		if (animEvent.m_eventHash == m_eatStopHash)
 		{
 			GameObject value = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
-			if ((bool)value)
+			if (value)
 			{
 				StartCoroutine(RespawnObject(value.transform, m_respawnObjectTime));
 			}
-			if ((bool)m_npcController)
+			if (m_npcController)
 			{
 				m_npcController.RemoveCarriedObject(false);
 				m_npcController.UnregisterListener<AnimEvent>(OnAnimEvent);
@@ -205,7 +205,7 @@ public class POI_Podium : NPC_PointOfInterest
 		}
 		else if (animEvent.m_eventHash == m_cupStopHash)
 		{
-			if ((bool)m_npcController)
+			if (m_npcController)
 			{
 				m_npcController.UnregisterListener<AnimEvent>(OnAnimEvent);
 			}

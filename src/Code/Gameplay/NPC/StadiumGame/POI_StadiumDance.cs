@@ -27,7 +27,7 @@ public class POI_StadiumDance : NPC_PointOfInterest
 
 	private void OnAnimEvent(GameplayEvent _event)
 	{
-		AnimEvent animEvent = (AnimEvent)(object)_event;
+		AnimEvent animEvent = (AnimEvent)_event;
 		if (animEvent.m_eventHash == m_npcController.m_animConfig.MRK_Dance_Stop)
 		{
 			mb_complete = true;
