@@ -222,7 +222,7 @@ public class OrganicOrgan : MonoBehaviour
 		m_currentCard.transform.rotation = m_CardTransform.rotation;
 		m_currentCard.transform.localScale = m_CardTransform.localScale;
 		m_waitingNote = true;
-		AkSoundEngine.PostEvent(m_wwiseScreenGlitchID, base.gameObject);
+		AkSoundEngine.PostEvent(m_wwiseScreenGlitchID, gameObject);
 	}
 
 	private void HideCurrentNote()

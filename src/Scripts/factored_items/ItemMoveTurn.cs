@@ -247,7 +247,7 @@ public class ItemMoveTurn : ItemMusic
 		}
 		else if (wwiseIdGeneric.Length > 0)
 		{
-			AkSoundEngine.PostEvent(wwiseIdGeneric, base.gameObject);
+			AkSoundEngine.PostEvent(wwiseIdGeneric, gameObject);
 		}
 	}
 }

@@ -16,7 +16,7 @@ public class ItemMusic : GameplayEventSystem
 
 	public void Play()
 	{
-		AkSoundEngine.PostEvent(m_noteSound, base.gameObject);
+		AkSoundEngine.PostEvent(m_noteSound, gameObject);
 		mb_played = true;
 	}
 }

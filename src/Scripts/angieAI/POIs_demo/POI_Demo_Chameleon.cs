@@ -41,14 +41,14 @@ public class POI_Demo_Chameleon : POI_AnimSequence
 		m_initPos = m_target.position;
 		m_initRot = m_target.rotation;
 		m_target.parent = null;
-		base.transform.forward = m_target.position - base.transform.position;
+		transform.forward = m_target.position - transform.position;
 		EventManager.Instance.RegisterListener<GrabEvent>(OnGrabEventBroadcast);
 	}
 
 	private void OnGrabEventBroadcast(GameplayEvent _event)
 	{
 		GrabEvent grabEvent = (GrabEvent)_event;
-		if (!(grabEvent.m_grabbedObj == m_target.gameObject) || !(grabEvent.m_sender != base.gameObject) || !(m_npcController == null) && !(grabEvent.m_sender != m_chameleon.gameObject))
+		if (!(grabEvent.m_grabbedObj == m_target.gameObject) || !(grabEvent.m_sender != gameObject) || !(m_npcController == null) && !(grabEvent.m_sender != m_chameleon.gameObject))
 		{
 			return;
 		}
@@ -113,7 +113,7 @@ public class POI_Demo_Chameleon : POI_AnimSequence
 
 	private void ResetTarget()
 	{
-		GrabEvent evt = new GrabEvent(base.gameObject, m_target.gameObject, true);
+		GrabEvent evt = new GrabEvent(gameObject, m_target.gameObject, true);
 		EventManager.Instance.SendEvent(evt);
 		m_targetRigidbody.velocity = Constant.Vector3.zero;
 		m_targetRigidbody.angularVelocity = Constant.Vector3.zero;

@@ -40,7 +40,7 @@ public class POI_IntroStadiumPlayer : NPC_PointOfInterest
 		StopAllCoroutines();
 		if (!m_instrumentPlayed && m_toPlayerPlayed)
 		{
-			base.transform.LookAt(m_screen.position);
+			transform.LookAt(m_screen.position);
 		}
 	}
 

@@ -128,7 +128,7 @@ public class POI_Podium : NPC_PointOfInterest
 		for (int i = 0; i < 10; i++)
 		{
 			yield return null;
-			float distSqr = (base.transform.position - _npc.m_transform.position).sqrMagnitude;
+			float distSqr = (transform.position - _npc.m_transform.position).sqrMagnitude;
 			if (distSqr > 0.2f)
 			{
 				_npc.m_blackboard.SetValue("LookAtTarget", null);
