@@ -138,7 +138,7 @@ public class OrganicOrgan : MonoBehaviour
 		foreach (InstrumentItem instrumentItem in arrayOfInstruments)
 		{
 			m_MapOfInstruments[instrumentItem.m_InstrumentId] = UnityEngine.Object.Instantiate(instrumentItem.m_InstrumentCard);
-			m_MapOfInstruments[instrumentItem.m_InstrumentId].SetActive(value: false);
+			m_MapOfInstruments[instrumentItem.m_InstrumentId].SetActive(false);
 		}
 	}
 
@@ -160,7 +160,7 @@ public class OrganicOrgan : MonoBehaviour
 		yield return Yielders.Get(delay);
 		if (m_CardGood)
 		{
-			m_CardGood.SetActive(value: false);
+			m_CardGood.SetActive(false);
 		}
 		DisplayNote(m_musiqueSheet[m_currentNote]);
 		m_currentNote++;
@@ -187,7 +187,7 @@ public class OrganicOrgan : MonoBehaviour
 		}
 		if (m_currentCard)
 		{
-			m_currentCard.SetActive(value: false);
+			m_currentCard.SetActive(false);
 		}
 		m_waitingNote = false;
 		OrganicRespawnEvent evt = new OrganicRespawnEvent(InstrumentItem.InstrumentId.NotAnInstrument);
@@ -211,13 +211,13 @@ public class OrganicOrgan : MonoBehaviour
 		};
 		if (m_currentCard)
 		{
-			m_currentCard.SetActive(value: false);
+			m_currentCard.SetActive(false);
 		}
 		for (uint i = 0u; i < m_arrayOfInstruments.Length; i++)
 		{
 			instanciateThisInstrument(m_arrayOfInstruments[i], _instrumentID);
 		}
-		m_currentCard.SetActive(value: true);
+		m_currentCard.SetActive(true);
 		m_currentCard.transform.position = m_CardTransform.position;
 		m_currentCard.transform.rotation = m_CardTransform.rotation;
 		m_currentCard.transform.localScale = m_CardTransform.localScale;
@@ -230,7 +230,7 @@ public class OrganicOrgan : MonoBehaviour
 		m_waitingNote = false;
 		if (m_currentCard)
 		{
-			m_currentCard.SetActive(value: false);
+			m_currentCard.SetActive(false);
 		}
 	}
 
@@ -280,7 +280,7 @@ public class OrganicOrgan : MonoBehaviour
 						HideCurrentNote();
 						if (m_CardGood)
 						{
-							m_CardGood.SetActive(value: true);
+							m_CardGood.SetActive(true);
 						}
 					}
 					if (m_currentNote == m_musiqueSheet.Length - 1 && this.OnLastNote != null)
@@ -350,7 +350,7 @@ public class OrganicOrgan : MonoBehaviour
 		ItemMusic[] instrumentOnTheKeyboard = m_InstrumentOnTheKeyboard;
 		foreach (ItemMusic itemMusic in instrumentOnTheKeyboard)
 		{
-			itemMusic.gameObject.SetActive(value: false);
+			itemMusic.gameObject.SetActive(false);
 		}
 	}
 
@@ -360,7 +360,7 @@ public class OrganicOrgan : MonoBehaviour
 		foreach (ItemMusic instruments in instrumentsAvailables)
 		{
 			yield return Yielders.Get(0.5f);
-			instruments.gameObject.SetActive(value: true);
+			instruments.gameObject.SetActive(true);
 			instruments.Play();
 			if (m_playerIntroPOI.m_npcController)
 			{
