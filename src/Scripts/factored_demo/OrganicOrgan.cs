@@ -134,8 +134,7 @@ public class OrganicOrgan : MonoBehaviour
 	private void InstanciateAllInstrumentCard()
 	{
 		m_MapOfInstruments = new Dictionary<InstrumentItem.InstrumentId, GameObject>();
-		InstrumentItem[] arrayOfInstruments = m_arrayOfInstruments;
-		foreach (InstrumentItem instrumentItem in arrayOfInstruments)
+		foreach (InstrumentItem instrumentItem in m_arrayOfInstruments)
 		{
 			m_MapOfInstruments[instrumentItem.m_InstrumentId] = UnityEngine.Object.Instantiate(instrumentItem.m_InstrumentCard);
 			m_MapOfInstruments[instrumentItem.m_InstrumentId].SetActive(false);
@@ -347,8 +346,7 @@ public class OrganicOrgan : MonoBehaviour
 
 	public void HideInstruments()
 	{
-		ItemMusic[] instrumentOnTheKeyboard = m_InstrumentOnTheKeyboard;
-		foreach (ItemMusic itemMusic in instrumentOnTheKeyboard)
+		foreach (ItemMusic itemMusic in m_InstrumentOnTheKeyboard)
 		{
 			itemMusic.gameObject.SetActive(false);
 		}
@@ -356,8 +354,7 @@ public class OrganicOrgan : MonoBehaviour
 
 	private IEnumerator ActivateAll()
 	{
-		ItemMusic[] instrumentsAvailables = m_InstrumentOnTheKeyboard;
-		foreach (ItemMusic instruments in instrumentsAvailables)
+		foreach (ItemMusic instruments in m_InstrumentOnTheKeyboard)
 		{
 			yield return Yielders.Get(0.5f);
 			instruments.gameObject.SetActive(true);
