@@ -324,11 +324,11 @@ public class OrganicOrgan : MonoBehaviour
 	{
 		while (m_toyInRespawnZone)
 		{
-			GameplayEventSystem component = m_toyInRespawnZone.GetComponent<GameplayEventSystem>();
-			if (component)
+			GameplayEventSystem eventSystem = m_toyInRespawnZone.GetComponent<GameplayEventSystem>();
+			if (eventSystem)
 			{
 				RespawnEvent evt = new RespawnEvent();
-				component.SendEvent(evt);
+				eventSystem.SendEvent(evt);
 			}
 			yield return false;
 		}

@@ -154,13 +154,13 @@ public class POI_Podium : NPC_PointOfInterest
 
 	protected override bool IsComplete()
 	{
-		Transform value = m_npcController.m_blackboard.GetValue<Transform>("TargetObject");
-		GameObject value2 = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
-		if (value && !value2)
+		Transform targetObj = m_npcController.m_blackboard.GetValue<Transform>("TargetObject");
+		GameObject carriedObj = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
+		if (targetObj && !carriedObj)
 		{
 			return true;
 		}
-		if (!mb_enabled && !value2 && !value)
+		if (!mb_enabled && !carriedObj && !targetObj)
 		{
 			return true;
 		}
@@ -192,10 +192,10 @@ public class POI_Podium : NPC_PointOfInterest
 		AnimEvent animEvent = (AnimEvent)_evt;
 		if (animEvent.m_eventHash == m_eatStopHash)
 		{
-			GameObject value = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
-			if (value)
+			GameObject carriedObj = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
+			if (carriedObj)
 			{
-				StartCoroutine(RespawnObject(value.transform, m_respawnObjectTime));
+				StartCoroutine(RespawnObject(carriedObj.transform, m_respawnObjectTime));
 			}
 			if (m_npcController)
 			{
