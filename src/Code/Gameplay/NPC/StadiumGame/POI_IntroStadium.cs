@@ -60,22 +60,22 @@ public class POI_IntroStadium : NPC_PointOfInterest
 				{
 				case 0:
 					m_stadium.m_frFullFlag.SetActive(true);
-					AkSoundEngine.PostEvent(m_wwiseEventIntroID, m_stadium.m_tv, 1u, m_stadium.OnClassicHymnEnd, null);
+					AkSoundEngine.PostEvent(m_wwiseEventIntroID, m_stadium.m_tv, (uint)AkCallbackType.AK_EndOfEvent, m_stadium.OnClassicHymnEnd, null);
 					break;
 				case 1:
 					m_stadium.m_frFullFlagVar1.SetActive(true);
-					AkSoundEngine.PostEvent(m_wwiseEventIntroIDVar1, m_stadium.m_tv, 1u, m_stadium.OnClassicHymnEnd, null);
+					AkSoundEngine.PostEvent(m_wwiseEventIntroIDVar1, m_stadium.m_tv, (uint)AkCallbackType.AK_EndOfEvent, m_stadium.OnClassicHymnEnd, null);
 					break;
 				case 2:
 					m_stadium.m_frFullFlagVar2.SetActive(true);
-					AkSoundEngine.PostEvent(m_wwiseEventIntroIDVar2, m_stadium.m_tv, 1u, m_stadium.OnClassicHymnEnd, null);
+					AkSoundEngine.PostEvent(m_wwiseEventIntroIDVar2, m_stadium.m_tv, (uint)AkCallbackType.AK_EndOfEvent, m_stadium.OnClassicHymnEnd, null);
 					break;
 				}
 			}
 			else
 			{
 				m_stadium.m_frFullFlag.SetActive(true);
-				AkSoundEngine.PostEvent(m_wwiseEventIntroID, m_stadium.m_tv, 1u, m_stadium.OnClassicHymnEnd, null);
+				AkSoundEngine.PostEvent(m_wwiseEventIntroID, m_stadium.m_tv, (uint)AkCallbackType.AK_EndOfEvent, m_stadium.OnClassicHymnEnd, null);
 			}
 		}
 	}
