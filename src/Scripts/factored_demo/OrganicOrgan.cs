@@ -134,11 +134,10 @@ public class OrganicOrgan : MonoBehaviour
 	private void InstanciateAllInstrumentCard()
 	{
 		m_MapOfInstruments = new Dictionary<InstrumentItem.InstrumentId, GameObject>();
-		InstrumentItem[] arrayOfInstruments = m_arrayOfInstruments;
-		foreach (InstrumentItem instrumentItem in arrayOfInstruments)
+		foreach (InstrumentItem instrumentItem in m_arrayOfInstruments)
 		{
 			m_MapOfInstruments[instrumentItem.m_InstrumentId] = UnityEngine.Object.Instantiate(instrumentItem.m_InstrumentCard);
-			m_MapOfInstruments[instrumentItem.m_InstrumentId].SetActive(value: false);
+			m_MapOfInstruments[instrumentItem.m_InstrumentId].SetActive(false);
 		}
 	}
 
@@ -158,9 +157,9 @@ public class OrganicOrgan : MonoBehaviour
 	{
 		m_goodNoteAlreadyPlayed = false;
 		yield return Yielders.Get(delay);
-		if ((bool)m_CardGood)
+		if (m_CardGood)
 		{
-			m_CardGood.SetActive(value: false);
+			m_CardGood.SetActive(false);
 		}
 		DisplayNote(m_musiqueSheet[m_currentNote]);
 		m_currentNote++;
@@ -185,9 +184,9 @@ public class OrganicOrgan : MonoBehaviour
 		{
 			OnHymnEnd();
 		}
-		if ((bool)m_currentCard)
+		if (m_currentCard)
 		{
-			m_currentCard.SetActive(value: false);
+			m_currentCard.SetActive(false);
 		}
 		m_waitingNote = false;
 		OrganicRespawnEvent evt = new OrganicRespawnEvent(InstrumentItem.InstrumentId.NotAnInstrument);
@@ -209,34 +208,34 @@ public class OrganicOrgan : MonoBehaviour
 				EventManager.Instance.SendEvent(evt);
 			}
 		};
-		if ((bool)m_currentCard)
+		if (m_currentCard)
 		{
-			m_currentCard.SetActive(value: false);
+			m_currentCard.SetActive(false);
 		}
 		for (uint i = 0u; i < m_arrayOfInstruments.Length; i++)
 		{
 			instanciateThisInstrument(m_arrayOfInstruments[i], _instrumentID);
 		}
-		m_currentCard.SetActive(value: true);
+		m_currentCard.SetActive(true);
 		m_currentCard.transform.position = m_CardTransform.position;
 		m_currentCard.transform.rotation = m_CardTransform.rotation;
 		m_currentCard.transform.localScale = m_CardTransform.localScale;
 		m_waitingNote = true;
-		AkSoundEngine.PostEvent(m_wwiseScreenGlitchID, base.gameObject);
+		AkSoundEngine.PostEvent(m_wwiseScreenGlitchID, gameObject);
 	}
 
 	private void HideCurrentNote()
 	{
 		m_waitingNote = false;
-		if ((bool)m_currentCard)
+		if (m_currentCard)
 		{
-			m_currentCard.SetActive(value: false);
+			m_currentCard.SetActive(false);
 		}
 	}
 
 	private void OnGrabEvent(GameplayEvent _event)
 	{
-		GrabEvent grabEvent = (GrabEvent)(object)_event;
+		GrabEvent grabEvent = (GrabEvent)_event;
 		if (grabEvent != null && !grabEvent.m_take && m_goodNoteAlreadyPlayed)
 		{
 			StartCoroutine(AskNewInstrument(1f));
@@ -245,7 +244,7 @@ public class OrganicOrgan : MonoBehaviour
 
 	private void OnInstrumentThrownPlayGoodNote(GameplayEvent _event)
 	{
-		OrganicTHrownItemPlayNote organicTHrownItemPlayNote = (OrganicTHrownItemPlayNote)(object)_event;
+		OrganicTHrownItemPlayNote organicTHrownItemPlayNote = (OrganicTHrownItemPlayNote)_event;
 		if (organicTHrownItemPlayNote != null && m_goodNoteAlreadyPlayed && m_currentNote > 0 && organicTHrownItemPlayNote.m_instrumentId == m_musiqueSheet[m_currentNote - 1])
 		{
 			StartCoroutine(AskNewInstrument(1f));
@@ -257,7 +256,7 @@ public class OrganicOrgan : MonoBehaviour
 		m_timeSinceLastNote = 0f;
 		if (m_waitingNote)
 		{
-			OrganicSoundEvent organicSoundEvent = (OrganicSoundEvent)(object)_event;
+			OrganicSoundEvent organicSoundEvent = (OrganicSoundEvent)_event;
 			if (organicSoundEvent.m_instrumentId == m_musiqueSheet[m_currentNote - 1])
 			{
 				if (!m_goodNoteAlreadyPlayed)
@@ -278,9 +277,9 @@ public class OrganicOrgan : MonoBehaviour
 					{
 						m_goodNoteAlreadyPlayed = true;
 						HideCurrentNote();
-						if ((bool)m_CardGood)
+						if (m_CardGood)
 						{
-							m_CardGood.SetActive(value: true);
+							m_CardGood.SetActive(true);
 						}
 					}
 					if (m_currentNote == m_musiqueSheet.Length - 1 && this.OnLastNote != null)
@@ -323,13 +322,13 @@ public class OrganicOrgan : MonoBehaviour
 
 	private IEnumerator RespawnToy()
 	{
-		while ((bool)m_toyInRespawnZone)
+		while (m_toyInRespawnZone)
 		{
-			GameplayEventSystem component = m_toyInRespawnZone.GetComponent<GameplayEventSystem>();
-			if ((bool)component)
+			GameplayEventSystem eventSystem = m_toyInRespawnZone.GetComponent<GameplayEventSystem>();
+			if (eventSystem)
 			{
 				RespawnEvent evt = new RespawnEvent();
-				component.SendEvent(evt);
+				eventSystem.SendEvent(evt);
 			}
 			yield return false;
 		}
@@ -347,22 +346,20 @@ public class OrganicOrgan : MonoBehaviour
 
 	public void HideInstruments()
 	{
-		ItemMusic[] instrumentOnTheKeyboard = m_InstrumentOnTheKeyboard;
-		foreach (ItemMusic itemMusic in instrumentOnTheKeyboard)
+		foreach (ItemMusic itemMusic in m_InstrumentOnTheKeyboard)
 		{
-			itemMusic.gameObject.SetActive(value: false);
+			itemMusic.gameObject.SetActive(false);
 		}
 	}
 
 	private IEnumerator ActivateAll()
 	{
-		ItemMusic[] instrumentsAvailables = m_InstrumentOnTheKeyboard;
-		foreach (ItemMusic instruments in instrumentsAvailables)
+		foreach (ItemMusic instruments in m_InstrumentOnTheKeyboard)
 		{
 			yield return Yielders.Get(0.5f);
-			instruments.gameObject.SetActive(value: true);
+			instruments.gameObject.SetActive(true);
 			instruments.Play();
-			if ((bool)m_playerIntroPOI.m_npcController)
+			if (m_playerIntroPOI.m_npcController)
 			{
 				m_playerIntroPOI.m_npcController.m_blackboard.SetValue("LookAtTarget", instruments.transform);
 			}

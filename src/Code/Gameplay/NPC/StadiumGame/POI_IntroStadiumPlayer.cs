@@ -40,13 +40,13 @@ public class POI_IntroStadiumPlayer : NPC_PointOfInterest
 		StopAllCoroutines();
 		if (!m_instrumentPlayed && m_toPlayerPlayed)
 		{
-			base.transform.LookAt(m_screen.position);
+			transform.LookAt(m_screen.position);
 		}
 	}
 
 	private void OnAnimEvent(GameplayEvent _event)
 	{
-		AnimEvent animEvent = (AnimEvent)(object)_event;
+		AnimEvent animEvent = (AnimEvent)_event;
 		if (animEvent.m_eventHash == m_npcController.m_animConfig.MRK_Stadium_EnableOrgan && !m_toPlayerPlayed)
 		{
 			m_stadium.m_organ.enabled = true;

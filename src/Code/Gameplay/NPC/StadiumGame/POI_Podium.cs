@@ -111,7 +111,7 @@ public class POI_Podium : NPC_PointOfInterest
 	{
 		NPC_Controller npcController = m_npcController;
 		StartCoroutine(ResetLookTarget(npcController));
-		if ((bool)m_nextPOI)
+		if (m_nextPOI)
 		{
 			m_nextPOI.TryReservation(npcController);
 		}
@@ -128,7 +128,7 @@ public class POI_Podium : NPC_PointOfInterest
 		for (int i = 0; i < 10; i++)
 		{
 			yield return null;
-			float distSqr = (base.transform.position - _npc.m_transform.position).sqrMagnitude;
+			float distSqr = (transform.position - _npc.m_transform.position).sqrMagnitude;
 			if (distSqr > 0.2f)
 			{
 				_npc.m_blackboard.SetValue("LookAtTarget", null);
@@ -145,7 +145,7 @@ public class POI_Podium : NPC_PointOfInterest
 			timer += Time.deltaTime;
 		}
 		GameObject carriedObj = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
-		if ((bool)carriedObj)
+		if (carriedObj)
 		{
 			m_npcController.RegisterListener<AnimEvent>(OnAnimEvent);
 			m_npcController.m_animator.Play(m_eatAnimHash);
@@ -154,13 +154,13 @@ public class POI_Podium : NPC_PointOfInterest
 
 	protected override bool IsComplete()
 	{
-		Transform value = m_npcController.m_blackboard.GetValue<Transform>("TargetObject");
-		GameObject value2 = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
-		if ((bool)value && !value2)
+		Transform targetObj = m_npcController.m_blackboard.GetValue<Transform>("TargetObject");
+		GameObject carriedObj = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
+		if (targetObj && !carriedObj)
 		{
 			return true;
 		}
-		if (!mb_enabled && !value2 && !value)
+		if (!mb_enabled && !carriedObj && !targetObj)
 		{
 			return true;
 		}
@@ -189,15 +189,15 @@ public class POI_Podium : NPC_PointOfInterest
 
 	private void OnAnimEvent(GameplayEvent _evt)
 	{
-		AnimEvent animEvent = (AnimEvent)(object)_evt;
+		AnimEvent animEvent = (AnimEvent)_evt;
 		if (animEvent.m_eventHash == m_eatStopHash)
 		{
-			GameObject value = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
-			if ((bool)value)
+			GameObject carriedObj = m_npcController.m_blackboard.GetValue<GameObject>("CarriedObject");
+			if (carriedObj)
 			{
-				StartCoroutine(RespawnObject(value.transform, m_respawnObjectTime));
+				StartCoroutine(RespawnObject(carriedObj.transform, m_respawnObjectTime));
 			}
-			if ((bool)m_npcController)
+			if (m_npcController)
 			{
 				m_npcController.RemoveCarriedObject(false);
 				m_npcController.UnregisterListener<AnimEvent>(OnAnimEvent);
@@ -205,7 +205,7 @@ public class POI_Podium : NPC_PointOfInterest
 		}
 		else if (animEvent.m_eventHash == m_cupStopHash)
 		{
-			if ((bool)m_npcController)
+			if (m_npcController)
 			{
 				m_npcController.UnregisterListener<AnimEvent>(OnAnimEvent);
 			}
