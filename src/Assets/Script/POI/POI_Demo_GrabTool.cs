@@ -170,8 +170,8 @@ public class POI_Demo_GrabTool : POI_AnimSequence
         {
             yield return null;
             timer += Time.deltaTime;
-            Vector3 m_translation = m_toolTargetPos.position - m_target.position;
-            m_target.position += Vector3.Lerp(Constant.Vector3.zero, m_translation, timer / _duration);
+            Vector3 translation = m_toolTargetPos.position - m_target.position;
+            m_target.position += Vector3.Lerp(Constant.Vector3.zero, translation, timer / _duration);
         }
         m_target.parent = m_toolTargetPos;
     }

@@ -120,10 +120,10 @@ public class POI_SurgeryIntro : NPC_PointOfInterest
             else if (m_SurgeryIntroStep == eSurgeryIntroStep.SurgeryIntroStep_TurnOnECG)
             {
                 Surgery.Instance.SetIntroSequenceCompleted();
-                POI_SurgeryMiniGame pOI_SurgeryMiniGame = m_nextPOI.GetComponent<POI_SurgeryMiniGame>();
-                if (pOI_SurgeryMiniGame != null)
+                POI_SurgeryMiniGame miniGame = m_nextPOI.GetComponent<POI_SurgeryMiniGame>();
+                if (miniGame != null)
                 {
-                    pOI_SurgeryMiniGame.SetCanShowItems();
+                    miniGame.SetCanShowItems();
                 }
             }
         }

@@ -54,15 +54,15 @@ public class GpeSceneLoader : MonoBehaviour
 		{
 			return;
 		}
-		MeshRenderer[] components = GetComponents<MeshRenderer>();
-		for (int i = 0; i < components.Length; i++)
+		MeshRenderer[] renderers = GetComponents<MeshRenderer>();
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			components[i].material.color = m_LockedColor;
+			renderers[i].material.color = m_LockedColor;
 		}
-		BoxCollider component = GetComponent<BoxCollider>();
-		if (component != null)
+		BoxCollider boxCollider = GetComponent<BoxCollider>();
+		if (boxCollider != null)
 		{
-			component.enabled = false;
+			boxCollider.enabled = false;
 		}
 	}
 

@@ -44,10 +44,10 @@ public class officeSequencer : MonoBehaviour {
         ChangeOfficeSequence(SaveData.GetOfficeSequence());
     }
 
-    void ChangeOfficeSequence(officeSequence _lab)
+    void ChangeOfficeSequence(officeSequence _sequence)
     {
-        m_currentSequenceID = _lab;
-        SaveData.SetOfficeSequence(_lab);
+        m_currentSequenceID = _sequence;
+        SaveData.SetOfficeSequence(_sequence);
         m_Sequences[(int)m_currentSequenceID]();
     }
 

@@ -43,12 +43,12 @@ public class POI_Toy_Frisbee : Toy_POI_WithWaiter
 		if (_taken)
 		{
 			m_waitPOI.mb_enabled = true;
-			Transform transform = GVRHalfHand.Instance.transform.parent;
-			if ((m_npc.m_transform.position - transform.position).sqrMagnitude > 4f)
+			Transform player = GVRHalfHand.Instance.transform.parent;
+			if ((m_npc.m_transform.position - player.position).sqrMagnitude > 4f)
 			{
-				AIUtils.ComputeValidDestination(transform.position + transform.forward, out var _destination, 2f);
+				AIUtils.ComputeValidDestination(player.position + player.forward, out var _destination, 2f);
 				m_waitPOI.transform.position = _destination;
-				m_waitPOI.transform.LookAt(transform.position);
+				m_waitPOI.transform.LookAt(player.position);
 				m_waitPOI.mb_moveToPOI = true;
 			}
 			else

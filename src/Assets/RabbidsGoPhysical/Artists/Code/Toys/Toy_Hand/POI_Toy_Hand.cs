@@ -75,19 +75,19 @@ public class POI_Toy_Hand : Toy_POI_WithWaiter
 		{
 			return;
 		}
-		NPC_Controller component = _coll.gameObject.GetComponent<NPC_Controller>();
-		if (!component)
+		NPC_Controller rabbid = _coll.gameObject.GetComponent<NPC_Controller>();
+		if (!rabbid)
 		{
 			return;
 		}
 		m_hitRight = false;
 		if (_coll.contacts.Length > 0)
 		{
-			Vector3 _lhs = _coll.contacts[0].point - component.transform.position;
-			_lhs.y = 0f;
-			_lhs.Normalize();
-			float num = Vector3.Dot(_lhs, -component.transform.right);
-			m_hitRight = num > 0f;
+			Vector3 hitDir = _coll.contacts[0].point - rabbid.transform.position;
+			hitDir.y = 0f;
+			hitDir.Normalize();
+			float dot = Vector3.Dot(hitDir, -rabbid.transform.right);
+			m_hitRight = dot > 0f;
 		}
 		m_hitSpeedByTime.AddKey(Time.time, GVRHalfHand.Instance.Speed.sqrMagnitude);
 		if (GVRHalfHand.Instance.Speed.sqrMagnitude < m_minHitSpeed)
@@ -107,16 +107,16 @@ public class POI_Toy_Hand : Toy_POI_WithWaiter
 			m_flexible = true;
 			m_mrkReceived = false;
 			m_mrkStopReceived = false;
-			component.StopMoving();
+			rabbid.StopMoving();
 			if (m_hitRight)
 			{
-				component.m_animator.Play(m_hitAnimMirrorID, 0, 0f);
+				rabbid.m_animator.Play(m_hitAnimMirrorID, 0, 0f);
 			}
 			else
 			{
-				component.m_animator.Play(m_hitAnimID, 0, 0f);
+				rabbid.m_animator.Play(m_hitAnimID, 0, 0f);
 			}
-			component.m_animator.SetTrigger(m_laughParamID);
+			rabbid.m_animator.SetTrigger(m_laughParamID);
 		}
 	}
 
@@ -144,9 +144,9 @@ public class POI_Toy_Hand : Toy_POI_WithWaiter
 			m_npc.RegisterListener<AnimEvent>(OnAnimEvent);
 			m_mrkReceived = true;
 			m_mrkStopReceived = false;
-			Transform transform = GVRHalfHand.Instance.transform.parent;
-			m_waitPOI.transform.position = transform.position + transform.forward * m_distanceFromPlayer;
-			m_waitPOI.transform.LookAt(transform.position);
+			Transform player = GVRHalfHand.Instance.transform.parent;
+			m_waitPOI.transform.position = player.position + player.forward * m_distanceFromPlayer;
+			m_waitPOI.transform.LookAt(player.position);
 			StartCoroutine(ResetKinematic());
 			StartCoroutine(UpdateLazyMovement());
 		}
@@ -186,12 +186,12 @@ public class POI_Toy_Hand : Toy_POI_WithWaiter
 				up.y = 0f;
 				Vector3 hitDir = m_hitPos - base.transform.position;
 				hitDir.y = 0f;
-				float num = Vector3.Angle(up, hitDir);
+				float angle = Vector3.Angle(up, hitDir);
 				if (!m_hitRight)
 				{
-					num *= -1f;
+					angle *= -1f;
 				}
-				m_rootBone.localRotation = Quaternion.Euler(num, 0f, 0f);
+				m_rootBone.localRotation = Quaternion.Euler(angle, 0f, 0f);
 			}
 		}
 	}

@@ -39,9 +39,9 @@ public class POI_Toy_Puppet : Toy_POI_WithWaiter
 		if (_taken)
 		{
 			m_waitPOI.mb_enabled = true;
-			Transform transform = GVRHalfHand.Instance.transform.parent;
-			m_waitPOI.transform.position = transform.position + transform.forward;
-			m_waitPOI.transform.LookAt(transform.position);
+			Transform player = GVRHalfHand.Instance.transform.parent;
+			m_waitPOI.transform.position = player.position + player.forward;
+			m_waitPOI.transform.LookAt(player.position);
 			StartCoroutine(CheckShake());
 			return;
 		}

@@ -67,8 +67,8 @@ public class POI_Toy_Radio : Toy_POI
 			playerDir = playerDir.normalized * m_raycastOffset;
 			playerPos -= playerDir;
 			rabbidPos += playerDir;
-			Vector3 vector = rabbidPos - playerPos;
-			if (Physics.Raycast(playerPos, vector, out var _, vector.magnitude, ~(int)RaycastManager.Instance.m_remoteExclusionLayer))
+			Vector3 toRabbid = rabbidPos - playerPos;
+			if (Physics.Raycast(playerPos, toRabbid, out var _, toRabbid.magnitude, ~(int)RaycastManager.Instance.m_remoteExclusionLayer))
 			{
 				m_keepDistance = m_keepDistanceIfInvisible;
 				m_npcController.SetDestination(m_playerTr.position + m_playerTr.forward);
