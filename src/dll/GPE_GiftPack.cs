@@ -30,7 +30,7 @@ public class GPE_GiftPack : GameplayEventSystem
 	{
 		base.Awake();
 
-		m_transform = base.transform;
+		m_transform = transform;
 
 		m_startPos = m_transform.position;
 

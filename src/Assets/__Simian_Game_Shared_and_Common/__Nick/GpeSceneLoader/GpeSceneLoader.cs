@@ -28,7 +28,7 @@ public class GpeSceneLoader : MonoBehaviour
 	private void Start()
 	{
 		m_GameplayEventSystem = GetComponent<GameplayEventSystem>();
-		if ((bool)m_GameplayEventSystem)
+		if (m_GameplayEventSystem)
 		{
 			m_GameplayEventSystem.RegisterListener<HitEvent>(OnHit);
 		}
@@ -70,7 +70,7 @@ public class GpeSceneLoader : MonoBehaviour
 	{
 		if (!m_IsLocked)
 		{
-			base.transform.Rotate(Constant.Vector3.up, 1f * Time.deltaTime);
+			transform.Rotate(Constant.Vector3.up, 1f * Time.deltaTime);
 		}
 	}
 

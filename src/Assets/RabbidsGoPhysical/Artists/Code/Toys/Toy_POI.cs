@@ -21,7 +21,7 @@ public abstract class Toy_POI : NPC_PointOfInterest
 	protected override void Start()
 	{
 		base.Start();
-		m_startPos = base.transform.position;
+		m_startPos = transform.position;
 		Material[] materials = m_slot.materials;
 		materials[1] = m_activeMaterial;
 		m_slot.materials = materials;

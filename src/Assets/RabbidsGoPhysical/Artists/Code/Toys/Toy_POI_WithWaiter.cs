@@ -35,7 +35,7 @@ public abstract class Toy_POI_WithWaiter : Toy_POI
 	{
 		if (m_waitPOI.IsActive())
 		{
-			yield return Yielders.Get(3f);
+			yield return Yielders.Get(c_disableDelay);
 		}
 		m_waitPOI.mb_enabled = false;
 		m_disableCoroutine = null;

@@ -80,7 +80,7 @@ public class POI_Toy_Frisbee : Toy_POI_WithWaiter
 	{
 		if (_coll.gameObject.layer == 0 && Time.frameCount > m_lastFrame + 2)
 		{
-			AkSoundEngine.PostEvent(m_impactSfx, base.gameObject);
+			AkSoundEngine.PostEvent(m_impactSfx, gameObject);
 			m_lastFrame = Time.frameCount;
 		}
 	}
@@ -90,12 +90,12 @@ public class POI_Toy_Frisbee : Toy_POI_WithWaiter
 		while (true)
 		{
 			yield return Yielders.Get(0.2f);
-			if ((bool)m_npcController)
+			if (m_npcController)
 			{
-				Vector3 _targetPos = base.transform.position;
+				Vector3 _targetPos = transform.position;
 				if (AIUtils.ComputeValidDestination(_targetPos, out _targetPos, m_maxSampleDistance))
 				{
-					m_npcController.SetDestination(_targetPos, base.transform.position);
+					m_npcController.SetDestination(_targetPos, transform.position);
 				}
 			}
 		}
@@ -123,16 +123,16 @@ public class POI_Toy_Frisbee : Toy_POI_WithWaiter
 			m_rigidBody.velocity = Constant.Vector3.zero;
 			yield return null;
 			m_rigidBody.AddForce(m_direction * m_impulseByForce.Evaluate(launchingForce), ForceMode.Impulse);
-			while (!m_rigidBody.IsSleeping() && base.transform.up.y > 0f && base.transform.position.y > 0f)
+			while (!m_rigidBody.IsSleeping() && transform.up.y > 0f && transform.position.y > 0f)
 			{
 				yield return null;
 				m_rigidBody.AddForce(Constant.Vector3.up * m_gravity);
 			}
-			Vector3 pos = base.transform.position;
+			Vector3 pos = transform.position;
 			if (pos.y < 0f)
 			{
 				pos.y = 0.1f;
-				base.transform.position = pos;
+				transform.position = pos;
 			}
 			m_rigidBody.velocity = Constant.Vector3.zero;
 			m_rigidBody.angularVelocity = Constant.Vector3.zero;

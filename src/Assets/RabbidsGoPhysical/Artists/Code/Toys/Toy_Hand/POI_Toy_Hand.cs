@@ -182,9 +182,9 @@ public class POI_Toy_Hand : Toy_POI_WithWaiter
 			}
 			else if (m_hitPos != Constant.Vector3.zero)
 			{
-				Vector3 up = base.transform.up;
+				Vector3 up = transform.up;
 				up.y = 0f;
-				Vector3 hitDir = m_hitPos - base.transform.position;
+				Vector3 hitDir = m_hitPos - transform.position;
 				hitDir.y = 0f;
 				float angle = Vector3.Angle(up, hitDir);
 				if (!m_hitRight)

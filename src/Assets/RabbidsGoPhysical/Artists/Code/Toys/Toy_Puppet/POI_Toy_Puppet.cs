@@ -13,7 +13,7 @@ public class POI_Toy_Puppet : Toy_POI_WithWaiter
 
 	public Animation m_animation;
 
-	private float[] m_deltas = new float[20];
+	private float[] m_deltas = new float[c_frameToWatch];
 
 	[WwiseID]
 	public string m_shakeSfx;
@@ -61,7 +61,7 @@ public class POI_Toy_Puppet : Toy_POI_WithWaiter
 	private void Shake()
 	{
 		m_animation.clip = m_animShake;
-		AkSoundEngine.PostEvent(m_shakeSfx, base.gameObject);
+		AkSoundEngine.PostEvent(m_shakeSfx, gameObject);
 		m_animation.Play();
 		m_animation.PlayQueued(m_animIdle.name);
 		if (m_stopRabbidCoroutine != null)
@@ -83,7 +83,7 @@ public class POI_Toy_Puppet : Toy_POI_WithWaiter
 
 	private IEnumerator CheckShake()
 	{
-		Vector3 pos = base.transform.position;
+		Vector3 pos = transform.position;
 		bool firstFrame = true;
 		int index = 0;
 		while (true)
@@ -91,27 +91,25 @@ public class POI_Toy_Puppet : Toy_POI_WithWaiter
 			yield return null;
 			if (firstFrame)
 			{
-				pos = base.transform.position;
+				pos = transform.position;
 				firstFrame = false;
 			}
-			Vector3 newPos = base.transform.position;
-			float[] deltas = m_deltas;
-			int num = index++;
-			deltas[num] = Mathf.Abs(newPos.y - pos.y);
+			Vector3 newPos = transform.position;
+			m_deltas[index++] = Mathf.Abs(newPos.y - pos.y);
 			pos = newPos;
-			if (index >= 20)
+			if (index >= c_frameToWatch)
 			{
 				index = 0;
 			}
 			float sum = 0f;
-			for (int i = 0; i < 20; i++)
+			for (int i = 0; i < c_frameToWatch; i++)
 			{
 				sum += m_deltas[i];
 			}
 			if (sum > m_threshold)
 			{
 				Shake();
-				for (int i = 0; i < 20; i++)
+				for (int i = 0; i < c_frameToWatch; i++)
 				{
 					m_deltas[i] = 0f;
 				}

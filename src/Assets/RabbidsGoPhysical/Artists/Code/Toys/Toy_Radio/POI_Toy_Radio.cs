@@ -175,7 +175,7 @@ public class POI_Toy_Radio : Toy_POI
 		if (!m_musicStarted)
 		{
 			m_musicStarted = true;
-			AkSoundEngine.PostEvent(m_wwiseMusic, base.gameObject);
+			AkSoundEngine.PostEvent(m_wwiseMusic, gameObject);
 		}
 		int newDance = 0;
 		m_npcController.m_animator.ResetTrigger(m_npcController.m_animConfig.PARAM_StopDance);
@@ -225,7 +225,7 @@ public class POI_Toy_Radio : Toy_POI
 			if (!m_musicStarted)
 			{
 				m_musicStarted = true;
-				AkSoundEngine.PostEvent(m_wwiseMusic, base.gameObject);
+				AkSoundEngine.PostEvent(m_wwiseMusic, gameObject);
 			}
 			return;
 		}
@@ -234,11 +234,11 @@ public class POI_Toy_Radio : Toy_POI
 			mb_enabled = false;
 		}
 		m_dancing = false;
-		if ((bool)m_npcController)
+		if (m_npcController)
 		{
 			m_npcController.m_animator.ResetTrigger(m_npcController.m_animConfig.PARAM_StartDance);
 		}
-		AkSoundEngine.PostEvent(m_wwiseMusicStop, base.gameObject);
+		AkSoundEngine.PostEvent(m_wwiseMusicStop, gameObject);
 		m_musicStarted = false;
 	}
 }

@@ -54,7 +54,7 @@ public class POI_Toy_Stick : Toy_POI_WithWaiter
 			{
 				continue;
 			}
-			Vector3 newPos = base.transform.position - pos;
+			Vector3 newPos = transform.position - pos;
 			if (ready)
 			{
 				if (newPos.y > m_highPos)
@@ -65,7 +65,7 @@ public class POI_Toy_Stick : Toy_POI_WithWaiter
 				}
 				else if (newPos.y < m_lowPos)
 				{
-					AkSoundEngine.PostEvent(m_stopBwahID, base.gameObject);
+					AkSoundEngine.PostEvent(m_stopBwahID, gameObject);
 					m_npc.m_animator.SetTrigger(m_npc.m_animConfig.PARAM_StopSingBwaah);
 					ready = false;
 				}
