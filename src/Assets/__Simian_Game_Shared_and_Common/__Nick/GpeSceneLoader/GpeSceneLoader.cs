@@ -28,7 +28,7 @@ public class GpeSceneLoader : MonoBehaviour
 	private void Start()
 	{
 		m_GameplayEventSystem = GetComponent<GameplayEventSystem>();
-		if ((bool)m_GameplayEventSystem)
+		if (m_GameplayEventSystem)
 		{
 			m_GameplayEventSystem.RegisterListener<HitEvent>(OnHit);
 		}
@@ -54,15 +54,15 @@ public class GpeSceneLoader : MonoBehaviour
 		{
 			return;
 		}
-		MeshRenderer[] components = GetComponents<MeshRenderer>();
-		for (int i = 0; i < components.Length; i++)
+		MeshRenderer[] renderers = GetComponents<MeshRenderer>();
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			components[i].material.color = m_LockedColor;
+			renderers[i].material.color = m_LockedColor;
 		}
-		BoxCollider component = GetComponent<BoxCollider>();
-		if (component != null)
+		BoxCollider boxCollider = GetComponent<BoxCollider>();
+		if (boxCollider != null)
 		{
-			component.enabled = false;
+			boxCollider.enabled = false;
 		}
 	}
 
@@ -70,7 +70,7 @@ public class GpeSceneLoader : MonoBehaviour
 	{
 		if (!m_IsLocked)
 		{
-			base.transform.Rotate(Constant.Vector3.up, 1f * Time.deltaTime);
+			transform.Rotate(Constant.Vector3.up, 1f * Time.deltaTime);
 		}
 	}
 

@@ -67,8 +67,8 @@ public class POI_Toy_Radio : Toy_POI
 			playerDir = playerDir.normalized * m_raycastOffset;
 			playerPos -= playerDir;
 			rabbidPos += playerDir;
-			Vector3 vector = rabbidPos - playerPos;
-			if (Physics.Raycast(playerPos, vector, out var _, vector.magnitude, ~(int)RaycastManager.Instance.m_remoteExclusionLayer))
+			Vector3 toRabbid = rabbidPos - playerPos;
+			if (Physics.Raycast(playerPos, toRabbid, out var _, toRabbid.magnitude, ~(int)RaycastManager.Instance.m_remoteExclusionLayer))
 			{
 				m_keepDistance = m_keepDistanceIfInvisible;
 				m_npcController.SetDestination(m_playerTr.position + m_playerTr.forward);
@@ -175,7 +175,7 @@ public class POI_Toy_Radio : Toy_POI
 		if (!m_musicStarted)
 		{
 			m_musicStarted = true;
-			AkSoundEngine.PostEvent(m_wwiseMusic, base.gameObject);
+			AkSoundEngine.PostEvent(m_wwiseMusic, gameObject);
 		}
 		int newDance = 0;
 		m_npcController.m_animator.ResetTrigger(m_npcController.m_animConfig.PARAM_StopDance);
@@ -225,7 +225,7 @@ public class POI_Toy_Radio : Toy_POI
 			if (!m_musicStarted)
 			{
 				m_musicStarted = true;
-				AkSoundEngine.PostEvent(m_wwiseMusic, base.gameObject);
+				AkSoundEngine.PostEvent(m_wwiseMusic, gameObject);
 			}
 			return;
 		}
@@ -234,11 +234,11 @@ public class POI_Toy_Radio : Toy_POI
 			mb_enabled = false;
 		}
 		m_dancing = false;
-		if ((bool)m_npcController)
+		if (m_npcController)
 		{
 			m_npcController.m_animator.ResetTrigger(m_npcController.m_animConfig.PARAM_StartDance);
 		}
-		AkSoundEngine.PostEvent(m_wwiseMusicStop, base.gameObject);
+		AkSoundEngine.PostEvent(m_wwiseMusicStop, gameObject);
 		m_musicStarted = false;
 	}
 }
