@@ -34,7 +34,7 @@ public class BTAction_GiantPlayer : ActionTask
         float randomDuration = Random.Range(0.5f, 2.0f);
         m_npcController = blackboard.GetValue<NPC_Controller>("Controller");
         m_layerBackup = m_npcController.gameObject.layer;
-        m_npcController.gameObject.layer = 12;
+        m_npcController.gameObject.layer = (int)Constant.Layer.Interactive;
         m_teleported = false;
 
         m_fall = false;

@@ -42,7 +42,7 @@ public class BTAction_GrabObject : ActionTask
         }
 
         int pickUpLayer = m_targetTransform.gameObject.layer;
-        if (pickUpLayer != 12 && pickUpLayer != 13 || carriedObject != null)
+        if (pickUpLayer != (int)Constant.Layer.Interactive && pickUpLayer != (int)Constant.Layer.CatchBychameleon || carriedObject != null)
         {
             EndAction(false);
             return;
