@@ -1029,7 +1029,7 @@ public class NPC_Controller : GameplayEventSystem
         GrabEvent grabEvent = (GrabEvent)_event;
         if (grabEvent.m_take && (grabEvent.m_grabbedObj == m_blackboard.GetValue<GameObject>("CarriedObject")))
         {
-            if (m_blackboard.GetValue<Transform>("GiveTarget") == null && MallMiniGame.Singleton<MallMiniGame.Mall>.Instance == null)
+            if (m_blackboard.GetValue<Transform>("GiveTarget") == null && MallMiniGame.Mall.Instance == null)
             {
                 m_blackboard.SetValue("CarriedObjectStolen", true);
             }
@@ -1138,11 +1138,11 @@ public class NPC_Controller : GameplayEventSystem
         if (m_blackboard.GetValue<bool>("HitRabbid"))
             return;
 
-        if (MallMiniGame.Singleton<MallMiniGame.Mall>.Instance != null)
+        if (MallMiniGame.Mall.Instance != null)
         {
             if (hitEvent.m_hitType == HitEvent.HitType.Plunger && m_category != NPC_Category.RabbidCode)
             {
-                MallMiniGame.Singleton<MallMiniGame.Mall>.Instance.PlaySentencePlungersNotOnRabbids();
+                MallMiniGame.Mall.Instance.PlaySentencePlungersNotOnRabbids();
                 return;
             }
             else if (hitEvent.m_hitType != HitEvent.HitType.Plunger && m_category == NPC_Category.RabbidCode)
@@ -1182,7 +1182,7 @@ public class NPC_Controller : GameplayEventSystem
 
     public void OnCollisionEnter(Collision col)
     {
-        if (MallMiniGame.Singleton<MallMiniGame.Mall>.Instance != null && m_category != NPC_Category.RabbidCode)
+        if (MallMiniGame.Mall.Instance != null && m_category != NPC_Category.RabbidCode)
             return;
 
         OnCollisionEvent collisionEvent = new OnCollisionEvent(col);
