@@ -125,7 +125,7 @@ public class PlungerBehavior : MonoBehaviour
 			if (wwiseIdPlug.Length > 0)
 				AkSoundEngine.PostEvent(wwiseIdPlug, gameObject);
 		}
-        else if (MallMiniGame.Singleton<MallMiniGame.Mall>.Instance != null && isStickTarget == true)
+        else if (MallMiniGame.Mall.Instance != null && isStickTarget == true)
         {
             if (wwiseIdMallHit.Length > 0)
                 AkSoundEngine.PostEvent(wwiseIdMallHit, gameObject);
