@@ -100,7 +100,7 @@ public class GPE_GiftPack : GameplayEventSystem
 		yield return null;
 		GVRHalfHand.Instance.DropObject(gameObject);
 
-		gameObject.layer = 0;
+		gameObject.layer = (int)Constant.Layer.Default;
 
 		Rigidbody body = GetComponent<Rigidbody>();
 		if (body)

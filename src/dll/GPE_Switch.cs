@@ -271,7 +271,7 @@ public class GPE_Switch : GameplayEventSystem
 				body.isKinematic = true;
 			}
 
-			m_key.layer = 0;
+			m_key.layer = (int)Constant.Layer.Default;
 
 			mb_locked = false;
 			if (m_keyTriggerSwitch)

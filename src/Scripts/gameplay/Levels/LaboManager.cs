@@ -53,7 +53,7 @@ public class LaboManager : MonoBehaviour
         // grab suckerGun
         if (grabEvent.m_take && grabEvent.m_grabbedObj == m_suckerGun.gameObject && isLocalPlayerEvt)
         {
-            m_suckerGun.gameObject.layer = 2;
+            m_suckerGun.gameObject.layer = (int)Constant.Layer.IgnoreRaycast;
             m_suckerGun.m_userIsPlayer = true; // set to player mode (remove ai)
 
             // disable grap poi

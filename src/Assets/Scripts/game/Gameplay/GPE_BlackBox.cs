@@ -62,7 +62,7 @@ public class GPE_BlackBox : GameplayEventSystem
 	{
 		yield return null;
 		GVRHalfHand.Instance.DropObject(gameObject);
-		gameObject.layer = 0;
+		gameObject.layer = (int)Constant.Layer.Default;
 		if (m_rigidBody)
 			m_rigidBody.isKinematic = true;
 

@@ -32,7 +32,7 @@ public class AccidentManager : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		if (other.gameObject.layer != 12
+		if (other.gameObject.layer != (int)Constant.Layer.Interactive
 			|| other.gameObject.tag == "Gift")
 			return;
 

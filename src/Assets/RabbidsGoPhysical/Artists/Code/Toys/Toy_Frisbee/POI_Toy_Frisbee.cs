@@ -78,7 +78,7 @@ public class POI_Toy_Frisbee : Toy_POI_WithWaiter
 
 	private void OnCollisionEnter(Collision _coll)
 	{
-		if (_coll.gameObject.layer == 0 && Time.frameCount > m_lastFrame + 2)
+		if (_coll.gameObject.layer == (int)Constant.Layer.Default && Time.frameCount > m_lastFrame + 2)
 		{
 			AkSoundEngine.PostEvent(m_impactSfx, gameObject);
 			m_lastFrame = Time.frameCount;
