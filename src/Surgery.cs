@@ -198,7 +198,7 @@ public class Surgery : MonoBehaviour
         for (int i = 0; i < m_goodItems.Length; ++i)
         {
             GameObject item = m_goodItems[i].gameObject;
-            item.layer = 12;
+            item.layer = (int)Constant.Layer.Interactive;
             SurgeryItem tmp_surgeryItem = new SurgeryItem();
             tmp_surgeryItem.m_item = item;
             tmp_surgeryItem.m_initPos = item.transform.position;
@@ -210,7 +210,7 @@ public class Surgery : MonoBehaviour
         for (int i = 0; i < m_badItems.Length; ++i)
         {
             GameObject item = m_badItems[i].gameObject;
-            item.layer = 12;
+            item.layer = (int)Constant.Layer.Interactive;
             SurgeryItem tmp_surgeryItem = new SurgeryItem();
             tmp_surgeryItem.m_item = item;
             tmp_surgeryItem.m_initPos = item.transform.position;
@@ -448,7 +448,7 @@ public class Surgery : MonoBehaviour
     {
         TutorialManager.Instance.cancelTutorial(tutorialID.Tuto_Surgery_SYN_232, 0.0f);
         StartCoroutine(TutoPliersJustGrabbed());
-        m_plier.layer = 2;
+        m_plier.layer = (int)Constant.Layer.IgnoreRaycast;
         GVRHalfHand.Instance.stopRaycastToGrabPliersInSurgery();
         m_otherRabbidDespawnPOI.mb_enabled = true;
         m_codeRabbid.m_category = NPC_Category.Category3;
@@ -936,7 +936,7 @@ public class Surgery : MonoBehaviour
     void EnableCodeRabbid()
     {
         m_codeRabbid.gameObject.SetActive(true);
-        m_plier.layer = 0;
+        m_plier.layer = (int)Constant.Layer.Default;
     }
 
     void OnGoodAnswer()
