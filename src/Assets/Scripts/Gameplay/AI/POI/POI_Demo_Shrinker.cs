@@ -113,7 +113,7 @@ public class POI_Demo_Shrinker : POI_AnimSequence
         if (!mb_transformed)
         {
             soundToPlay = _bShrink ? "Play_Sfx_Rabbid_Mutator_Tiny" : "Play_Sfx_Rabbid_Mutator_Giant";
-            m_carriedObject.layer = 0;
+            m_carriedObject.layer = (int)Constant.Layer.Default;
         }
         AkSoundEngine.PostEvent(soundToPlay, m_npcController.gameObject);
             
@@ -143,7 +143,7 @@ public class POI_Demo_Shrinker : POI_AnimSequence
         }
         else
         {
-            m_carriedObject.layer = 12;
+            m_carriedObject.layer = (int)Constant.Layer.Interactive;
             yield return Yielders.Get(m_stepTime);
         }
 

@@ -37,7 +37,7 @@ public class POI_Labo_EatBomb : POI_AnimSequence
         GrabEvent grab = (GrabEvent)_event;
         if (grab.m_grabbedObj == m_bombTransform.gameObject && grab.m_take)
         {
-            m_bombTransform.gameObject.layer = 0;   // Remote select
+            m_bombTransform.gameObject.layer = (int)Constant.Layer.Default;   // Remote select
             EventManager.Instance.UnregisterListener<GrabEvent>(OnGrabBroadcast);
         }
     }
