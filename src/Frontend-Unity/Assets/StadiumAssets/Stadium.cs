@@ -416,7 +416,7 @@ public class Stadium : MonoBehaviour
             if (!SaveData.IsToolUnlocked(InventoryTools.ToolChameleon))
             {
                 m_codeRabbid.gameObject.SetActive(true);
-                m_chameleon.gameObject.layer = 12;
+                m_chameleon.gameObject.layer = (int)Constant.Layer.Interactive;
                 m_codeRabbid.GrabStart(m_chameleon.gameObject, AIUtils.FindPivotInChildren(m_chameleon.transform));
                 m_codeRabbid.RegisterListener<HitEvent>(OnCodeRabbidConnection);
                 m_codeRabbid.RegisterListener<CoucouEvent>(OnCodeRabbidConnection);
