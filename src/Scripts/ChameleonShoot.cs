@@ -96,7 +96,7 @@ namespace MallMiniGame
         private IEnumerator SetInitLayerIn(GameObject _object, int _initLayer)
         {
             yield return Yielders.GetFrame(2);
-            if (_object != null && _object.layer == 13)
+            if (_object != null && _object.layer == (int)Constant.Layer.CatchBychameleon)
             {
                 _object.layer = _initLayer;
             }

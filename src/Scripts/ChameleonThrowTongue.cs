@@ -174,7 +174,7 @@ namespace MallMiniGame
                         chameleonGun.PlayBadTaste();
                         ThrowTongueBack();
                     }
-                    else if (transformHit.gameObject.layer == 12)
+                    else if (transformHit.gameObject.layer == (int)Constant.Layer.Interactive)
                     {
                         GameObject shooter = GVRHalfHand.Instance.gameObject;
                         if (!chameleonGun.m_userIsPlayer)

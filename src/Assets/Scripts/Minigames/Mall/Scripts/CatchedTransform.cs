@@ -28,7 +28,7 @@ namespace MallMiniGame
             this.initLayer = _transform.gameObject.layer;
             gameObject.HasComponent(out ingredient);
 
-            _transform.gameObject.layer = 13;
+            _transform.gameObject.layer = (int)Constant.Layer.CatchBychameleon;
 
             if (!gameObject.HasComponent(out baseProjectile))
             {
@@ -86,7 +86,7 @@ namespace MallMiniGame
 
         public void SetInitLayer()
         {
-            if (gameObject != null && gameObject.layer == 13)
+            if (gameObject != null && gameObject.layer == (int)Constant.Layer.CatchBychameleon)
             {
                 gameObject.layer = initLayer;
             }
