@@ -69,7 +69,7 @@ public class GPE_Gift : GameplayEventSystem
 
 		if (s_giftReminderPlayed == null)
 		{
-			s_giftReminderPlayed = new bool[6];
+			s_giftReminderPlayed = new bool[(int)Levels.Count];
 		}
 
 		if (GPE_Gift.CanActivateGift(m_levelOfTheGift) == false)

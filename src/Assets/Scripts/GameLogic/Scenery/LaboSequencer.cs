@@ -166,7 +166,7 @@ public class LaboSequencer : MonoBehaviour
 
     void CheckCodeDecryption()
     {
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < (int)Levels.Count; ++i)
         {
             if (SaveData.IsCodePicked((Levels)i) && !SaveData.IsCodeDecrypted((Levels)i))
             {
@@ -194,7 +194,7 @@ public class LaboSequencer : MonoBehaviour
 
         TutorialManager.Instance.setScreenSource(m_screenVideo);
 
-        if((int)m_codeToDecrypt < 6)
+        if((int)m_codeToDecrypt < (int)Levels.Count)
         {
             ChangeLaboSequence(laboSequence.decryptCode,false);
         }
@@ -856,7 +856,7 @@ public class LaboSequencer : MonoBehaviour
 
     private void DecryptCode()
     {
-        if ((int)m_codeToDecrypt < 6 && SaveData.IsCodeDecrypted(m_codeToDecrypt) == false)
+        if ((int)m_codeToDecrypt < (int)Levels.Count && SaveData.IsCodeDecrypted(m_codeToDecrypt) == false)
         {
             StartCoroutine(UpdateDecryptCode());
         }
@@ -972,7 +972,7 @@ public class LaboSequencer : MonoBehaviour
 
         int nbCodeUnlocked = 0;
 
-        for(int i = 0; i < 6; i++)
+        for(int i = 0; i < (int)Levels.Count; i++)
         {
             if (SaveData.IsCodeDecrypted((Levels)i))
             {
@@ -1061,7 +1061,7 @@ public class LaboSequencer : MonoBehaviour
     {
         int nbCodeDecrypted = 0;
 
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < (int)Levels.Count; ++i)
         {
             if (SaveData.IsCodeDecrypted((Levels)i))
             {
