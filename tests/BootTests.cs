@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Boot area: the start, legal and support, main menu, pause and quit, credits, save data, scene loading, analytics.
+// Boot: the start, legal and support, main menu, pause and quit, credits, save data, scene loading, analytics.
 public class BootTests
 {
 	public BootTests()

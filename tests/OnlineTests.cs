@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Online area: OnlineManager's link to the session server (the stand-in of stubs/SessionServer, started here on a free
+// Online: OnlineManager's link to the session server (the stand-in of stubs/SessionServer, started here on a free
 // loopback port that OnlineConfig.serverURL points at), the slave's network canvas, the log upload. Master and slave
 // run in this one process, on one controller stand-in.
 public class OnlineTests : IDisposable
