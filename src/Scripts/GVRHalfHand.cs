@@ -338,7 +338,7 @@ public class GVRHalfHand : GameplayEventSystem
     {
         if (m_armchairRef)
         {
-            GameObject go = Instantiate(m_armchairRef, transform.parent) as GameObject;
+            GameObject go = Instantiate(m_armchairRef, transform.parent);
             go.transform.localPosition = Constant.Vector3.zero;
             go.transform.localRotation = Constant.Quaternion.identity;
             m_armchair = go.GetComponent<Armchair>();

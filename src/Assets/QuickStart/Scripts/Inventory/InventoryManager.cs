@@ -174,7 +174,7 @@ public class InventoryManager : MonoBehaviour
 				if (i.Current == _toolselected)
 				{
 					InventoryItem _p = j.Current as InventoryItem;
-					var rintstantiate = Instantiate(_p.GetRealObject(), transform) as GameObject;
+					var rintstantiate = Instantiate(_p.GetRealObject(), transform);
 					m_objectItemInstanciate.Add(rintstantiate);
 
 					return rintstantiate;
@@ -196,7 +196,7 @@ public class InventoryManager : MonoBehaviour
 	{
 		//registering the id of the inventory in a list 
 		m_listOfInventoryTools.Add(invItem.m_InventoryTool);
-		GameObject gObject = Instantiate(invItem.GetRealObject(), transform) as GameObject;
+		GameObject gObject = Instantiate(invItem.GetRealObject(), transform);
 
 		gObject.transform.localPosition = Constant.Vector3.zero;
 		m_objectItemInstanciate.Add(gObject);

@@ -76,7 +76,7 @@ public class Armchair : MonoBehaviour
 
 		ActivePez(unlockPez);
 
-		GameObject speaker = Instantiate(m_SpeakerRef, transform) as GameObject;
+		GameObject speaker = Instantiate(m_SpeakerRef, transform);
 		speaker.transform.localPosition = m_offsetSpeaker;
 		speaker.transform.localRotation = Quaternion.identity;
 
@@ -194,7 +194,7 @@ public class Armchair : MonoBehaviour
 
             for (int i = 0; i < 2; i++)
 			{
-				GameObject stanagInstance = Instantiate(m_stanagRef, transform) as GameObject;
+				GameObject stanagInstance = Instantiate(m_stanagRef, transform);
 				stanagInstance.transform.localPosition = m_PEZPosition[i];
 				m_stanag[i] = stanagInstance.GetComponent<Stanag>();
             }
