@@ -52,7 +52,7 @@ public class LegalManager : MonoBehaviour
 
     void runExitFromVR()
     {
-        runOnAndroidUiThread(pipone);
+        runOnAndroidUiThread(exitFromVR);
     }
     static void runOnAndroidUiThread(System.Action target)
     {
@@ -65,7 +65,7 @@ public class LegalManager : MonoBehaviour
         }
     }
 
-    void pipone()
+    void exitFromVR()
     {
         using (AndroidJavaClass cls_UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
@@ -89,8 +89,8 @@ public class LegalManager : MonoBehaviour
                 {
                     Debug.Log("999999 DREAM OK");
                 }
-                int kc = 0;
-                daydreamApi.Call("exitFromVr", obj_Activity, kc, null);
+                int requestCode = 0;
+                daydreamApi.Call("exitFromVr", obj_Activity, requestCode, null);
                 Debug.Log("999999 kikette ");
                 
             }
@@ -101,10 +101,10 @@ public class LegalManager : MonoBehaviour
     {
         setGroupDisplay(m_exitVRConfirmationGroup, false);
         setGroupDisplay(m_reallyexitVRGroup, true);
-        StartCoroutine(finishHim());
+        StartCoroutine(completeRequestAfterDelay());
     }
 
-    IEnumerator finishHim()
+    IEnumerator completeRequestAfterDelay()
     {
         yield return new WaitForSeconds(5);
         switch(m_YesNoRequest)

@@ -118,17 +118,17 @@ public class BootManager : MonoBehaviour
 	{
 		SystemLanguage lang = SystemLanguage.English;
 
-		string blah = GetLanguage();
-		if (blah == "de")
+		string languageCode = GetLanguage();
+		if (languageCode == "de")
 			lang = SystemLanguage.German;
-		if (blah == "fr")
+		if (languageCode == "fr")
 			lang = SystemLanguage.French;
-		if (blah == "es")
+		if (languageCode == "es")
 			lang = SystemLanguage.Spanish;
-		if (blah == "ja")
+		if (languageCode == "ja")
 			lang = SystemLanguage.Japanese;
 
-		Debug.Log("GetLanguage returned " + blah);
+		Debug.Log("GetLanguage returned " + languageCode);
 		Debug.Log("GetRealsystemLanguage returned " + lang.ToString());
 		return lang;
 	}
