@@ -247,8 +247,8 @@ public class GVRHalfHand : GameplayEventSystem
             m_RemoteUI.SetActive(true);
             ShowRemoteDebug(false);
             m_RemoteUIMaterials = new List<Material>();
-            var tmp = m_RemoteUI.GetComponentsInChildren<Image>();
-            foreach (var t in tmp)
+            var images = m_RemoteUI.GetComponentsInChildren<Image>();
+            foreach (var t in images)
             {
                 var mat = t.material;
                 if (mat != null)
@@ -256,8 +256,8 @@ public class GVRHalfHand : GameplayEventSystem
             }
             m_RemoteUIMaterialsCount = m_RemoteUIMaterials.Count;
             m_RemoteUITexts = new List<Text>();
-            var text = m_RemoteUI.GetComponentsInChildren<Text>();
-            foreach (var t in text)
+            var texts = m_RemoteUI.GetComponentsInChildren<Text>();
+            foreach (var t in texts)
             {
                 m_RemoteUITexts.Add(t);
             }
