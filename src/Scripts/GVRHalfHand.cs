@@ -1074,16 +1074,16 @@ public class GVRHalfHand : GameplayEventSystem
         }
 
         Vector3 toT = transform.position - Camera.main.transform.position;
-        float die = Vector3.Dot(toT.normalized, Camera.main.transform.forward);
+        float facingDot = Vector3.Dot(toT.normalized, Camera.main.transform.forward);
         if (!m_tutoIsShown)
         {
-            if (die < 0.93969262f)
+            if (facingDot < 0.93969262f)
             {
                 return false;
             }
         }
         else
-        if (die < 0.86602539f)
+        if (facingDot < 0.86602539f)
         {
             return false;
         }
